@@ -1,0 +1,191 @@
+using System;
+using System.Linq;
+using Brarevan.SpecialFunctionsWrapper;
+using Brarevan.RandomGeneratorWrapper;
+
+namespace Brarevan.Core.HomogeneityTests
+{
+   public class HTKen: HomogeneityTest
+   {
+      public HTKen(Sample<Observation> sample1, Sample<Observation> sample2) :
+         base(sample1, sample2)
+      {}
+
+      /// <summary>
+      /// Вычисляет статистику критерия Hk
+      /// с применением первого числа из массива {2, 3, 4, 5, 6, 8, 10},
+      /// на которое количество элементов выборок делится без остатка.
+      /// Предполагается, что количество элементов выборок совпадает.
+      /// </summary>
+      public override double Statistic()
+      {
+         if (Sample1.Size == Sample2.Size)
+         {
+            int n = Sample2.Size;
+            int[] seq = { 2, 3, 4, 5, 6, 8, 10 };
+            int k = seq[0];
+            // Stops at the first entry of seq that divides n. If none does, k is left at 10 and
+            // the warning below is only printed; execution still continues.
+            for (int i = 1; ((n % k) != 0) && (i < seq.Length); k = seq[i], i++);
+            if (n % k != 0)
+            {
+               Console.WriteLine("Sorry! Impossible to match the number of groups");
+            }
+            // With a non-dividing k, Statistic(k) groups only the first (n / k) * k elements.
+            return Statistic(k);
+         }
+         else
+         {
+            throw new Exception("Sample sizes are expected to be equal.");
+         }
+      }
+
+      /// <summary>
+      /// Вычисляет статистику критерия Hk
+      /// при заданнм количестве групп k.
+      /// Предполагается, что количество элементов выборок совпадает.
+      /// </summary>
+      public double Statistic(int k)
+      {
+         if (Sample1.Size == Sample2.Size)
+         {
+            int n = Sample2.Size;
+            if (n % k != 0)
+            {
+               Console.WriteLine("Неправильное количество групп!");
+            }
+            int i2 = 0;
+            int i1 = 0;
+            // Integer division, so with n = 13 and k = 10, m = 1 and elements 10..12 fall outside
+            // every group. They are still counted in the final loop.
+            int m = n / k;
+            double temp;
+
+            double[] maximums = new double[k];
+            double[] minimums = new double[k];
+            double[] array = new double[m];
+            double[][] Sample = new double[][] { new double[n], new double[n] };
+            for (int i = 0; i < n; i++)
+            {
+               Sample[0][i] = Sample1[i].Value;
+               Sample[1][i] = Sample2[i].Value;
+            }
+
+
+            // этот кусок сортирует таблицу по первому столбцу 
+            for (int stage = 1; stage < n; ++stage)
+            {
+               for (int i = 0; i < n - stage; ++i)
+               {
+                  if (Sample[0 /* Выборка 1 */][i] > Sample[0][i + 1])
+                  {
+                     temp = Sample[0 /* Выборка 1 */][i];
+                     Sample[0 /* Выборка 1 */][i] = Sample[0][i + 1];
+                     Sample[0][i + 1] = temp;
+                     temp = Sample[1 /* Выборка 2 */][i];
+                     Sample[1 /* Выборка 2 */][i] = Sample[1 /* Элемент выборки 2 */][i + 1];
+                     Sample[1 /* Выборка 2 */][i + 1] = temp;
+                  }
+               }
+            }
+
+            // Cuts the reordered sample 2 into k consecutive groups of m values. For n = 12 and k
+            // = 3, the groups are indices 0..3, 4..7 and 8..11.
+            for (int B = 0; B < k; ++B)
+            {
+               for (int i = 0; i < m; ++i)
+               {
+                  array[i] = Sample[1][B * m + i];
+               }
+               minimums[B] = array.Min();
+               maximums[B] = array.Max();
+            }
+
+            // maxmin is the largest group minimum and minmax is the smallest group maximum.
+            var maxmin = minimums.Max();
+            var minmax = maximums.Min();
+
+            // Counts values below maxmin and values above minmax separately, so a single value can
+            // add 2 to the result.
+            for (int i = 0; i < n; ++i)
+            {
+               temp = Sample[1][i];
+               if (temp < maxmin)
+               {
+                  i2++;
+               }
+               if (temp > minmax)
+               {
+                  i1++;
+               }
+
+            }
+
+            return i2 + i1;
+         }
+            // Reached only when the sample sizes differ.
+            throw new Exception("Sample sizes are expected to be equal.");
+        }
+
+      /// <summary>
+      /// Called with an int argument, the Statistic(int k) overload is chosen instead of this one.
+      /// Returns 1 when the statistic does not exceed the critical value, otherwise 0.
+      /// </summary>
+      public int Statistic(double alf)
+      {
+         int n = Sample2.Size;
+         int[] seq = { 2, 3, 4, 5, 6, 8, 10 };
+         int k = seq[0];
+         for (int i = 1; ((n % k) != 0) && (i < seq.Length); k = seq[i], i++) ;
+         if (n % k != 0)
+         {
+            Console.WriteLine("Sorry! Impossible to match the number of groups");
+         }
+         if (Statistic(k) <= Critical(alf, k))
+            return 1;
+         else
+            return 0;
+      }
+
+      public int Statistic(int k, double alf)
+      {
+         if (Statistic(k) <= Critical(alf, k))
+            return 1;
+         else
+            return 0;
+      }
+
+      /// <summary>
+      /// Row 1 of CT is used only when alf is within 0.001 of 0.99. Every other alf uses row 0.
+      /// Columns follow the entries of vector.
+      /// </summary>
+      public double Critical(double alf, int k)
+      {
+         int[] vector = { 2, 3, 4, 5, 6, 8, 10 };
+         int[][] CT = new int[][] { new int[] { 8, 17, 27, 37, 47, 70, 93 }, new int[] { 12, 22, 33, 45, 57, 83, 110 } };
+         int i = 0, j = 0;
+
+         // The ++i after a match overshoots by one, and --i undoes it. If k is not found, i lands
+         // on the last index and the check below throws.
+         for (; (j == 0) && (i < vector.Length); ++i) if (vector[i] == k) ++j;
+
+         --i;
+         if (vector[i] != k)
+            throw new Exception("The number of groups must be chosen from the list!");
+
+         if (Math.Abs(alf - 0.99) > 0.001)
+            j = 0;
+
+
+         return CT[j][i];
+      }
+
+      /// <summary>
+      /// This test defines no distribution for its statistic.
+      /// </summary>
+      public override RVariateBase Distribution()
+      {
+         throw new NotSupportedException();
+      }
+   }
+}

@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using Brarevan.Core.Attributes;
+using Brarevan.Core.SpecialVariates;
+using Brarevan.Optimization;
+
+namespace Brarevan.Core.HomogeneityTests
+{
+    /// <summary>
+    /// Предоставляет функциональные возможности для однородности выборок по критерию Лемана-Розенблатта.
+    /// </summary>
+    [StatsObject("NameLehmannRosenblatt")]
+    public class HTLehmannRosenblatt : HomogeneityTest
+    {
+        /// <summary>
+        /// Создает критерий Лемана-Розенблатта однородности двух выборок.
+        /// </summary>
+        /// <param name="sample1">Первая выборка, имеющая распределение Fx.</param>
+        /// <param name="sample2">Вторая выборка, имеющая распределение Fy.</param>
+        public HTLehmannRosenblatt(Sample<Observation> sample1, Sample<Observation> sample2) : base (sample1, sample2)
+        {
+
+        }
+
+
+        public override double Statistic()
+        {
+            // Pools both samples so that ranks are taken over the combined ordering.
+            int n = Sample1.Size + Sample2.Size;
+            var x = new double[n];
+            // Each entry is {original index, sample number 0 or 1}, and it is sorted in step with
+            // x.
+            List<int>[] samples = new List<int>[Sample1.Size + Sample2.Size]; //0 - номер элемента, 1 - выборка, которой принадлежит элемент
+            
+            var y = new double[n];
+            for (int i = 0; i < Sample1.Size; i++)
+            {
+                x[i] = Sample1[i].Value;
+                samples[i] = new List<int>(){i,0};
+            }
+            for (int i = Sample1.Size; i < n; i++)
+            {
+                x[i] = Sample2[i - Sample1.Size].Value;
+                samples[i] = new List<int>(){i,1};
+            }
+            // Sorting by value reorders the tags in step, so the tags then follow ascending value.
+            Array.Sort(x,samples);
+            for(int i=0;i<n;i++)
+                y[samples[i][0]] = i+1;
+
+            int num, shift=0;
+
+            // Ties get the average of their ranks, e.g. a tie at sorted positions 3 and 4 gets 3.5
+            // each.
+            for (int i = 0; i < n; i+=shift)
+            {
+                shift = 0;
+                while (i + shift < n && x[i] == x[i + shift]) shift++;
+                if (shift > 1)
+                {
+                    int s = 0;
+                    for (num = 0; num < shift; num++)
+                        s += i + num + 1;
+                    double mean = (double)s / shift;
+                    for (num = i; num < i + shift; num++)
+                        y[samples[num][0]] = mean;
+                }
+            }
+            double res1 = 0, res2 = 0;
+            int num1 = 0, num2 = 0;
+            // Runs over sorted positions, counting how many elements of each sample have been seen
+            // so far, which is the rank within that sample.
+            for (int i = 0; i < n; i++)
+            {
+                if (samples[i][1] == 0)
+                {
+                    num1++;
+                    res1 += Math.Pow(y[i] - num1, 2);
+                }
+                else
+                {
+                    num2++;
+                    res2 += Math.Pow(y[i] - num2, 2);
+                }
+            }
+
+            // Lehmann–Rosenblatt statistic: weighted sums of squared rank differences, minus the
+            // centering term (4mn-1)/(6(m+n)).
+            return (Sample1.Size*res1 + Sample2.Size * res2) / (n*Sample1.Size*Sample2.Size) -
+                (4.0 * Sample1.Size * Sample2.Size - 1) / (6.0 * n);
+        }
+
+        public override RVariateBase Distribution()
+        {
+            // The limiting distribution of the statistic under homogeneity is the one used here.
+            RVariateBase rv = new RVa1();
+            return rv;
+        }
+    }
+}

@@ -1,0 +1,149 @@
+using System;
+using Brarevan.Core.ContinuousVariates;
+
+namespace Brarevan.Core.HomogeneityTests
+{
+    /// <summary>
+    /// Тест Свида и Эйзенхарта
+    /// </summary>
+    public class HTSwedeEisenhart : HomogeneityTest
+    {
+        /// <summary>
+        /// Конструктор теста Свида и Эйзенхарта
+        /// </summary>
+        /// <param name="sample1"></param>
+        /// <param name="sample2"></param>
+        public HTSwedeEisenhart(Sample<Observation> sample1, Sample<Observation> sample2)
+            : base(sample1, sample2)
+        {
+        }
+        /// <summary>
+        /// Вычисление статистики критерия Свида и Эйзенхарта
+        /// </summary>
+        /// <returns>статистика</returns>
+        public override double Statistic()
+        {            
+            if (Sample1.Size == Sample2.Size)
+            {
+                int n = Sample2.Size;
+                
+                int r = 1;
+                double Med;
+
+                double[][] data = new double[2][] { new double[n], new double[n] };
+
+                //запишем знаечния наших выборок в новый массив
+                for (int i = 0; i < n; i++)
+                {
+                    data[0][i] = Sample1[i].Value;
+                    data[1][i] = Sample2[i].Value;
+                }
+
+                /// исключим один элемент, если n - нечетное
+                if (n % 2 == 1)
+                {
+                    // For odd n the pair just above the middle is removed by shifting later pairs
+                    // one place down; the last slot keeps a stale copy and is excluded by the
+                    // decrement of n below.
+                    for (int i = n / 2 + 1; i < n - 1; i++)
+                    {
+                        data[0][i] = data[0][i + 1];
+                        data[1][i] = data[1][i + 1];
+                    }
+                    n--;
+                }
+
+                int i1, i2;
+                /// отсортируем массив
+                for (i1 = 1; i1 < n; i1++)
+                {
+                    // This bubble sort starts at index 1, so pair 0 never takes part in the
+                    // ordering and stays first.
+                    for (i2 = 1; i2 < n - i1; i2++)
+                    {
+                        if (data[0][i2] > data[0][i2 + 1])
+                        {                            
+                            Med = data[0][i2];
+                            data[0][i2] = data[0][i2 + 1];
+                            data[0][i2 + 1] = Med;
+
+                            // Sample 2 values are swapped together with sample 1, so the sequence
+                            // ends up ordered by sample 1 while pairs stay intact.
+                            Med = data[1][i2];
+                            data[1][i2] = data[1][i2 + 1];
+                            data[1][i2 + 1] = Med;
+                        }
+                    }
+                }
+                Sample<Observation> sample = new Sample<Observation>();
+                for (int j = 0; j < n; j++)
+                {
+                    sample.AddObservation(new Observation(data[1][j]));
+                }
+                // The median is taken over only the first n (now even) sample 2 values.
+                Med = sample.Median;
+                /// вычислим условие по таблице условий
+                int is2_1 = (data[1][0] < Med) ? 0 : 1;
+                int is2_2;
+                // The foreach runs over the whole array, including the stale last element left
+                // after the odd-n shift.
+                foreach (double d in data[1]) 
+                {
+                    is2_2 = (d < Med) ? 0 : 1;
+                    if (is2_1 != is2_2)
+                    {
+                        r++;
+                        is2_1 = is2_2;
+                    }
+                }
+                // r starts at 1 and grows with each switch across the median, so it is the number
+                // of runs above and below it.
+                return r;
+            }
+            else
+            {
+                throw new Exception("Sample sizes are expected to be equal.");
+            }  
+        }
+        /// <summary>
+        /// Вычисление статистики критерия Свида и Эйзенхарта
+        /// </summary>
+        /// <param name="alf">Уровень значимости</param>
+        /// <returns>1 - если с уровнем значимости alf гипотеза об исходной однородности принималась, в обраном случае - 0</returns>
+        public int Statistic(double alf)
+        {
+            int r = (int)Statistic();
+            int r1 = Critical(alf);
+
+            // Few runs (r at or below the threshold) give 0, meaning homogeneity is rejected.
+            if (r <= r1)
+                return 0;
+
+            return 1;
+        }
+        /// <summary>
+        /// Критическое значение статистики
+        /// </summary>
+        /// <param name="alf">уровень значимости</param>
+        /// <returns>критическое значение</returns>
+        public int Critical(double alf)
+        {
+            double r;
+            int n = Sample2.Size;
+            // Only an alf close to 0.99 selects the 1.16 coefficient; any other value uses 0.82.
+            if (Math.Abs(alf - 0.99) < 0.001)
+            {
+                // With n = 17 this is 9 - 1.16 * 4 = 4.36, which truncates to 4. The original
+                // Sample2 size is used even when the statistic dropped one pair.
+                r = (n + 1) / 2d - 1.16 * Math.Sqrt(n - 1);
+            }
+            else 
+            {
+                r = (n + 1) / 2d - 0.82 * Math.Sqrt(n - 1);
+            }
+
+            int r1 = (int)r;
+            return r1;
+        }
+    }
+}

@@ -1,0 +1,302 @@
+using System;
+using Brarevan.Optimization;
+using Brarevan.LinearAlgebra;
+using Brarevan.SpecialFunctionsWrapper;
+using Brarevan.Core.SpecialVariates;
+using Brarevan.Core.Alloc;
+using Brarevan.Core.Distributions;
+using Brarevan.Core.CovariateFunctions;
+using Brarevan.Optimization.Minimization;
+using Brarevan.Optimization.OptimizationProblem;
+
+namespace Brarevan.Core.Models
+{
+    /// <summary>
+    /// Класс полупараметрических моделей ускоренной наработки
+    /// </summary>
+    public sealed class MSemiparametricAft : SemiparametricModel
+    {
+        /// <summary>
+        /// Objective for the accelerated-life model: the Euclidean norm of the score vector, so a
+        /// fitted beta is one that drives it towards zero.
+        /// </summary>
+        private class SemiparametricAftLikelihoodFunction : OptimizableFunction
+        {
+            public MSemiparametricAft Model;
+
+            public override double Function(Vector beta)
+            {
+                // Covariate length is taken from the first stress of the first group; every stress
+                // in the plan is assumed to have the same vector size.
+                int gamma_length = Model.Plan.Groups[0].Stresses[0].X.Size;
+                Vector resOfDerivatives = new Vector(gamma_length);
+                // The branch is chosen by group 0 only, so all groups must share the same kind of
+                // load (step or constant).
+                if (Model.Plan.Groups[0].StressNumber > 1)//ступенчатая нагрузка
+                    foreach (ObservationWithCovariate obs in Model.Sample)
+                    {
+                        Vector gamma2 = new Vector(gamma_length);
+                        // tau is the observation's modified time in the step-load scale; each
+                        // other object is compared at the raw time that maps back to tau in its
+                        // own group.
+                        double tau = Model.FSmallI(obs.GroupNumber, obs.Value, beta);
+                        int d = 0;
+                        foreach (ObservationWithCovariate obs_k in Model.Sample)
+                        {
+                            double x = Model.InverseStepFunction(obs_k.GroupNumber, tau, beta);
+                            if (obs_k.Value > x)
+                            {
+                                d++;
+                                int j = 0;
+                                // Finds the load step active at time x; the bound check comes
+                                // second, so Stresses[j] is read before j is tested against
+                                // StressNumber.
+                                while (Model.Plan.Groups[obs_k.GroupNumber].Stresses[j].Value < x && j < Model.Plan.Groups[obs_k.GroupNumber].StressNumber)
+                                    j++;
+                                // Step back one place so j indexes the last step that began before
+                                // x, or stays 0 if x precedes every step.
+                                if (j > 0) j--;
+                                for (int k = 0; k < gamma_length; k++)
+                                    gamma2[k] += Model.Plan.Groups[obs_k.GroupNumber].Stresses[j].X[k];
+                            }
+                        }
+                        // When no object is at risk (d is 0), gamma2 stays zero instead of
+                        // dividing by zero.
+                        for (int k = 0; k < gamma_length; k++)
+                            if (d != 0)
+                                gamma2[k] = gamma2[k] / d;
+                        int i = 0;
+                        // Same step search for the observation itself: i ends on the step in force
+                        // at its failure time.
+                        while (i < Model.Plan.Groups[obs.GroupNumber].StressNumber && Model.Plan.Groups[obs.GroupNumber].Stresses[i].Value < obs.Value)
+                            i++;
+                        if (i > 0)
+                            i--;
+                        // Only complete observations add to the score; censored ones count only in
+                        // the at-risk sets.
+                        for (int k = 0; k < gamma_length; k++)
+                            if (obs.Type == ObservationType.Complete)
+                            {
+                                resOfDerivatives[k] += Model.Plan.Groups[obs.GroupNumber].Stresses[i].X[k] - gamma2[k];
+                            }
+                    }
+                else//постоянная нагрузка
+                    foreach (ObservationWithCovariate obs in Model.Sample)
+                    {
+                        Vector gamma2 = new Vector(gamma_length);
+                        // u is the time rescaled by the covariate function, e.g. value 10 with F
+                        // equal to 2 gives u = 5.
+                        double u = obs.Value / Model.CovariateFunction.F(Model.Plan.Groups[obs.GroupNumber].Stresses[0].X, beta);
+                        int d = 0;
+                        foreach (ObservationWithCovariate obs_k in Model.Sample)
+                        {
+                            double x = Math.Log(obs_k.Value) - Math.Log(Model.CovariateFunction.F(Model.Plan.Groups[obs_k.GroupNumber].Stresses[0].X, beta));
+                            // Comparing on the log scale is the same as comparing obs_k.Value / F
+                            // against u when F is positive.
+                            if (x >= Math.Log(u))
+                            {
+                                d++;
+                                for (int k = 0; k < gamma_length; k++)
+                                    gamma2[k] += Model.Plan.Groups[obs_k.GroupNumber].Stresses[0].X[k];
+                            }
+                        }
+                        // Here d is at least 1 when the observation compares to itself as at risk,
+                        // which holds because x equals log(u) for it.
+                        for (int k = 0; k < gamma_length; k++) gamma2[k] = gamma2[k] / d;
+                        for (int k = 0; k < gamma_length; k++)
+                            if (obs.Type == ObservationType.Complete)
+                            {
+                                resOfDerivatives[k] += Model.Plan.Groups[obs.GroupNumber].Stresses[0].X[k] - gamma2[k];
+                            }
+                    }
+                // Square() is treated as the sum of squares, so the result is the length of the
+                // score vector.
+                return Math.Sqrt(resOfDerivatives.Square());
+            }
+        }
+
+        public MSemiparametricAft(Sample<ObservationWithCovariate> sample, ICovariateFunction covariateFunction,int parametersCount)
+            : base(sample, covariateFunction, parametersCount)
+        {
+            LikelihoodFunction = new SemiparametricAftLikelihoodFunction() { Model = this };
+            Name = Properties.Resources.NameSemiparamtricAft;
+        }
+
+
+        /// <summary>
+        /// Product-limit survival estimate, multiplying 1 - 1/n over each complete failure whose
+        /// modified time is not later than that of obs.
+        /// </summary>
+        public override double S(ObservationWithCovariate obs)
+        {
+            double S_result = 1;
+            Vector beta = ParametersToVector();
+            if (Plan.Groups[0].StressNumber > 1)//ступенчатая нагрузка
+            {
+                // Modified time from stepped loads, used as the scale for every comparison below.
+                double t1 = FSmall(obs,beta);//модифицированная наработка объекта
+                foreach (ObservationWithCovariate tmpObs in Sample)//находим вторую вариационную статистику
+                {
+                    double t2 = FSmallI(tmpObs.GroupNumber,tmpObs.Value,beta);
+                    if (tmpObs.Type == ObservationType.Complete && t2 <= t1)//для полной выборки
+                    {
+                        double FraqThirdStatistic = 0;
+                        foreach (ObservationWithCovariate thirdStatistic in Sample)//числитель произведения - количество объектов с модифицированной наработкой начиная с tmpObs
+                        {
+                            double t3 = FSmallI(thirdStatistic.GroupNumber,thirdStatistic.Value , beta);
+                            if (t3 >= t2)//больше или равно предыдущей рассматренной второй статистике
+                                FraqThirdStatistic++;
+                        }
+                        // The count includes tmpObs itself, so it is at least 1 and one at-risk
+                        // object gives a factor of 0.
+                        if (FraqThirdStatistic != 0)
+                            S_result *= 1.0 - 1.0 / FraqThirdStatistic;
+                    }
+                }
+            }
+            else//постоянная нагрузка
+                foreach (ObservationWithCovariate tmpObs in Sample)//находим вторую вариационную статистику
+                {
+                    // Under constant load the covariate difference rescales the other object's
+                    // time into obs's time scale.
+                    double z_m = CovariateFunction.F(tmpObs.Plan.Groups[tmpObs.GroupNumber].Stresses[0].X - obs.Plan.Groups[obs.GroupNumber].Stresses[0].X,beta);
+                    if (tmpObs.Type == ObservationType.Complete && tmpObs.Value <= obs.Value*z_m)//для полной выборки
+                    {
+                        double FraqThirdStatistic = 0;
+                        foreach (ObservationWithCovariate thirdStatistic in Sample)//числитель произведения - количество объектов с модифицированной наработкой начиная с tmpObs
+                        {
+                            if (thirdStatistic.Value >= tmpObs.Value * CovariateFunction.F(thirdStatistic.Plan.Groups[thirdStatistic.GroupNumber].Stresses[0].X - tmpObs.Plan.Groups[tmpObs.GroupNumber].Stresses[0].X,beta))//больше или равно предыдущей рассматренной второй статистике
+                                FraqThirdStatistic++;
+                        }
+                        if (FraqThirdStatistic != 0)
+                            S_result *= 1.0 - 1.0 / FraqThirdStatistic;
+                    }
+                }
+            return S_result;
+        }
+
+        public override Sample<Observation> ResidualSample()
+        {
+            throw new NotImplementedException();
+        }
+        public override Sample<ObservationWithCovariate> CreateSample()
+        {
+            throw new NotImplementedException();
+        }
+        public override Sample<ObservationWithCovariate> CreateSample(int[] countObs)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Сумма обратных значений ковариатной функции по ступеням нагрузки группы, начавшимся к моменту t
+        /// </summary>
+        /// <param type="int" name="numgroup">Номер группы плана</param>
+        /// <param type="double" name="t">Момент времени</param>
+        /// <param type="Vector" name="beta">Вектор параметров</param>
+        /// <returns>Сумма по ступеням нагрузки</returns>
+        public double FSmallI(int numgroup, double t, Vector beta)
+        {
+            // Counts 1/F for each step that began at or before t, but not each step's duration, so
+            // the result does not grow with time inside a step.
+            double FSmallI_result = 0;
+
+            for (int i = 0; i < Plan.Groups[numgroup].StressNumber; i++)
+            {
+                if (t >= Plan.Groups[numgroup].Stresses[i].Value)
+                    FSmallI_result += 1.0 / (CovariateFunction.F(Plan.Groups[numgroup].Stresses[i].X, beta));
+            }
+            return FSmallI_result;
+        }
+
+        /// <summary>
+        /// Сумма обратных значений ковариатной функции по ступеням нагрузки, начавшимся к моменту наблюдения
+        /// </summary>
+        /// <param type="ObservationWithCovariate" name="obs">Объект выборки</param>
+        /// <param type="Vector" name="beta">Вектор параметров</param>
+        /// <returns>Сумма по ступеням нагрузки</returns>
+        public double FSmall(ObservationWithCovariate obs, Vector beta)
+        {
+            double FSmall_result = 0;
+
+            for (int i = 0; i < obs.Plan.Groups[obs.GroupNumber].StressNumber; i++)
+            {
+                // Same sum as FSmallI, but step values come from obs.Plan while the covariates
+                // come from the model's Plan.
+                if (obs.Value >= obs.Plan.Groups[obs.GroupNumber].Stresses[i].Value)
+                    FSmall_result += 1.0 / (CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[i].X, beta));
+            }
+            return FSmall_result;
+        }
+
+        /// <summary>
+        /// Находим обратную модифицированную наработку из ступенчатой регрессионной функции
+        /// </summary>
+        /// <param type="double" name="u">Эквивалентное возраст</param>
+        /// <param type="Vector" name="beta">Вектор параметров</param>
+        /// <returns>Обратную модифицированную наработку</returns>
+        public double InverseStepFunction(int numgroup, double u, Vector beta)
+        {
+           
+            for (int i = 0; i < Plan.Groups[numgroup].StressNumber; i++)
+            {
+                double value = FSmallI(numgroup, Plan.Groups[numgroup].Stresses[i].Value, beta);
+                // An exact match returns the start of that step with no interpolation.
+                if (u == value)
+                    return Plan.Groups[numgroup].Stresses[i].Value;
+                if (u < value)
+                {
+                    if (i != 0)
+                    {
+                        // Slope between the two step starts, e.g. values 1 and 3 at times 10 and
+                        // 20 give slope 0.2.
+                        double b_ = (value - FSmallI(numgroup, Plan.Groups[numgroup].Stresses[i - 1].Value, beta)) / (Plan.Groups[numgroup].Stresses[i].Value - Plan.Groups[numgroup].Stresses[i - 1].Value);
+                        double a_ = value - Plan.Groups[numgroup].Stresses[i].Value * b_;
+                        return (u - a_) / b_;
+                    }
+                    // A value below the first step's cumulative value maps to time 0.
+                    return 0;
+                }
+            }
+            // Beyond the last step the start of the final step is returned, not an extrapolated
+            // value.
+            return Plan.Groups[numgroup].Stresses[Plan.Groups[numgroup].StressNumber - 1].Value;
+
+        }
+        public double Gof()
+        {
+            Vector Y_bar = new Vector(Plan.Groups[0].Stresses[0].X.Size);
+            double sum_statistic = 0;
+
+            for (int i = 0; i < Plan.GroupsNumber; i++)
+            {
+                for (int j = 0; j < Plan.Groups[0].Stresses[0].X.Size; j++)
+                {
+                    Y_bar[j] = 0;
+                }
+            }
+
+            return sum_statistic;
+        }
+
+        public override Matrix FisherMatrix()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override double H(ObservationWithCovariate obs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override double SInv(double alpha, Covariate covariate)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override RVContinuous ResidualsLimitingDistribution()
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using Brarevan.LinearAlgebra;
+using Brarevan.Core.Models;
+using Brarevan.Optimization;
+
+namespace Brarevan.Core.Models
+{
+    #region Semiparametric
+
+    /// <summary>
+    /// Semiparamtric Cox lilelihood function and its derivative
+    /// </summary>
+    public partial class MSemiparametricCox
+    {
+        /// <summary>
+        /// Cox partial log-likelihood in beta, maximised through OptimizableFunction; the model's
+        /// Sample is read on every call.
+        /// </summary>
+        private class SemiparametricCoxLikelihoodFunction : OptimizableFunction
+        {
+            public MSemiparametricCox Model;
+
+            public override double Function(Vector beta)
+            {
+                double result = 0, sum1, culc;
+                foreach (ObservationWithCovariate obs in Model.Sample)
+                {
+                    if (obs.Type == ObservationType.Complete)
+                    {
+                        sum1 = 0;
+                        foreach (ObservationWithCovariate obs2 in Model.Sample)
+                        {
+                            // Risk set uses >=, so tied times all count as at risk together
+                            // (Breslow handling of ties).
+                            if (obs2.Value >= obs.Value)
+                                sum1 += Model.CovariateFunction.F(obs2.Stresses[0].X, beta);
+                        }
+                        culc = Model.CovariateFunction.F(obs.Stresses[0].X, beta);
+                        // Non-positive F or risk sum makes the log undefined; a large penalty
+                        // steers the optimiser away instead of returning NaN.
+                        if (culc > 0 && sum1 > 0)
+                            result += System.Math.Log(culc / sum1);
+                        else
+                            result -= 1e+10;
+                    }
+                }
+                // Any non-negative total is also replaced by the penalty, so only strictly
+                // negative values count as valid.
+                return (result < 0) ? result : (-1e+10);
+            }
+
+            public override double dFunction(Vector beta, int number)
+            {
+                double result = 0;
+                double sum1_der,  sum2, culc_der, culc;
+
+                foreach (ObservationWithCovariate obs1 in Model.Sample)
+                {
+                        sum1_der = 0;
+                        sum2 = 0;
+                        foreach (ObservationWithCovariate obs2 in Model.Sample)
+                        {
+                            if (obs2.Value >= obs1.Value)
+                            {
+                                sum1_der += Model.CovariateFunction.dF(number, obs2.Stresses[0].X, beta);
+                                sum2 += Model.CovariateFunction.F(obs2.Stresses[0].X, beta);
+                            }
+                        }
+                        culc_der = Model.CovariateFunction.dF(number, obs1.Stresses[0].X, beta);
+                        culc = Model.CovariateFunction.F(obs1.Stresses[0].X, beta);
+                        // Only complete observations contribute; the sums above are computed for
+                        // censored ones too but then unused. The penalty mirrors Function so both
+                        // agree on invalid regions.
+                        if (obs1.Type == ObservationType.Complete)
+                            if (culc > 0 && sum2 > 0)
+                                result += culc_der / culc - sum1_der / sum2;
+                            else
+                                result -= 1e+10;
+                }
+                return result;
+            }
+        }
+        #endregion
+    }
+}

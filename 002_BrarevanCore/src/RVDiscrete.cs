@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+
+namespace Brarevan.Core
+{
+    /// <summary>
+    /// Предоставляет функциональные возможности для множества всех случайных переменных с дискретным множеством возможных значений.
+    /// </summary>
+    public abstract class RVDiscrete : RVariate
+    {
+        /// <summary>
+        /// Ratio P(k+1)/P(k) used to step through the probabilities without recomputing each one
+        /// from scratch.
+        /// </summary>
+        internal abstract double r(int k);
+
+        public override double FInv(double alpha)
+        {
+            // Walks upward from the lowest value of the domain, taking probabilities off alpha
+            // until it turns negative.
+            var x0 = (int)Domain.Min;
+            var p = alpha;
+            var s = f(x0);
+
+            do
+            {
+                p -= s;
+                s *= r(x0);
+                x0++;
+            }
+
+            while (p >= 0.0);
+
+            // x0 has already been incremented past the value whose probability sent p below zero,
+            // so one is subtracted.
+            return x0 - 1;
+        }
+
+        /// <summary>
+        /// Only enum names starting with "Discrete" are matched; First throws when no such name
+        /// maps to the given parameter.
+        /// </summary>
+        internal override string GetParameterName(ParameterType parameter) =>
+            Enum.GetNames(typeof(ParameterType))
+                .Where(s => s.StartsWith(@"Discrete") && (ParameterType)Enum.Parse(typeof(ParameterType), s) == parameter)
+                .First();
+    }
+}

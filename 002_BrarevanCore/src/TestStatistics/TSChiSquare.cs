@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using Brarevan.LinearAlgebra;
+using Brarevan.Core.NonparametricMethods;
+using Brarevan.Core.ContinuousVariates;
+using Brarevan.Core.Attributes;
+
+namespace Brarevan.Core.TestStatistics
+{
+    /// <summary>
+    /// Статистика хи квадрат
+    /// </summary>
+    [StatsObject("NameChiSquareStatistic")]
+    public sealed class TSChiSquare : TestStatistic
+    {
+        /// <summary>
+        /// Число групп выборки
+        /// </summary>
+        private int K;
+        /// <summary>
+        /// Метод группировки
+        /// </summary>
+        private GroupingMethodType grouping;
+        /// <summary>
+        /// Конструктор статистики хи квадрат
+        /// </summary>
+        /// <param name="sample">Выборка наблюдений</param>
+        /// <param name="rvariate">Предполагаемый закон распределения</param>
+        /// <param name="K">Число групп выборки</param>
+        /// <param name="grouping">Метод группировки</param>
+        public TSChiSquare(Sample<Observation> sample, RVContinuous rvariate, Int32 K, GroupingMethodType grouping) : base(sample, rvariate)
+        {
+            this.K = K;
+            this.grouping = grouping;
+        }
+
+        /// <summary>
+        /// Вычисление статистики хи квадрат
+        /// </summary>
+        /// <param name="x">Численные значения параметровt предполагаемого закона распределения</param>
+        /// <returns>Значение хи квадрад статистики</returns>
+        public override double Function(Vector x)
+        {
+            // The field is already typed RVContinuous, so this test only catches a null value.
+            RVContinuous rvariate = Rvariate as RVContinuous;
+            if (rvariate == null)
+            {
+                throw new NotImplementedException("Вычисление статистики хи квадрат сделано только для непрерывных законов распределения");
+            }
+
+            rvariate.ApplyParameters(x);
+            
+            // Sorting changes the shared sample in place; the D and DG loops rely on this order,
+            // walking observations by a running index.
+            Sample.Sort();
+            // The K + 1 boundaries define K intervals of the form (z[i], z[i+1]].
+            Vector z = new Vector(K + 1);
+
+
+            switch (grouping)
+            {
+                case GroupingMethodType.EquiProbable:
+                    {
+                        SampleOperations.GroupingEquiprobable(Sample, K, rvariate, z);
+                        break;
+                    }
+                case GroupingMethodType.EquiProbableSample:
+                    {
+                        SampleOperations.GroupingEquiprobableSample(Sample, K, rvariate, z);
+                        break;
+                    }
+                case GroupingMethodType.EquiFrequent:
+                    {
+                        SampleOperations.GroupingEquifrequent(Sample, K, z);
+                        break;
+                    }
+                default:
+                    SampleOperations.GroupingEquiprobable(Sample, K, rvariate, z);
+                    break;
+            }
+
+
+
+            Vector v = new Vector(K);
+            for (int i = 0; i < K; i++)
+            {
+                for (int j = 0; j < Sample.Size; j++)
+                {
+                    // Any value equal to z[0] or outside the outer boundaries is left uncounted,
+                    // so the running index may drift from the true interval contents.
+                    if (Sample[j].Value > z[i] && Sample[j].Value <= z[i + 1])
+                    {
+                        v[i] += 1;
+                    }
+                }
+            }
+
+
+            NelsonAalen na = new NelsonAalen(Sample);
+
+            double[] Zi = new double[K];
+
+            // Z_i scales the gap between the Nelson-Aalen estimate and the model cumulative hazard
+            // H by sqrt(v_i); the first term uses only the left boundary.
+            Zi[0] = Math.Sqrt(v[0]) * (na.NonParametricEstimation(z[0]) - rvariate.H(z[0]));
+            for (int i = 1; i < K; i++)
+            {
+                Zi[i] = Math.Sqrt(v[i]) * ((na.NonParametricEstimation(z[i]) - rvariate.H(z[i])) - (na.NonParametricEstimation(z[i - 1]) - rvariate.H(z[i - 1])));
+            }
+
+            double[] D = new double[K];
+            int ind = 0;
+            for (int i = 0; i < K; i++)
+            {
+                for (int r = 0; r < v[i]; r++)
+                {
+                    if (Sample[ind].Type == ObservationType.Complete)
+                    {
+                        // For each complete observation, with r being its rank inside the
+                        // interval, v/(v-r)^2 is added; with v = 3 the terms are 1/3, 3/4 and 3.
+                        D[i] += v[i] / Math.Pow(v[i] - r, 2);
+                    }
+                    ind++;
+                }
+            }
+
+            // Цикл по классу K
+            List<Vector> DG = new List<Vector>();
+            int numberEstParam = 0;
+            for (int i = 0; i < x.Size; i++)
+            {
+                if(rvariate.Parameters[(ParameterType)i].IsEstimated)
+                {
+                    numberEstParam++;
+                }
+            }
+
+            ind = 0;
+            for (int i = 0; i < K; i++)
+            {
+
+                // One gradient vector per interval, holding only the estimated parameters in enum
+                // order.
+                DG.Add(new Vector(new double[numberEstParam]));
+                // Внутри цикла по Класту
+                for (int r = 0; r < v[i]; r++)
+                {
+                    if (Sample[ind].Type == ObservationType.Complete)
+                    {
+                        int buf = 0;
+                        for (int j = 0; j < x.Size; j++)
+                        {
+                            double t = Sample[ind].Value;
+
+                            if (rvariate.Parameters[(ParameterType)j].IsEstimated)
+                            {
+                                // The bracket is the score term f'/f plus F'/(1-F) for parameter
+                                // j, weighted by 1/(v_i - r).
+                                DG[i][buf] += (1 / rvariate.f(t) * rvariate.df((ParameterType)j, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)j, t)) * 1 / (v[i] - r);
+                                buf++;
+                            }
+                        }
+                    }
+                    ind++;
+                }            
+            }
+
+            ind = 0;
+            Matrix BigDW = new Matrix(numberEstParam, numberEstParam);
+            Matrix B = new Matrix(numberEstParam, numberEstParam);
+            for (int i = 0; i < K; i++)
+            {
+
+                for (int r = 0; r < v[i]; r++)
+                {
+                    if (Sample[ind].Type == ObservationType.Complete)
+                    {
+                        int buf1 = 0;
+                        for (int j = 0; j < x.Size; j++)
+                        {
+                            if (!rvariate.Parameters[(ParameterType)j].IsEstimated)
+                            {
+                                continue;
+                            }
+
+                            double t = Sample[ind].Value;
+
+                            double temp = (1 / rvariate.f(t) * rvariate.df((ParameterType)j, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)j, t));
+                            int buf2 = 0;
+                            for (int l = 0; l < x.Size; l++)
+                            {
+                                if (rvariate.Parameters[(ParameterType)l].IsEstimated)
+                                {
+                                    B[buf1, buf2] += (1 / rvariate.f(t) * rvariate.df((ParameterType)l, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)l, t)) * temp / v[i];
+                                    buf2++;
+                                }
+                            }
+                            buf1 ++;
+                        }
+                    }
+                    ind++;
+                }
+            }
+
+
+            for (int i = 0; i < K; i++)
+            {
+                // & is taken as the outer product, so this adds G_i G_i^T / D_i; an interval with
+                // D_i = 0 divides by zero.
+                BigDW += DG[i] & (DG[i] * (1 / D[i]));
+            }
+            
+            BigDW -= B;
+            
+            // Inverted in place; a singular matrix gives no usable result.
+            BigDW.Inverse(BigDW);
+
+            double sum1 = 0;
+            Vector buf3 = new Vector(numberEstParam);
+            Vector buf4 = new Vector(numberEstParam);
+
+
+            for (int i = 0; i < K; i++)
+            {
+                sum1 += (Math.Pow(Zi[i], 2) / D[i]);
+                buf3 += Zi[i] / D[i] * DG[i];
+            }
+
+            Matrix buf5 = new Matrix(numberEstParam, numberEstParam);
+            buf5.Initial(0);
+
+            for (int i = 0; i < numberEstParam; i++)
+            {
+                // Only row 0 of buf5 is set, so the product below yields the row vector buf3^T
+                // times the inverse.
+                buf5[0, i] = buf3[i];
+            }
+
+            buf5 *= BigDW;
+            
+            for (int i = 0; i < numberEstParam; i++)
+            {
+                buf4[i] = buf5[0, i];
+            }
+
+            // T is the sum of Z_i^2/D_i plus the quadratic form buf3^T W^{-1} buf3.
+            double T = sum1 + buf4 * buf3;
+            return T;
+        }
+    }
+}

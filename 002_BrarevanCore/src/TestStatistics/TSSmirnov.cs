@@ -1,0 +1,52 @@
+using Brarevan.Core.NonparametricMethods;
+using Brarevan.LinearAlgebra;
+
+namespace Brarevan.Core.TestStatistics
+{
+    /// <summary>
+    /// Статистика Смирнова.
+    /// </summary>
+    public class TSSmirnov : TestStatistic
+    {
+        /// <summary>
+        /// Создает статистику Смирнова.
+        /// </summary>
+        /// <param name="sample">Цензурированная выборка [Lawless J.F., стр. 466]</param>
+        public TSSmirnov(Sample<Observation> sample, RVariate rvariate)
+            : base(sample, rvariate)
+        { }
+
+        public override double Function(Vector x)
+        {
+            Rvariate.ApplyParameters(x);
+            var km = new KaplanMeier(Sample);
+            // fnx holds the empirical CDF before each failure time, with 0 and 1 padded at the
+            // ends; fx holds the model CDF, padded likewise.
+            var fnx = new double[km.FailureTime.Length + 1];
+            var fx = new double[km.FailureTime.Length + 2];
+            fnx[0] = 0;
+            for (int i = 1; i < km.FailureTime.Length; i++) fnx[i]=1-km.NonParametricEstimation(km.FailureTime[i-1]); 
+            fnx[km.FailureTime.Length] = 1;
+            fx[0] = 0;
+            for (int i = 1; i < km.FailureTime.Length + 1; i++) fx[i] = Rvariate.F(km.FailureTime[i - 1]);
+            fx[km.FailureTime.Length + 1] = 1;
+            double m1 = 0;
+            double m2 = 0;
+            double q;
+            // m1 and m2 are the largest upward and downward gaps; both start at 0, so negative
+            // gaps never count.
+            for (int i = 1; i < km.FailureTime.Length + 1; i++)
+            { 
+                q = fnx[i]-fx[i];
+                if (q > m1) m1 = q; 
+                q = fx[i]-fnx[i-1];
+                if (q > m2) m2 = q;
+            }
+            double buff = 0;
+            for (int i = 0; i < km.NumberOfFailures.Length; i++) buff += km.NumberOfFailures[i];
+            // Returns (6nD + 1)^2 / (9n) with n the total failures; for n = 10, D = 0.2: 169/90 ≈
+            // 1.878.
+            if (m1 > m2) return (6 * buff * m1 + 1) * (6 * buff * m1 + 1) / (9 * buff); else return (6 * buff * m2 + 1) * (6 * buff * m2 + 1) / (9 * buff);
+        }
+    }
+}

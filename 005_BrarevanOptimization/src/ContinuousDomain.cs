@@ -1,0 +1,247 @@
+using System;
+using Brarevan.LinearAlgebra;
+
+namespace Brarevan.Optimization
+{
+    public class ContinuousDomain : Domain
+    {
+        /// <summary>
+        /// Open bounds are moved inward by this step in Min and Max. For example, an open left
+        /// bound at 2 gives Min = 2 + 1E-15.
+        /// </summary>
+        private const double Epsilon = 1E-15;
+
+        /// <summary>
+        /// Only the constructors set this. The parameterless one gives RealAxis and one bound gives
+        /// SemiAxis. Two bounds give Segment when both are In, otherwise Interval.
+        /// </summary>
+        public DomainType Type { get; private set; }
+
+        private readonly Expression _leftBound;
+
+        private readonly Expression _rightBound;
+        private readonly BoundType _leftBoundType;
+        private readonly BoundType _rightBoundType;
+
+        public ContinuousDomain()
+        {
+            Type = DomainType.RealAxis;
+            _leftBound = new Expression(Double.NegativeInfinity);
+            _rightBound = new Expression(Double.PositiveInfinity);
+            _leftBoundType = BoundType.LeftOut;
+            _rightBoundType = BoundType.RightOut;
+        }
+
+        /// <summary>
+        /// A LeftIn or LeftOut type makes x the left bound, and any other type makes it the right
+        /// bound. The other side is infinite and open.
+        /// </summary>
+        public ContinuousDomain(Expression x, BoundType boundType)
+        {
+            Type = DomainType.SemiAxis;
+            if (boundType == BoundType.LeftIn || boundType == BoundType.LeftOut)
+            {
+                _leftBound = x;
+                _leftBoundType = boundType;
+                _rightBound = new Expression(Double.PositiveInfinity);
+                _rightBoundType = BoundType.RightOut;
+            }
+            else
+            {
+                _leftBound = new Expression(Double.NegativeInfinity);
+                _leftBoundType = BoundType.LeftOut;
+                _rightBound = x;
+                _rightBoundType = boundType;
+            }
+        }
+
+        public ContinuousDomain(Expression left, BoundType leftType, Expression right, BoundType rightType)
+        {
+            // The kind is chosen from the types as passed, before any swap below.
+            if (leftType == BoundType.LeftIn && rightType == BoundType.RightIn)
+                Type = DomainType.Segment;
+            else
+                Type = DomainType.Interval;
+            // Bounds are ordered by their values at construction, and each keeps its own bound
+            // type when they are swapped.
+            if (left.Value <= right.Value)
+            {
+                _leftBound = left;
+                _rightBound = right;
+                _leftBoundType = leftType;
+                _rightBoundType = rightType;
+            }
+            else
+            {
+                _leftBound = right;
+                _rightBound = left;
+                _leftBoundType = rightType;
+                _rightBoundType = leftType;
+            }
+        }
+
+        public override Double Min
+        {
+            get
+            {
+                // NaN is returned only if Type matches none of the cases below.
+                double min=Double.NaN;
+
+                switch (Type)
+                {
+                    case DomainType.RealAxis:
+                        // An unbounded side reports Double.MinValue rather than negative infinity,
+                        // so it yields a finite number.
+                        min = Double.MinValue;
+                        break;
+                    case DomainType.SemiAxis:
+                        // A semi-axis bounded on the right has its left bound at negative
+                        // infinity.
+                        if (double.IsNegativeInfinity(_leftBound.Value) == true)
+                            min = Double.MinValue;
+                        else
+                        {
+                            if (_leftBoundType == BoundType.LeftIn)
+                            {
+                                min = _leftBound.Value;
+                            }
+                            else
+                            {
+                                min = _leftBound.Value + Epsilon;
+                            }
+                        }
+                        break;
+                    case DomainType.Interval:
+                    case DomainType.Segment:
+                        if (_leftBoundType == BoundType.LeftIn)
+                        {
+                            min = _leftBound.Value;
+                        }
+                        else
+                        {
+                            min = _leftBound.Value + Epsilon;
+                        }
+                        break;
+                }
+
+                return min;
+            }
+        }
+
+        public override Double Max
+        {
+            get
+            {
+                double max = Double.NaN;
+                switch (Type)
+                {
+                    case DomainType.RealAxis:
+                        max = Double.MaxValue;
+                        break;
+                    case DomainType.SemiAxis:
+                        if (double.IsPositiveInfinity(_rightBound.Value) == true)
+                            max = Double.MaxValue;
+                        else
+                        {
+                            if (_rightBoundType == BoundType.RightIn)
+                            {
+                                max = _rightBound.Value;
+                            }
+                            else
+                            {
+                                max = _rightBound.Value - Epsilon;
+                            }
+                        }
+                        break;
+                    case DomainType.Interval:
+                    case DomainType.Segment:
+                        if (_rightBoundType == BoundType.RightIn)
+                        {
+                            max = _rightBound.Value;
+                        }
+                        else
+                        {
+                            max = _rightBound.Value - Epsilon;
+                        }
+                        break;
+                }
+                return max;
+            }
+        }
+
+        public override Boolean IsCorrect(Double value)
+        {
+            bool b;
+            // NaN and infinities are rejected for every kind, even the whole real axis.
+            if (Double.IsNaN(value) || Double.IsInfinity(value))
+            {
+                return false;
+            }
+            else
+            {
+                b = false;
+                switch (Type)
+                {
+                    case DomainType.RealAxis:
+                        b = true;
+                        break;
+                    case DomainType.SemiAxis:
+                        // Whether the right bound is positive infinity tells which side of the
+                        // semi-axis is bounded.
+                        if (double.IsPositiveInfinity(_rightBound.Value) == true)
+                        {
+                            if (_leftBoundType == BoundType.LeftIn)
+                            {
+                                b = value >= _leftBound.Value;
+                            }
+                            else
+                            {
+                                b = value > _leftBound.Value;
+                            }
+                        }
+                        else
+                        {
+                            if (_rightBoundType == BoundType.RightIn)
+                            {
+                                b = value <= _rightBound.Value;
+                            }
+                            else
+                            {
+                                b = value < _rightBound.Value;
+                            }
+                        }
+                        break;
+                    case DomainType.Interval:
+                        if ((_leftBoundType == BoundType.LeftOut) && (_rightBoundType == BoundType.RightOut))
+                        {
+                            b = (_leftBound.Value < value) && (value < _rightBound.Value);
+                        }
+                        if ((_leftBoundType == BoundType.LeftIn) && (_rightBoundType == BoundType.RightOut))
+                        {
+                            b = (_leftBound.Value <= value) && (value < _rightBound.Value);
+                        }
+                        if ((_leftBoundType == BoundType.LeftOut) && (_rightBoundType == BoundType.RightIn))
+                        {
+                            b = (_leftBound.Value < value) && (value <= _rightBound.Value);
+                        }
+                        break;
+                    case DomainType.Segment:
+                        {
+                            b = (_leftBound.Value <= value) && (value <= _rightBound.Value);
+                        }
+                        break;
+                }
+                return b;
+            }
+        }
+
+        /// <summary>
+        /// Min and Max are printed, so the brackets are square even for open bounds, and an
+        /// unbounded side shows as Double.MinValue or Double.MaxValue.
+        /// </summary>
+        public override string ToString()
+        {
+            return "[" + Min + "; " + Max + "]";
+        }
+    }
+}

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarevan.Optimization
+{
+    public class RegularExpressionTree : IValue
+    {
+        private readonly string _expression;
+        private readonly Dictionary<string, Expression> _variables;
+
+        /// <summary>
+        /// Postfix (reverse Polish) form of the expression, built lazily on the first read of
+        /// Value.
+        /// </summary>
+        private List<Expression> _ppn;
+
+        public RegularExpressionTree(string expression)
+        {
+            _expression = expression;
+            _variables = new Dictionary<string, Expression>();
+            _ppn = null;
+        }
+
+        /// <summary>
+        /// Returns false and keeps the existing entry when the name is already registered.
+        /// </summary>
+        public bool AddVariable(string name, Expression variable)
+        {
+            if (_variables.ContainsKey(name))
+            {
+                return false;
+            }
+            _variables.Add(name, variable);
+            return true;
+        }
+
+        /// <summary>
+        /// Converts the infix string to postfix with an operator stack. Every character other than
+        /// an operator, a parenthesis or a space is collected into the current token.
+        /// </summary>
+        private void CreatePpn()
+        {
+            string temp = "";
+            Expression tempValue;
+            Expression tempExp;
+            Expression oper;
+
+            var stack = new Stack<Expression>();
+            _ppn = new List<Expression>();
+
+            for (int i = 0; i < _expression.Length; i++)
+            {
+                switch (_expression[i])
+                {
+                    case '+':
+                    case '-':
+                    case '*':
+                    case '/':
+                    case '(':
+                    case ')':
+                    case ' ':
+                        break;
+                    default:
+                        temp += _expression[i];
+                        continue;
+                }
+
+                // A minus sign at the start or right after "(" is a sign, not an operator, so it
+                // becomes part of the token. For example, "(-2)" yields the constant -2.
+                if ((_expression[i] == '-') && ((i == 0) || (_expression[i - 1] == '(')))
+                {
+                    temp += _expression[i];
+                    continue;
+                }
+
+                if (temp != "")
+                {
+                    // A token that matches a variable name is used as that variable. Any other
+                    // token must parse as a number under the current culture.
+                    if (_variables.TryGetValue(temp, out tempValue))
+                    {
+                        _ppn.Add(tempValue);
+                    }
+                    else
+                    {
+                        _ppn.Add(new Expression(System.Convert.ToDouble(temp)));
+                    }
+                }
+
+                temp = "";
+
+                switch (_expression[i])
+                {
+                    case ' ':
+                        break;
+                    case '(':
+                        stack.Push(new Expression(_expression[i]));
+                        break;
+                    case ')':
+                        tempExp = stack.Pop();
+                        // Everything above the matching "(" is moved to the output. The "(" itself
+                        // is dropped.
+                        while (tempExp.Name != "(")
+                        {
+                            _ppn.Add(tempExp);
+                            tempExp = stack.Pop();
+                        }
+                        break;
+                    default:
+                        oper = new Expression(_expression[i]);
+                        
+                        if (stack.Count != 0)
+                        {
+                            do
+                            {
+                                tempExp = stack.Peek();
+                                // Operators on the stack that have precedence equal or higher than
+                                // the new one are emitted first. This keeps same-level operators
+                                // left-associative, so 8-3-2 gives 3.
+                                if (oper.Value <= tempExp.Value) _ppn.Add(stack.Pop());
+                                else break;
+                            }
+                            while (stack.Count != 0);
+                        }
+
+                        stack.Push(oper);
+                        break;
+                }
+            }
+
+            if (temp != "")
+            {
+                if (_variables.TryGetValue(temp, out tempValue))
+                {
+                    _ppn.Add(tempValue);
+                }
+                else
+                {
+                    _ppn.Add(new Expression(System.Convert.ToDouble(temp)));
+                }
+            }
+
+            // Any operators still on the stack go to the end of the output.
+            while (stack.Count != 0)
+            {
+                _ppn.Add(stack.Pop());
+            }
+        }
+
+        /// <summary>
+        /// Evaluates the postfix list. Each operation pops its right operand first, then its left.
+        /// </summary>
+        public double Value
+        {
+            get
+            {
+                if (_ppn == null) CreatePpn();
+
+                double temp = 0;
+                var stack = new Stack<Expression>();
+                
+                foreach (var value in _ppn)
+                {
+                    if (value.Type == ExpressionType.Operation)
+                    {
+                        Expression operand2 = stack.Pop(), operand1 = stack.Pop();
+                        switch (value.Name)
+                        {
+                            case "+":
+                                temp = operand1.Value + operand2.Value;
+                                break;
+                            case "-":
+                                temp = operand1.Value - operand2.Value;
+                                break;
+                            case "*":
+                                temp = operand1.Value*operand2.Value;
+                                break;
+                            case "/":
+                                temp = operand1.Value/operand2.Value;
+                                break;
+                        }
+                        stack.Push(new Expression(temp));
+                    }
+                    else
+                    {
+                        stack.Push(value);
+                    }
+                }
+                return stack.Pop().Value;
+            }
+        }
+    }
+}
