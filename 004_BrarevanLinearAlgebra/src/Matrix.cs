@@ -264,7 +264,16 @@ namespace Brarevan.LinearAlgebra
                 {
                     for (int i = n + Columns, j = k + 1; j < Rows; i += Columns, j++)
                         if (Math.Abs(Pool.Data[i]) > float.Epsilon)
-                            i1 = j;
+                            i1 = i;
+                    // The pivot row is swapped into row k, one of the two negated so that the
+                    // determinant keeps its value.
+                    for (int i = 0; i1 != n && i < Columns - k; i++)
+                    {
+                        double t = Pool.Data[n + i];
+                        Pool.Data[n + i] = Pool.Data[i1 + i];
+                        Pool.Data[i1 + i] = -t;
+                    }
+                    i1 = n;
                 }
                 
                 // для всех строк ниже (k + 1) текущей k-й прибавляем k-ю строку, умноженнй на r = Pool.Data[k + 1, n] / Pool.Data[k, n]
@@ -520,6 +529,9 @@ namespace Brarevan.LinearAlgebra
         {
             Debug.Assert(A.Pool != null);
             Debug.Assert(A.Rows == A.Columns);
+            // In place, A keeps the old pool through a second owner and this gets a new one.
+            if (ReferenceEquals(A, this))
+                A = new Matrix(A);
 
             // A matrix from the private constructor has 0 rows, so the shape test is true and its
             // null pool is never read here.
@@ -568,11 +580,19 @@ namespace Brarevan.LinearAlgebra
                 for (; j1 < this.Rows && Math.Abs(buf.Pool.Data[k1]) <= float.Epsilon; j1++)
                     k1 += this.Columns;
                 Debug.Assert(j1 != this.Rows);
+                // A pivot found lower down is swapped into row offset2, in buf and in this.
+                for (int j3 = 0, r1 = k1 - offset2, r2 = offset1 - offset2; j1 != offset2 && j3 < this.Columns; j3++, r1++, r2++)
+                {
+                    double t = buf.Pool.Data[r1]; buf.Pool.Data[r1] = buf.Pool.Data[r2]; buf.Pool.Data[r2] = t;
+                    t = this.Pool.Data[r1]; this.Pool.Data[r1] = this.Pool.Data[r2]; this.Pool.Data[r2] = t;
+                }
+                k1 = offset1;
+                j1 = offset2;
 
                 // k2 is the flat index of (j2, offset2) in each other row j2.
                 for (int k2 = offset2, j2 = 0; j2 < this.Rows; k2 += this.Columns, j2++)
                     if (j2 != j1 // если == current then выберется other
-                        && Math.Abs(this.Pool.Data[k1]) > float.Epsilon)
+                        && Math.Abs(buf.Pool.Data[k1]) > float.Epsilon)
                     {
                         // make unit a ведущий элемент and set zero all other ведущие columns' elements
                         double k = buf.Pool.Data[k2] / buf.Pool.Data[k1];

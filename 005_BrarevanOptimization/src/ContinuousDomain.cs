@@ -33,12 +33,13 @@ namespace Brarevan.Optimization
         }
 
         /// <summary>
-        /// A LeftIn or LeftOut type makes x the left bound, and any other type makes it the right
-        /// bound. The other side is infinite and open.
+        /// A LeftIn or LeftOut type, or a name without a side, makes x the left bound, and RightIn or
+        /// RightOut makes it the right bound. The other side is infinite and open.
         /// </summary>
         public ContinuousDomain(Expression x, BoundType boundType)
         {
             Type = DomainType.SemiAxis;
+            boundType = Side(boundType, true);
             if (boundType == BoundType.LeftIn || boundType == BoundType.LeftOut)
             {
                 _leftBound = x;
@@ -55,9 +56,11 @@ namespace Brarevan.Optimization
             }
         }
 
-        public ContinuousDomain(Expression left, BoundType leftType, Expression right, BoundType rightType)
+        public ContinuousDomain(Expression t0, BoundType t0BoundType, Expression t1, BoundType t1BoundType)
         {
-            // The kind is chosen from the types as passed, before any swap below.
+            Expression left = t0, right = t1;
+            BoundType leftType = Side(t0BoundType, true), rightType = Side(t1BoundType, false);
+            // The kind is chosen from the sided types, before any swap below.
             if (leftType == BoundType.LeftIn && rightType == BoundType.RightIn)
                 Type = DomainType.Segment;
             else
@@ -78,6 +81,17 @@ namespace Brarevan.Optimization
                 _leftBoundType = rightType;
                 _rightBoundType = leftType;
             }
+        }
+
+        /// <summary>
+        /// Gives Core's names without a side (those after RightOut) the side they are passed in,
+        /// open or closed as their names say; the four own names are kept.
+        /// </summary>
+        private static BoundType Side(BoundType type, bool left)
+        {
+            if (type <= BoundType.RightOut) return type;
+            if (left) return type < BoundType.ClosedOpen ? BoundType.LeftOut : BoundType.LeftIn;
+            return type == BoundType.OpenClosed || type > BoundType.ClosedOpen ? BoundType.RightIn : BoundType.RightOut;
         }
 
         public override Double Min

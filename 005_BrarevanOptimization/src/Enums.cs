@@ -22,7 +22,11 @@ namespace Brarevan.Optimization
         /// A Domain variable must stay within its Domain bounds, a Fixed variable is skipped by the
         /// optimisers, and a Free variable has no declared bounds.
         /// </summary>
-        Domain
+        Domain,
+        // Core's names: a constant keeps its X0 slot; a continuous or estimated one has a domain.
+        Constant = Fixed,
+        Continuous = Domain,
+        Estimated = Domain
     }
 
     /// <summary>
@@ -54,7 +58,15 @@ namespace Brarevan.Optimization
         LeftIn,
         LeftOut,
         RightIn,
-        RightOut
+        RightOut,
+        // Core's names. Those naming a side are that side's type. The others are given the side
+        // they are passed in by ContinuousDomain (a lone bound is a lower one): up to OpenClosed
+        // they are open on the left, from ClosedOpen closed; on the right OpenClosed and those
+        // after ClosedOpen are closed.
+        LeftClosed = LeftIn, LeftInclosed = LeftIn, LeftNotInclosed = LeftOut, OpenMinus = LeftOut,
+        RightClosed = RightIn, RightInclosed = RightIn, RightNotInclosed = RightOut, OpenPlus = RightOut,
+        Open, OPEN, Exclusive, UnClosed, Infinite, OpenClosed,
+        ClosedOpen, Closed, Close, CLOSED, Inclusive, None, NONE
     }
 
     public enum UnivariateMethod

@@ -21,6 +21,11 @@ namespace Brarevan.Optimization
 			_valueConst = x;
 		}
 
+		public static implicit operator Expression(double x)
+		{
+			return new Expression(x);
+		}
+
 		private Expression(IValue variable, string name)
 		{
 			Type = ExpressionType.Variable;

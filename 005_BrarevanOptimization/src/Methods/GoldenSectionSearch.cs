@@ -12,7 +12,7 @@ namespace Brarevan.Optimization.Methods
         /// <summary>
         /// Метод Золотого сечения
         /// </summary>
-        public GoldenSectionSearch(OptimizableFunction function, int variableIndex, Interval interval = null)
+        public GoldenSectionSearch(OptimizableFunction function, int variableIndex = 0, Interval interval = null)
             : base(function, variableIndex, interval)
         { }
 

@@ -47,11 +47,12 @@ namespace Brarevan.Optimization.Methods
                 try
                 {
                     // If the local run exceeds its iteration limit, the exception is swallowed and
-                    // the value it reached is still compared.
+                    // the point and value it reached are still compared.
                     CurrentX = optimizator.Optimize();
                 }
                 catch (OptimizationException)
                 {
+                    CurrentX = optimizator.CurrentX;
                 }
                 // CurrentF is the unnegated value, which is why the comparison depends on
                 // OptimumType.
