@@ -50,7 +50,7 @@ namespace Brarevan.Core.ContinuousVariates
             // standard normal.
             var u = form + form2*Math.Log(z + Math.Sqrt(1 + z*z));
             // Normal CDF from the incomplete gamma with a = 1/2, mirrored by the sign of u; this
-            // assumes IncGamma is the upper incomplete gamma.
+            // assumes IncGamma is the lower incomplete gamma.
             return 0.5 + 0.5*Math.Sign(u)*SpecialFunctions.IncGamma((0.5*u*u),0.5)/Math.Sqrt(Math.PI);
         }
         protected override double  fInDomain(double x)

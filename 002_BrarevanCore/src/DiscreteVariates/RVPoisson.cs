@@ -35,7 +35,7 @@ namespace Brarevan.Core.DiscreteVariates
         {
             var X = (int)x;
             var shift = Parameters[ParameterType.Shift].Value;
-            // P(X ≤ k) = Γ(k+1, λ)/k!, with IncGamma taken as the upper incomplete gamma in its
+            // P(X ≤ k) = Γ(k+1, λ)/k! = 1 − γ(k+1, λ)/k!, IncGamma being the lower incomplete gamma in its
             // (λ, k+1) order.
             return 1 - SpecialFunctions.IncGamma(shift,X+1) / MathFunctions.Factorial(X);
         }
