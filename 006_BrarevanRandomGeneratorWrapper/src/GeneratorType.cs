@@ -22,10 +22,10 @@ namespace Brarevan.RandomGeneratorWrapper
 		/// </summary>
 		BasedOnPi,
 		/// <summary>
-		/// Clone of all following generators but Framework thus
-		///   generators share one and only MT19937 environment
-		///   ant it changes only by one step per one Rnd call
-		///   so may be dangerous to use with MT externals.
+		/// WELL512a WELL Equidistributed Long-period Linear
+		///   random number generator with period 2^512 - 1;
+		///   each kind keeps its own state, restarted from a
+		///   fixed seed whenever the kind is chosen.
 		/// </summary>
 		Well512,
 		/// <summary>
