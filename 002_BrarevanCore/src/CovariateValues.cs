@@ -52,7 +52,7 @@ namespace Brarevan.Core
             reader.ReadStartElement("Value");
             // The invariant culture keeps the decimal separator independent of the machine locale,
             // matching XmlWriter.WriteValue.
-            Value = Convert.ToDouble(reader.ReadContentAsString(), System.Globalization.CultureInfo.InvariantCulture);
+            Value = System.Convert.ToDouble(reader.ReadContentAsString(), System.Globalization.CultureInfo.InvariantCulture);
             reader.ReadEndElement();
             X = new LinearAlgebra.Vector();
             X.ReadXml(reader);

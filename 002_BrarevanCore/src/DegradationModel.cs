@@ -385,10 +385,9 @@ namespace Brarevan.Core
         /// </returns>
         public virtual object Clone()
         {
-            // Uses reflection, so every subclass needs a public constructor taking (sample,
-            // rvariate, count). The sample is shared, not copied, and TFunction is not passed, so
-            // the clone's trend function is null.
-            DegradationModel example = (DegradationModel)Activator.CreateInstance(GetType(), new object[] { this.Sample, (RVContinuous)Rvariate.Clone(), TrendParameters.Length });
+            // Uses reflection, so every subclass needs a public constructor taking (sample, trend
+            // function, rvariate, count). The sample and the trend function are shared, not copied.
+            DegradationModel example = (DegradationModel)Activator.CreateInstance(GetType(), new object[] { this.Sample, TFunction, (RVContinuous)Rvariate.Clone(), TrendParameters.Length });
 
             for (int i = 0; i < TrendParameters.Length; ++i)
             {

@@ -318,7 +318,7 @@ namespace Brarevan.Core
                 // Values are parsed with the invariant culture, so files open the same way
                 // regardless of locale. IsEstimated flags are not stored and are not restored
                 // here.
-                model.RegressParameters[i].Value = Convert.ToDouble(pElements.ElementAt(i).Value, System.Globalization.CultureInfo.InvariantCulture);
+                model.RegressParameters[i].Value = System.Convert.ToDouble(pElements.ElementAt(i).Value, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return model;

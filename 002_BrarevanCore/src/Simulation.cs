@@ -19,7 +19,7 @@ namespace Brarevan.Core
 		public bool UseParallel { get; set; }
 		public ProgressInformer Informer { get; set; }
 
-		public Simulation(Func<double[]> function, int dimension)
+		public Simulation(Func<double[]> function, int dimension = 1)
 		{
 			if (function == null) throw new ArgumentNullException("function");
 			if (dimension <= 0) throw new ArgumentOutOfRangeException("dimension");

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Brarevan.Core.Annotations;
 using Brarevan.Core.Attributes;
 using Brarevan.Core.NonparametricMethods;
 

@@ -1,7 +1,6 @@
 using Brarevan.Core.Attributes;
 using System;
 using Brarevan.LinearAlgebra;
-using Brarevan.Optimization.Solver;
 using Brarevan.Core.Properties;
 using Brarevan.SpecialFunctionsWrapper;
 

@@ -7,7 +7,7 @@ namespace Brarevan.Core.ContinuousVariates
     /// <summary>
     /// class RVPareto representing the Pareto distribution
     /// domain for shift (resp. scale and form) parameter = real (resp. strictly positive)
-    /// default values of shift, scale and form parameters = 0, 1 and 1 
+    /// default values of shift, scale and form parameters = 0, 1 and 2 
     /// calculation of the cdf F (resp. density f) at x: FInDomain(x) (resp. fInDomain(x))
     /// calculation of the hazard rate at x: hInDomain(x)
     /// calculation of the cumulative hazard rate at x: HInDomain(x)
@@ -40,11 +40,11 @@ namespace Brarevan.Core.ContinuousVariates
             this.Parameters[ParameterType.Shift].IsRegular = false;
         }
         /// <summary>
-        /// constructor: set the shift, scale and form parameters to 0, 1 and 1
+        /// constructor: set the shift, scale and form parameters to 0, 1 and 2 (form 1 would give a zero density)
         /// and set the type of the object
         /// </summary>
         public RVPareto()
-            : this(0, 1, 1)
+            : this(0, 1, 2)
         {
         }
 
@@ -159,20 +159,19 @@ namespace Brarevan.Core.ContinuousVariates
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
             double y = 1 + (x - shift) / scale;
-            // ParameterType.F here means the variable x, so the F/Shift pair is the mixed x-shift
-            // derivative.
-            if (pt1 == ParameterType.F && pt2 == ParameterType.Shift)
+            // F depends on x - shift, so the shift-shift derivative is the second x-derivative.
+            if (pt1 == ParameterType.Shift && pt2 == ParameterType.Shift)
             {
                 return ddFInDomain(x);
             }
-            else if ((pt1 == ParameterType.F && pt2 == ParameterType.Scale) ||
+            else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Scale) ||
                 (pt1 == ParameterType.Scale && pt2 == ParameterType.Shift))
             {
                 // The pairs (x, scale) and (scale, shift) share one branch and return the same
                 // value.
                 return fInDomain(x) * (1 - (y - 1) * form / y) / scale;
             }
-            else if ((pt1 == ParameterType.F && pt2 == ParameterType.Form) ||
+            else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Form) ||
                 (pt1 == ParameterType.Form && pt2 == ParameterType.Shift))
             {
                 return fInDomain(x) * (Math.Log(y) - 1 / (form - 1));
@@ -249,11 +248,11 @@ namespace Brarevan.Core.ContinuousVariates
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
             double y = 1 + (x - shift) / scale;
-            if (pt1 == ParameterType.F && pt2 == ParameterType.Shift)
+            if (pt1 == ParameterType.Shift && pt2 == ParameterType.Shift)
             {
                 return fInDomain(x) * form * (form + 1) / (scale * scale * y * y);
             }
-            else if ((pt1 == ParameterType.F && pt2 == ParameterType.Scale) ||
+            else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Scale) ||
                 (pt1 == ParameterType.Scale && pt2 == ParameterType.Shift))
             {
                 double f = form * (y - 1) * (form + 1) / (scale * scale * y * y);
@@ -261,7 +260,7 @@ namespace Brarevan.Core.ContinuousVariates
                 // comes from the d/dx of its 1/y factor.
                 return fInDomain(x) * f - 2 * fInDomain(x) * form / (scale * scale * y);
             }
-            else if ((pt1 == ParameterType.F && pt2 == ParameterType.Form) ||
+            else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Form) ||
                 (pt1 == ParameterType.Form && pt2 == ParameterType.Shift))
             {
                 return fInDomain(x) * (1 - form * Math.Log(y)) / (scale * y) + form * Math.Pow(y, -form) / (scale * scale * y);
@@ -350,16 +349,16 @@ namespace Brarevan.Core.ContinuousVariates
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
             double y = 1 + (x - shift) / scale;
-            if (pt1 == ParameterType.F && pt2 == ParameterType.Shift)
+            if (pt1 == ParameterType.Shift && pt2 == ParameterType.Shift)
             {
                 return 2 * hInDomain(x) / (scale * scale * y * y);
             }
-            else if ((pt1 == ParameterType.F && pt2 == ParameterType.Scale) ||
+            else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Scale) ||
                 (pt1 == ParameterType.Scale && pt2 == ParameterType.Shift))
             {
                 return 2 * hInDomain(x) * (-1 + (y - 1) / y) / (scale * scale * y);
             }
-            else if ((pt1 == ParameterType.F && pt2 == ParameterType.Form) ||
+            else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Form) ||
                 (pt1 == ParameterType.Form && pt2 == ParameterType.Shift))
             {
                 return 1 / (scale * scale * y * y);
@@ -418,16 +417,16 @@ namespace Brarevan.Core.ContinuousVariates
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
             double y = 1 + (x - shift) / scale;
-            if (pt1 == ParameterType.F && pt2 == ParameterType.Shift)
+            if (pt1 == ParameterType.Shift && pt2 == ParameterType.Shift)
             {
                 return -hInDomain(x) / (scale + x - shift);
             }
-            else if ((pt1 == ParameterType.F && pt2 == ParameterType.Scale) ||
+            else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Scale) ||
                 (pt1 == ParameterType.Scale && pt2 == ParameterType.Shift))
             {
                 return hInDomain(x) * (1 - (y - 1) / y) / scale;
             }
-            else if ((pt1 == ParameterType.F && pt2 == ParameterType.Form) ||
+            else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Form) ||
                 (pt1 == ParameterType.Form && pt2 == ParameterType.Shift))
             {
                 // shift - scale - x equals -scale*y, so this is -1/(scale*y).

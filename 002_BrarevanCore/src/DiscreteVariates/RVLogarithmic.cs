@@ -1,7 +1,5 @@
 using System;
 using Brarevan.Core.Attributes;
-using Brarevan.Core.Log;
-using Brarevan.Core.ParametersTests.MLEBased;
 using Brarevan.Core.Properties;
 using Brarevan.LinearAlgebra;
 using Brarevan.Optimization;

@@ -138,5 +138,20 @@ namespace Brarevan.Core.HomogeneityTests
                 return (int)(n / 2d + b * Math.Sqrt((11d * n - 2) / 36));
             }
         }
+
+        /// <summary>
+        /// Нормальный закон со средним m/2 и дисперсией (11m - 2)/36, где m - число шагов, на
+        /// которых меняются обе выборки; из него берет квантиль Critical.
+        /// </summary>
+        public override RVariateBase Distribution()
+        {
+            int m = 0;
+            for (int k = 1; k < Sample1.Size; k++)
+            {
+                if ((Sample1[k].Value - Sample1[k - 1].Value) * (Sample2[k].Value - Sample2[k - 1].Value) != 0)
+                    m++;
+            }
+            return new RVNormal(m / 2d, Math.Sqrt((11d * m - 2) / 36));
+        }
     }
 }

@@ -227,5 +227,15 @@ namespace Brarevan.Core.HomogeneityTests
                 throw new Exception("Sample sizes are expected to be equal.");
             }            
         }
+
+        /// <summary>
+        /// Полунормальный закон с масштабом sqrt(n1 + n2 + n3 + n4), двусторонний квантиль
+        /// которого дает Critical.
+        /// </summary>
+        public override RVariateBase Distribution()
+        {
+            // Critical(0.5) is the 0.75 normal quantile times that scale.
+            return new RVSemiNormal(0, Critical(0.5) / new RVNormal().FInv(0.75));
+        }
     }
 }

@@ -145,5 +145,15 @@ namespace Brarevan.Core.HomogeneityTests
             int r1 = (int)r;
             return r1;
         }
+
+        /// <summary>
+        /// Нормальный закон числа серий со средним (n + 1)/2 и стандартным отклонением
+        /// sqrt(n - 1)/2, из которого получены коэффициенты Critical.
+        /// </summary>
+        public override RVariateBase Distribution()
+        {
+            int n = Sample2.Size;
+            return new RVNormal((n + 1) / 2d, Math.Sqrt(n - 1) / 2);
+        }
     }
 }

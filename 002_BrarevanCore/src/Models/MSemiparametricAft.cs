@@ -3,11 +3,9 @@ using Brarevan.Optimization;
 using Brarevan.LinearAlgebra;
 using Brarevan.SpecialFunctionsWrapper;
 using Brarevan.Core.SpecialVariates;
-using Brarevan.Core.Alloc;
-using Brarevan.Core.Distributions;
 using Brarevan.Core.CovariateFunctions;
-using Brarevan.Optimization.Minimization;
-using Brarevan.Optimization.OptimizationProblem;
+using Brarevan.Core.ContinuousVariates;
+using Brarevan.Core.NonparametricMethods;
 
 namespace Brarevan.Core.Models
 {
@@ -175,9 +173,29 @@ namespace Brarevan.Core.Models
             return S_result;
         }
 
+        /// <summary>
+        /// Cox-Snell residuals: the Nelson-Aalen cumulative hazard of the modified times (the
+        /// times S compares) at each modified time, with the observation's type kept. Under the
+        /// model they follow ResidualsLimitingDistribution.
+        /// </summary>
         public override Sample<Observation> ResidualSample()
         {
-            throw new NotImplementedException();
+            Vector beta = ParametersToVector();
+            var modified = new Sample<Observation>();
+            foreach (ObservationWithCovariate obs in Sample)
+            {
+                double u = Plan.Groups[0].StressNumber > 1 ? FSmall(obs, beta)
+                    : obs.Value / CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[0].X, beta);
+                modified.AddObservation(new Observation(u, obs.Type));
+            }
+
+            var hazard = new NelsonAalen(modified);
+            var residual = new Sample<Observation>();
+            foreach (var obs in modified)
+            {
+                residual.AddObservation(new Observation(hazard.NonParametricEstimation(obs.Value), obs.Type));
+            }
+            return residual;
         }
         public override Sample<ObservationWithCovariate> CreateSample()
         {
@@ -296,7 +314,7 @@ namespace Brarevan.Core.Models
 
         public override RVContinuous ResidualsLimitingDistribution()
         {
-            throw new NotImplementedException();
+            return new RVExponential(0, 1);
         }
     }
 }

@@ -1,4 +1,3 @@
-using Brarevan.Core.Kernels;
 using Brarevan.LinearAlgebra;
 
 namespace Brarevan.Core.NonparametricMethods

@@ -7,8 +7,16 @@ namespace Brarevan.Core.OptimalDesignes
         /// <summary>
         /// Construction is delegated entirely to the base class.
         /// </summary>
-        public ODDeterminant(Model model) : base(model)
+        public ODDeterminant(SemiparametricModel model) : base(model)
         {
+        }
+
+        /// <summary>
+        /// D-optimality: the determinant of the design's information matrix.
+        /// </summary>
+        public override double Function(Vector x)
+        {
+            return FisherMatrix(x).Determinant();
         }
     }
 }

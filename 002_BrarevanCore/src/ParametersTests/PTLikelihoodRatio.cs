@@ -1,8 +1,8 @@
 using System;
-using Brarevan.Core.Models.HypProportObservations;
 using Brarevan.LinearAlgebra;
 using Brarevan.Optimization;
 using Brarevan.RandomGeneratorWrapper;
+using Brarevan.Core.TestStatistics;
 
 namespace Brarevan.Core.ParametersTests
 {
@@ -11,6 +11,22 @@ namespace Brarevan.Core.ParametersTests
         private readonly Func<Vector, double> _likelihoodFunction;
         private readonly Func<Vector> _parametersToVector;
         private readonly Vector _zeroBeta;
+
+        public PTLikelihoodRatio(Sample<Observation> sample, RVariate rvariate) : base(sample, rvariate)
+        {
+            // The log-likelihood of the law on the sample; evaluating it applies the vector to
+            // the law, and Statistic evaluates the fitted vector last, so the law keeps it.
+            _likelihoodFunction = new TSMaximumLikelihood(Sample, Rvariate).Function;
+            _parametersToVector = Rvariate.ParametersToVector;
+            _zeroBeta = new Vector(Rvariate.Dimension);
+        }
+
+        public PTLikelihoodRatio(SemiparametricModel model) : base(model)
+        {
+            _likelihoodFunction = SemiparametricModel.LikelihoodFunction.Function;
+            _parametersToVector = SemiparametricModel.ParametersToVector;
+            _zeroBeta = new Vector(SemiparametricModel.ParametersToVector().Size);
+        }
 
         public override double Statistic()
         {

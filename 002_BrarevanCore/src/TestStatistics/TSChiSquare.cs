@@ -35,6 +35,17 @@ namespace Brarevan.Core.TestStatistics
         }
 
         /// <summary>
+        /// Конструктор, которым статистику создает StatsFactory: число групп по правилу Стёрджеса
+        /// (1 + 3.322 lg n), группирование равновероятное
+        /// </summary>
+        /// <param name="sample">Выборка наблюдений</param>
+        /// <param name="rvariate">Предполагаемый закон распределения</param>
+        public TSChiSquare(Sample<Observation> sample, RVContinuous rvariate)
+            : this(sample, rvariate, (int)(1 + 3.322 * Math.Log10(sample.Size)), GroupingMethodType.EquiProbable)
+        {
+        }
+
+        /// <summary>
         /// Вычисление статистики хи квадрат
         /// </summary>
         /// <param name="x">Численные значения параметровt предполагаемого закона распределения</param>

@@ -6,7 +6,6 @@ using Brarevan.Core.ContinuousVariates;
 using Brarevan.Core.NonparametricMethods;
 using Brarevan.Core.SpecialVariates;
 using System.Linq;
-using Constant = Brarevan.Core.Constant;
 
 namespace Brarevan.Core.TestStatistics
 {
