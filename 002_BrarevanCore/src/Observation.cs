@@ -61,16 +61,11 @@ namespace Brarevan.Core
 		}
 
 		/// <summary>
-		/// Копия наблюдения (поверхностная: ссылки на план и массивы общие).
+		/// Копия наблюдения (поверхностная: ссылка на план общая).
 		/// </summary>
 		public virtual object Clone()
 		{
 			return MemberwiseClone();
-		}
-
-		public override string ToString()
-		{
-			return string.Format("{0} ({1})", Convert.ToString(Value), Type);
 		}
 	}
 }

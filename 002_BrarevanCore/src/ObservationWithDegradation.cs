@@ -14,19 +14,5 @@ namespace Brarevan.Core
 		/// Приращения показателя деградации между соседними моментами измерений.
 		/// </summary>
 		public double[] DegProcessDifZ { get; set; }
-
-		public ObservationWithDegradation()
-		{
-			DegProcessT = new double[0];
-			DegProcessDifZ = new double[0];
-		}
-
-		public override object Clone()
-		{
-			var copy = (ObservationWithDegradation)base.Clone();
-			copy.DegProcessT = (double[])DegProcessT.Clone();
-			copy.DegProcessDifZ = (double[])DegProcessDifZ.Clone();
-			return copy;
-		}
 	}
 }

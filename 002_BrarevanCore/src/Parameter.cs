@@ -122,10 +122,5 @@ namespace Brarevan.Core
 				return min + 1;
 			return finiteMax ? max - 1 : 0;
 		}
-
-		public override string ToString()
-		{
-			return string.Format("{0} = {1}", Name, StringValue);
-		}
 	}
 }
