@@ -57,18 +57,18 @@ namespace Brarevan.Shell
                     {
                         // Success is judged only by whether the delegate returned a control.
                         if (windowControl == null)
-                            Log.Instance.Add(LogLevel.Error, string.Format(Properties.Resources.Log_OpenFileError, fileName), LogNotification.Message);
+                            Log.Instance.Add(LogLevel.Shell, string.Format(Properties.Resources.Log_OpenFileError, fileName), LogNotification.Critical);
                         else isSuccessful = true;
                     }
                 }
-                else Log.Instance.Add(LogLevel.Error, string.Format(Properties.Resources.Log_FileNotFound, fileName), LogNotification.Message);
+                else Log.Instance.Add(LogLevel.Shell, string.Format(Properties.Resources.Log_FileNotFound, fileName), LogNotification.Critical);
             }
             return isSuccessful;
         }
 
         private static bool OpenSample(string fileName, WindowType windowType = WindowType.Dockable)
         {
-            Log.Instance.Add(LogLevel.Error, string.Format(Properties.Resources.Log_OpenSample, fileName));
+            Log.Instance.Add(LogLevel.Shell, string.Format(Properties.Resources.Log_OpenSample, fileName));
 
             Func<string, WindowControl> openDelegate = file =>
             {
@@ -97,7 +97,7 @@ namespace Brarevan.Shell
 
         private static bool OpenDistribution(string fileName, SampleProjectItem parentProjectItem, WindowType windowType = WindowType.Dockable)
         {
-            Log.Instance.Add(LogLevel.Error, string.Format(Properties.Resources.Log_OpenDistribution, fileName));
+            Log.Instance.Add(LogLevel.Shell, string.Format(Properties.Resources.Log_OpenDistribution, fileName));
 
             Func<string, WindowControl> openDelegate = file =>
             {
@@ -113,7 +113,7 @@ namespace Brarevan.Shell
 
         private static bool OpenModel(string fileName, SampleProjectItem parentProjectItem = null, WindowType windowType = WindowType.Dockable)
         {
-            Log.Instance.Add(LogLevel.Error, string.Format(Properties.Resources.Log_OpenModel, fileName));
+            Log.Instance.Add(LogLevel.Shell, string.Format(Properties.Resources.Log_OpenModel, fileName));
 
             Func<string, WindowControl> openDelegate = file =>
             {
@@ -151,7 +151,7 @@ namespace Brarevan.Shell
                 case FileType.Model:
                     return OpenModel(fileName);
                 default:
-                    Log.Instance.Add(LogLevel.Error, string.Format(Properties.Resources.Log_UnknownFileType, fileName), LogNotification.Message);
+                    Log.Instance.Add(LogLevel.Shell, string.Format(Properties.Resources.Log_UnknownFileType, fileName), LogNotification.Critical);
                     return false;
             }
         }
@@ -218,7 +218,7 @@ namespace Brarevan.Shell
                     case ".ltm":
                         return OpenModel(fileName);
                     default:
-                        Log.Instance.Add(LogLevel.Error, string.Format(Properties.Resources.Log_UnknownFileType, fileName), LogNotification.Message);
+                        Log.Instance.Add(LogLevel.Shell, string.Format(Properties.Resources.Log_UnknownFileType, fileName), LogNotification.Critical);
                         return false;
                 }
             }

@@ -95,7 +95,7 @@ namespace Brarevan.Shell {
       // The item's Removed handler uses ParentItem to take itself out of _root, so it has to be
       // set before the item can be removed.
       item.ParentItem = _root;
-      Log.Instance.Add (LogLevel.Information, string.Format (Resources.Log_AddToProject, item.Name));
+      Log.Instance.Add (LogLevel.Project, string.Format (Resources.Log_AddToProject, item.Name));
     }
 
     public void Save () {

@@ -236,7 +236,7 @@ namespace Brarevan.Shell
                     // CanRemoveFromProject false again.
                     _parentProjectItem = null;
                    
-                    Log.Instance.Add(LogLevel.Debug,  string.Format(Properties.Resources.Log_RemoveFromProject, Title));
+                    Log.Instance.Add(LogLevel.Project,  string.Format(Properties.Resources.Log_RemoveFromProject, Title));
                     return true;
                 }
             }
@@ -262,7 +262,7 @@ namespace Brarevan.Shell
             // The recent list and the log are updated only after SaveAction returns.
             SaveAction(FileName);
             App.AddRecentFile(this);
-            Log.Instance.Add(LogLevel.System,  string.Format(Properties.Resources.SaveToFile, Title, FileName));
+            Log.Instance.Add(LogLevel.Shell,  string.Format(Properties.Resources.SaveToFile, Title, FileName));
         } // Save()
 
         /// <summary>
@@ -287,7 +287,7 @@ namespace Brarevan.Shell
                 App.AddRecentFile(this);
                 // OpenedFiles is keyed by the new path and maps it to this window.
                 App.OpenedFiles.Add(FileName, this);
-                Log.Instance.Add(LogLevel.System, string.Format(Properties.Resources.SaveToFile, Title, FileName));
+                Log.Instance.Add(LogLevel.Shell, string.Format(Properties.Resources.SaveToFile, Title, FileName));
             }
         } // SaveAs()
 

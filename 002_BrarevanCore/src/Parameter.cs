@@ -122,5 +122,13 @@ namespace Brarevan.Core
 				return min + 1;
 			return finiteMax ? max - 1 : 0;
 		}
+
+		/// <summary>
+		/// Имя параметра: так параметр подставляется в названия выборок оценок.
+		/// </summary>
+		public override string ToString()
+		{
+			return Name;
+		}
 	}
 }

@@ -137,9 +137,15 @@ namespace Brarevan.Core
 		/// Оценивает нерегулярный параметр по выборке.
 		/// </summary>
 		/// <returns>false, если закон не задает правила для этого параметра</returns>
+		/// <remarks>A shift that bounds the support from the left is put below the sample minimum by
+		/// the gap to the next smallest value, as its interval rests on the minimum; the likelihood
+		/// grows without bound as the shift nears the minimum.</remarks>
 		protected virtual bool EstimateNonregularParameter<T>(ParameterType parameterType, Sample<T> sample) where T : Observation, new()
 		{
-			return false;
+			if (parameterType != ParameterType.Shift || sample.Size < 2) return false;
+			var least = sample.Select(o => o.Value).OrderBy(x => x).Take(2).ToArray();
+			Parameters[parameterType].Value = 2 * least[0] - least[1];
+			return true;
 		}
 
 		/// <summary>

@@ -373,15 +373,15 @@ namespace Brarevan.Core
 
 		/// <summary>
 		/// Таблица наблюдений для редактирования: столбцы значения (double) и типа
-		/// (ObservationType); имя таблицы — название выборки.
+		/// (ObservationTypeSelector); имя таблицы — название выборки.
 		/// </summary>
 		public DataTable ToDataTable()
 		{
 			var table = new DataTable(Name);
 			table.Columns.Add(SampleTable.ValueColumn, typeof(double));
-			table.Columns.Add(SampleTable.TypeColumn, typeof(ObservationType));
+			table.Columns.Add(SampleTable.TypeColumn, typeof(ObservationTypeSelector));
 			foreach (var o in _observations)
-				table.Rows.Add(o.Value, o.Type);
+				table.Rows.Add(o.Value, new ObservationTypeSelector(o.Type));
 			return table;
 		}
 
@@ -421,7 +421,7 @@ namespace Brarevan.Core
 				if (row.RowState == DataRowState.Deleted || row[ValueColumn] == DBNull.Value) continue;
 				var type = row[TypeColumn];
 				sample.AddObservation(new Observation(System.Convert.ToDouble(row[ValueColumn]),
-					type == DBNull.Value ? ObservationType.Complete : (ObservationType)type));
+					type == DBNull.Value ? ObservationType.Complete : ((ObservationTypeSelector)type).Type));
 			}
 			return sample;
 		}

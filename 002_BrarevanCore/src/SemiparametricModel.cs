@@ -147,7 +147,7 @@ namespace Brarevan.Core
 
         public string RegressParametersToString(string separator)
         {
-            return string.Join(separator, RegressParameters.Select(p => p.ToString()));
+            return string.Join(separator, RegressParameters.Select(p => string.Format("{0} = {1}", p.Name, Convert.ToString(p.Value))));
         }
 
         #endregion

@@ -836,17 +836,17 @@ namespace Brarevan.Core
                 estimation.Estimate(newModel, sample);
                 Vector msv = newModel.ParametersToVector();
                 newModel.Plan.ReNormPlan(plan, msv);
+                newModel.ApplyParameters(msv);
 
                 int paramCount = 0;
 
-                foreach (var param in model.Parameters)
+                for (int i = 0; i < model.Parameters.Length; i++)
                 {
-                    if (param.IsEstimated)
+                    if (model.Parameters[i].IsEstimated)
                     {
-                        // This records values from the generating model, not from newModel. A
-                        // change meant to record the estimates must read newModel's parameters,
-                        // with the same IsEstimated filter.
-                        samples[paramCount++].AddObservation(new Observation(param.Value));
+                        // The estimate is newModel's value of each parameter that the generating
+                        // model marks as estimated.
+                        samples[paramCount++].AddObservation(new Observation(newModel.Parameters[i].Value));
                     }                   
                 }
             }
@@ -1489,13 +1489,14 @@ namespace Brarevan.Core
             Vector prevRv = rv.ParametersToVector();
             ConfidenceInterval ci;
 
+            // The intervals take the confidence level, 1 - alpha.
             switch (Settings.Default.ConfidenceIntervalMethod)
             {
                 case ConfidenceIntervalMethod.LikelihoodRatio:
-                    ci = new ConfidenceIntervals.CILikelihoodRatio(sample, rv, alpha);
+                    ci = new ConfidenceIntervals.CILikelihoodRatio(sample, rv, 1 - alpha);
                     break;
                 case ConfidenceIntervalMethod.Wald:
-                    ci = new ConfidenceIntervals.CIWald(sample, rv, alpha);
+                    ci = new ConfidenceIntervals.CIWald(sample, rv, 1 - alpha);
                     break;
                 default:
                     // An unsupported setting throws before any output is written.

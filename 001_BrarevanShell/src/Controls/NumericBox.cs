@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Markup;
 using Brarevan.Core.Properties;
 
 namespace Brarevan.Shell.Controls
@@ -38,6 +39,50 @@ namespace Brarevan.Shell.Controls
         {
             get { return (int)GetValue(DecimalPlacesProperty); }
             set { SetValue(DecimalPlacesProperty, value); }
+        }
+
+        /// <summary>
+        ///   Свойство, содержащее подпись над полем
+        /// </summary>
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(string),
+            typeof(NumericBox), new PropertyMetadata(null, (d, e) => ((NumericBox)d).Template = HeaderTemplate));
+
+        /// <summary>
+        ///   Шаблон поля с подписью над ним; поля без подписи сохраняют обычный вид
+        /// </summary>
+        private static readonly ControlTemplate HeaderTemplate = (ControlTemplate)XamlReader.Parse(
+            "<ControlTemplate xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation' " +
+            "xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml' TargetType='TextBox'><DockPanel>" +
+            "<TextBlock DockPanel.Dock='Top' Margin='0,0,0,2' Text='{Binding Header, RelativeSource={RelativeSource TemplatedParent}}'/>" +
+            "<Border BorderBrush='{TemplateBinding BorderBrush}' BorderThickness='{TemplateBinding BorderThickness}' " +
+            "Background='{TemplateBinding Background}'><ScrollViewer x:Name='PART_ContentHost'/></Border></DockPanel></ControlTemplate>");
+
+        /// <summary>
+        ///   Подпись над полем
+        /// </summary>
+        public string Header
+        {
+            get { return (string)GetValue(HeaderProperty); }
+            set { SetValue(HeaderProperty, value); }
+        }
+
+        /// <summary>
+        ///   Наименьшее допустимое число; меньшее заменяется им при потере фокуса
+        /// </summary>
+        public double MinValue { get; set; }
+
+        /// <summary>
+        ///   Наибольшее допустимое число; большее заменяется им при потере фокуса
+        /// </summary>
+        public double MaxValue { get; set; }
+
+        /// <summary>
+        ///   Количество цифр после десятичной точки (то же, что <see cref="DecimalPlaces"/>)
+        /// </summary>
+        public int Precision
+        {
+            get { return DecimalPlaces; }
+            set { DecimalPlaces = value; }
         }
 
         /// <summary>
@@ -91,6 +136,8 @@ namespace Brarevan.Shell.Controls
         /// </summary>
         public NumericBox()
         {
+            MinValue = double.NegativeInfinity;
+            MaxValue = double.PositiveInfinity;
         }
 
         #endregion
@@ -205,6 +252,8 @@ namespace Brarevan.Shell.Controls
         /// </summary>
         protected override void OnLostFocus(RoutedEventArgs e)
         {
+            if (Value < MinValue) Value = MinValue;
+            if (Value > MaxValue) Value = MaxValue;
             // Leaving the field re-renders as well, so a lone minus sign does not stay in the
             // field.
             ValueToText();

@@ -13,6 +13,7 @@ using Brarevan.Shell.Interfaces;
 using Brarevan.Optimization;
 using Brarevan.Shell.Properties;
 using Debug = System.Diagnostics.Debug;
+using Vector = Brarevan.LinearAlgebra.Vector;
 using ResultControl = Brarevan.Shell.Controls.ResultControl;
 
 #endregion
@@ -61,7 +62,7 @@ namespace Brarevan.Shell.Controls
 		/// <param name="sample">Reference to a sample model</param>
 		/// <param name="fileName">Path of the loaded file</param>
 		public SampleControl(Sample<Observation> sample, string fileName = null)
-			: base(Resources.SampleFileFilter, ".lts", FileType.Sample, fileName)
+			: base(Properties.Resources.SampleFileFilter, ".lts", FileType.Sample, fileName)
 		{
 			InitializeComponent();
 
@@ -127,11 +128,11 @@ namespace Brarevan.Shell.Controls
 
 				var graphics = new List<Graph> { new Graph(
 					intensity.NonParametricEstimation,
-					string.Format(Resources.IntensityEstimationGraphic, Sample.Name)) };
+					string.Format(Properties.Resources.IntensityEstimationGraphic, Sample.Name)) };
 
 				var window = new GraphControl(graphics, ProjectItem);
 
-				App.AddWindow(window, Resources.IntensityEstimation, WindowType.Dockable);
+				App.AddWindow(window, Properties.Resources.IntensityEstimation, WindowType.Dockable);
 			}
 
 		}
@@ -153,11 +154,11 @@ namespace Brarevan.Shell.Controls
 
 				var graphics = new List<Graph> { new Graph(
 					density.NonParametricEstimation,
-					string.Format(Resources.DensityEstimationGraphic, Sample.Name)) };
+					string.Format(Properties.Resources.DensityEstimationGraphic, Sample.Name)) };
 
 				var window = new GraphControl(graphics, ProjectItem);
 
-				App.AddWindow(window, Resources.DensityEstimation, WindowType.Dockable);
+				App.AddWindow(window, Properties.Resources.DensityEstimation, WindowType.Dockable);
 			}
 		}
 
@@ -170,22 +171,22 @@ namespace Brarevan.Shell.Controls
 		{
 			// Returns true unless the user cancelled the long operation. In that case no window is
 			// added.
-			Log.Instance.Add(LogLevel.Info, Resources.Log_DistributionEstimation);
+			Log.Instance.Add(LogLevel.Stats, Properties.Resources.Log_DistributionEstimation);
 
 			var informer = new ProgressInformer();
 			// The result window is created before the operation so that it is bound to the
 			// informer the tasks report to.
 			var window = new ResultControl(ProjectItem, informer);
 
-			var dialog = new LongOperationDialog(Resources.ParametersEstimationTitle, informer);
+			var dialog = new LongOperationDialog(Properties.Resources.ParametersEstimationTitle, informer);
 
 
 			dialog.StartOperation(() =>
 			                      	{
 			                      		Tasks.Estimation(Sample, rv, x0, informer);
 										// Intervals are computed after estimation at a fixed 95%
-										// level.
-										Tasks.CalculateConfidenceIntervals(Sample, rv, 0.95, informer);
+										// level, that is at the significance level 0.05.
+										Tasks.CalculateConfidenceIntervals(Sample, rv, 0.05, informer);
 			                      		// Only Identification reads the operation result, so
 			                      		// nothing is returned here.
 			                      		return null;
@@ -197,6 +198,8 @@ namespace Brarevan.Shell.Controls
 				// rv itself.
 				var rvControl = new RVariateControl((RVContinuous)rv.Clone(), ProjectItem);
 				App.AddWindow(rvControl, rvControl.Title, WindowType.Hidden);
+				// The law joins the sample's models, where the wizard's tests and prognosis find it.
+				rvControl.AddToProject(ProjectItem);
 
 				var kaplan = new Core.NonparametricMethods.KaplanMeier(Sample);
 
@@ -204,22 +207,22 @@ namespace Brarevan.Shell.Controls
 				               	{
 				               		new Graph(
 								kaplan.NonParametricEstimation,
-								string.Format(Resources.KaplanMeierEstimationGraphic, Sample.Name)),
+								string.Format(Properties.Resources.KaplanMeierEstimationGraphic, Sample.Name)),
 							new Graph(
 								g => 1.0 - rv.F(g),
-								string.Format(Resources.ReliabilityFunctionGraphic, rv))
+								string.Format(Properties.Resources.ReliabilityFunctionGraphic, rv))
 				               	};
 
 
 				var graph = new GraphControl(graphics, ProjectItem);
-				App.AddWindow(graph, Resources.ReliabilityFunctionEstimation, WindowType.Hidden);
+				App.AddWindow(graph, Properties.Resources.ReliabilityFunctionEstimation, WindowType.Hidden);
 
 				// The linked windows are added hidden and are reached through these links on the
 				// docked result window, which is added last.
-				window.AddWindowLink(graph, Resources.ShowReliabilityFunctionEstimation);
-				window.AddWindowLink(rvControl, Resources.ShowDistribution);
+				window.AddWindowLink(graph, Properties.Resources.ShowReliabilityFunctionEstimation);
+				window.AddWindowLink(rvControl, Properties.Resources.ShowDistribution);
 
-				App.AddWindow(window, Resources.ParametersEstimation, WindowType.Dockable);
+				App.AddWindow(window, Properties.Resources.ParametersEstimation, WindowType.Dockable);
 			}
 
 			return informer.CancelOperation == false;
@@ -237,11 +240,11 @@ namespace Brarevan.Shell.Controls
 
 			if (dialog.ShowDialog() == true)
 			{
-				Log.Instance.Add(LogLevel.Info, Resources.DistributionIdentification);
+				Log.Instance.Add(LogLevel.Stats, Properties.Resources.DistributionIdentification);
 				var informer = new ProgressInformer();
 				var window = new ResultControl(ProjectItem, informer);
 
-				var dia = new LongOperationDialog(Resources.IdentificationTitle, informer);
+				var dia = new LongOperationDialog(Properties.Resources.IdentificationTitle, informer);
 
 				// The value returned here becomes dia.Result, which is cast to RVContinuous below.
 				dia.StartOperation(()=> Tasks.DistributionIdentification(Sample, dialog.Distributions, informer));
@@ -249,13 +252,14 @@ namespace Brarevan.Shell.Controls
 				if (informer.CancelOperation == false)
 				{
 					// The result window is shown even when no distribution was found.
-					App.AddWindow(window, Resources.DistributionIdentification, WindowType.Dockable);
+					App.AddWindow(window, Properties.Resources.DistributionIdentification, WindowType.Dockable);
 
 					rv = (RVContinuous) dia.Result;
 					if (rv != null)
 					{
 						var rvControl = new RVariateControl((RVContinuous) rv.Clone(), ProjectItem);
 						App.AddWindow(rvControl, rvControl.Title, WindowType.Hidden);
+						rvControl.AddToProject(ProjectItem);
 
 						var kaplan = new Core.NonparametricMethods.KaplanMeier(Sample);
 
@@ -263,18 +267,18 @@ namespace Brarevan.Shell.Controls
 				                   	{
 				                   		new Graph(
 				                   			kaplan.NonParametricEstimation,
-				                   			string.Format(Resources.KaplanMeierEstimationGraphic, Sample.Name)),
+				                   			string.Format(Properties.Resources.KaplanMeierEstimationGraphic, Sample.Name)),
 				                   		new Graph(
 				                   			g => 1.0 - rv.F(g),
-				                   			string.Format(Resources.ReliabilityFunctionGraphic, rv))
+				                   			string.Format(Properties.Resources.ReliabilityFunctionGraphic, rv))
 				                   	};
 
 
 						var graph = new GraphControl(graphics, ProjectItem);
-						App.AddWindow(graph, Resources.ReliabilityFunctionEstimation, WindowType.Hidden);
+						App.AddWindow(graph, Properties.Resources.ReliabilityFunctionEstimation, WindowType.Hidden);
 
-						window.AddWindowLink(graph, Resources.ShowReliabilityFunctionEstimation);
-						window.AddWindowLink(rvControl, Resources.ShowBestDistribution);
+						window.AddWindowLink(graph, Properties.Resources.ShowReliabilityFunctionEstimation);
+						window.AddWindowLink(rvControl, Properties.Resources.ShowBestDistribution);
 					}
 
 				}
@@ -294,7 +298,7 @@ namespace Brarevan.Shell.Controls
 			// Runs on the calling thread without a progress dialog or a cancel check.
 			Tasks.DescriptiveStatistics(Sample, informer);
 
-			App.AddWindow(window, Resources.DescriptiveStatistics, WindowType.Dockable);
+			App.AddWindow(window, Properties.Resources.DescriptiveStatistics, WindowType.Dockable);
 		}
 
 		/// <summary>
@@ -304,12 +308,12 @@ namespace Brarevan.Shell.Controls
 		{
 			var graphics = new List<Graph> { new Graph(
 				Sample.EmpiricalDistributionFunction,
-				string.Format(Resources.EmpiricalDistributionFunctionGraphic, Sample.Name),
+				string.Format(Properties.Resources.EmpiricalDistributionFunctionGraphic, Sample.Name),
 				Mode.NoDots) };
 
 			var window = new GraphControl(graphics, ProjectItem);
 
-			App.AddWindow(window, Resources.EmpiricalDistributionFunction, WindowType.Dockable);
+			App.AddWindow(window, Properties.Resources.EmpiricalDistributionFunction, WindowType.Dockable);
 		}
 
 		/// <summary>
@@ -319,12 +323,12 @@ namespace Brarevan.Shell.Controls
 		{
 			var graphics = new List<Graph>	{ new Graph(
 				Sample.EmpiricalReliabilityFunction,
-				string.Format(Resources.EmpiricalReliabilityFunctionGraphic, Sample.Name),
+				string.Format(Properties.Resources.EmpiricalReliabilityFunctionGraphic, Sample.Name),
 				Mode.NoDots) };
 
 			var window = new GraphControl(graphics, ProjectItem);
 
-			App.AddWindow(window, Resources.EmpiricalReliabilityFunction, WindowType.Dockable);
+			App.AddWindow(window, Properties.Resources.EmpiricalReliabilityFunction, WindowType.Dockable);
 
 		}
 
@@ -337,12 +341,12 @@ namespace Brarevan.Shell.Controls
 
 			var graphics = new List<Graph> { new Graph(
 				kaplan.NonParametricEstimation,
-				string.Format(Resources.KaplanMeierEstimationGraphic, Sample.Name),
+				string.Format(Properties.Resources.KaplanMeierEstimationGraphic, Sample.Name),
 				Mode.NoDots) };
 
 			var window = new GraphControl(graphics, ProjectItem);
 
-			App.AddWindow(window, Resources.KaplanMeierEstimation, WindowType.Dockable);
+			App.AddWindow(window, Properties.Resources.KaplanMeierEstimation, WindowType.Dockable);
 		}
 
 		/// <summary>
@@ -354,12 +358,12 @@ namespace Brarevan.Shell.Controls
 
 			var graphics = new List<Graph> { new Graph(
 				nelson.NonParametricEstimation,
-				string.Format(Resources.NelsonAalenEstimationGraphic, Sample.Name),
+				string.Format(Properties.Resources.NelsonAalenEstimationGraphic, Sample.Name),
 				Mode.NoDots) };
 
 			var window = new GraphControl(graphics, ProjectItem);
 
-			App.AddWindow(window, Resources.NelsonAalenEstimation, WindowType.Dockable);
+			App.AddWindow(window, Properties.Resources.NelsonAalenEstimation, WindowType.Dockable);
 		}
 
 		/// <summary>

@@ -211,19 +211,19 @@ namespace Brarevan.Shell.Controls
         /// <returns>ObservationType.</returns>
         private static ObservationType ToObservationType(string statusData)
         {
-            var type = ObservationType.Untracked;
+            var type = ObservationType.RightCensored;
             var arrayStatus = ObservationTypeSelector.Items;
 
             // Matches either the selector's item text or the digit. Any other text stays
             // Untracked: "0" gives Untracked, "1" gives Tracked, "x" gives Untracked.
             if (statusData == arrayStatus[0] || statusData == "0")
             {
-                type = ObservationType.Untracked;
+                type = ObservationType.RightCensored;
             }
 
             if (statusData == arrayStatus[1] || statusData == "1")
             {
-                type = ObservationType.Tracked;
+                type = ObservationType.Complete;
             }
 
             return type;
@@ -249,7 +249,7 @@ namespace Brarevan.Shell.Controls
             catch (Exception)
             {
                 // Cells cleared before an exception keep 0; the rest keep their values.
-                Log.Instance.Add(LogLevel.Error, Resources.Log_PasteError, LogNotification.Debug);
+                Log.Instance.Add(LogLevel.Shell, Properties.Resources.Log_PasteError, LogNotification.Good);
             }
         }
 
@@ -391,7 +391,7 @@ namespace Brarevan.Shell.Controls
             }
             catch (Exception)
             {
-                Log.Instance.Add(LogLevel.Error, Resources.Log_PasteError, LogNotification.Debug);
+                Log.Instance.Add(LogLevel.Shell, Properties.Resources.Log_PasteError, LogNotification.Good);
             }
             finally
             {
@@ -483,7 +483,7 @@ namespace Brarevan.Shell.Controls
                         DataGridCellInfo cell = DataGrid.CurrentCell;
                         columnIndex = cell.Column.DisplayIndex;
                         index = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
-                        Table.Rows[index][columnIndex] = new ObservationTypeSelector(ObservationType.Untracked);
+                        Table.Rows[index][columnIndex] = new ObservationTypeSelector(ObservationType.RightCensored);
 
                         DataGrid.BeginEdit();
                         DataGrid.CommitEdit();
@@ -495,7 +495,7 @@ namespace Brarevan.Shell.Controls
                         DataGridCellInfo cell = DataGrid.CurrentCell;
                         columnIndex = cell.Column.DisplayIndex;
                         index = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
-                        Table.Rows[index][columnIndex] = new ObservationTypeSelector(ObservationType.Tracked);
+                        Table.Rows[index][columnIndex] = new ObservationTypeSelector(ObservationType.Complete);
 
                         DataGrid.BeginEdit();
                         DataGrid.CommitEdit();

@@ -66,7 +66,7 @@ namespace Brarevan.Shell.Dialogs
 
 			// The neighbour count is shown only for k-nearest-neighbour, but NeighboursNumber is
 			// still passed on for other methods.
-			txtNeighboursNumber.Visibility = Method == SmoothingParameterMethod.KNearestNeighbor
+			txtNeighboursNumber.Visibility = Method == SmoothingParameterMethod.NearestNeighbour
 			                                 	? Visibility.Visible
 			                                 	: Visibility.Collapsed;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -23,9 +24,10 @@ namespace Brarevan.Shell.Dialogs
             this.Owner = Application.Current.MainWindow;
 			this.DataContext = this;
 
-            // Seeds RVariate from the ComboBox's default first item. The handler ignores its
-            // arguments, so passing nulls is fine.
-            this.Distribution_OnSelectionChanged(null, null);
+            // The registered laws, by their names, which CreateDistribution takes; choosing the
+            // first one seeds RVariate through the selection handler.
+            this.lstDistributions.ItemsSource = StatsFactory.GetDistributions().Select(d => d.Name).ToList();
+            this.lstDistributions.SelectedIndex = 0;
 
             // Both censoring controls get the same instance, so both samples use one lifetime
             // distribution. This repeats the setter's push in case it ran before these controls

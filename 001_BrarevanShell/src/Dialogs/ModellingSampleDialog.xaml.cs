@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -44,6 +45,9 @@ namespace Brarevan.Shell.Dialogs
          Owner = Application.Current.MainWindow;
 
          this.DataContext = this;         
+         // The registered laws, by their names, which CreateDistribution takes.
+         lstDistributions.ItemsSource = StatsFactory.GetDistributions().Select(d => d.Name).ToList();
+         lstDistributions.SelectedIndex = 0;
          // Hands the control the current distribution, which stays null until a distribution is
          // picked.
          CensoringControl.RVariate = _rvariate;

@@ -40,9 +40,9 @@ namespace Brarevan.Shell.Dialogs
             var table = new DataTable();
             // Appending 1 and 2 gives the two time columns distinct names. DataTable rejects
             // duplicate column names.
-            table.Columns.Add(new DataColumn(Resources.Time + 1, typeof(double)));
-            table.Columns.Add(new DataColumn(Resources.Time + 2, typeof(double)));
-            table.Columns.Add(new DataColumn(Resources.Value, typeof(double)));
+            table.Columns.Add(new DataColumn(Properties.Resources.Time + 1, typeof(double)));
+            table.Columns.Add(new DataColumn(Properties.Resources.Time + 2, typeof(double)));
+            table.Columns.Add(new DataColumn(Properties.Resources.Value, typeof(double)));
             // One Observation supplies the same default Value to all 15 cells (5 rows × 3
             // columns).
             var observation = new Observation();

@@ -69,18 +69,18 @@ namespace Brarevan.Core.HomogeneityTests
             double res1 = 0, res2 = 0;
             int num1 = 0, num2 = 0;
             // Runs over sorted positions, counting how many elements of each sample have been seen
-            // so far, which is the rank within that sample.
+            // so far, which is the rank within that sample; y holds the pooled ranks by original index.
             for (int i = 0; i < n; i++)
             {
                 if (samples[i][1] == 0)
                 {
                     num1++;
-                    res1 += Math.Pow(y[i] - num1, 2);
+                    res1 += Math.Pow(y[samples[i][0]] - num1, 2);
                 }
                 else
                 {
                     num2++;
-                    res2 += Math.Pow(y[i] - num2, 2);
+                    res2 += Math.Pow(y[samples[i][0]] - num2, 2);
                 }
             }
 

@@ -60,15 +60,15 @@ namespace Brarevan.Core.HomogeneityTests
                     n1n2mn = n1n2mn + d1 - (double)n1 * (double)d / (double)n;
                     v = v + ((double)n1 * n2 * d * (n - d)) / Math.Pow((double)n, 3);
                 }
-            // The statistic is compared to a standard normal; v is 0 when there are no complete
-            // observations or when every risk set is a single time with d = n, and then the ratio
-            // is not a finite number.
-            return n1n2mn / Math.Sqrt(v);
+            // The standardised difference is standard normal; its absolute value makes the test
+            // two-sided. v is 0 when there are no complete observations or when every risk set is
+            // a single time with d = n, and then the ratio is not a finite number.
+            return Math.Abs(n1n2mn / Math.Sqrt(v));
         }
 
         public override RVariateBase Distribution()
         {
-            var law = new RVNormal(0, 1);
+            var law = new RVSemiNormal(0, 1);
             return law;
         }
     }

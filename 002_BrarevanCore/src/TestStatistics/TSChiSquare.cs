@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Brarevan.LinearAlgebra;
 using Brarevan.Core.NonparametricMethods;
 using Brarevan.Core.ContinuousVariates;
@@ -145,6 +146,10 @@ namespace Brarevan.Core.TestStatistics
                     numberEstParam++;
                 }
             }
+            // With no estimated parameter the quadratic form below is empty, and T is the sum of
+            // Z_i^2/D_i alone.
+            if (numberEstParam == 0)
+                return Zi.Select((zi, i) => zi * zi / D[i]).Sum();
 
             ind = 0;
             for (int i = 0; i < K; i++)

@@ -1,6 +1,6 @@
 using System.Windows.Media;
 using System.ComponentModel;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace Brarevan.Shell.ViewModel.Ribbon
 {

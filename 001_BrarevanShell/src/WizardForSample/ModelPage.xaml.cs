@@ -1,0 +1,30 @@
+using System.Windows;
+using System.Windows.Controls;
+using Brarevan.Shell.Controls;
+using Brarevan.Shell.Interfaces;
+
+namespace Brarevan.Shell.WizardForSample
+{
+    /// <summary>
+    /// Estimation of a chosen law's parameters and identification of the best law of a sample;
+    /// each law found joins the sample's models.
+    /// </summary>
+    public partial class ModelPage : TabItem, IWizardPage
+    {
+        private readonly ISampleControl _sample;
+
+        public string PageName
+        {
+            get { return (string)Header; }
+        }
+
+        public ModelPage(SampleControl sampleControl)
+        {
+            InitializeComponent();
+            _sample = sampleControl;
+        }
+
+        private void EstimateParameters_Click(object sender, RoutedEventArgs e) { _sample.EstimateParameters(); }
+        private void DistributionIdentification_Click(object sender, RoutedEventArgs e) { _sample.DistributionIdentification(); }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Windows;
+using System.Windows.Controls;
+using Brarevan.Shell.Controls;
+using Brarevan.Shell.Interfaces;
+
+namespace Brarevan.Shell.WizardForSample
+{
+    /// <summary>
+    /// Descriptive statistics, empirical functions, Kaplan–Meier, Nelson–Aalen and kernel
+    /// estimates of a sample.
+    /// </summary>
+    public partial class NonparametricMethodsPage : TabItem, IWizardPage
+    {
+        private readonly SampleControl _sample;
+
+        public string PageName
+        {
+            get { return (string)Header; }
+        }
+
+        public NonparametricMethodsPage(SampleControl sampleControl)
+        {
+            InitializeComponent();
+            _sample = sampleControl;
+        }
+
+        private void DescriptiveStatistics_Click(object sender, RoutedEventArgs e) { _sample.DescriptiveStatistics(); }
+        private void EmpiricalDistributionFunction_Click(object sender, RoutedEventArgs e) { _sample.EmpiricalDistributionFunction(); }
+        private void EmpiricalReliabilityFunction_Click(object sender, RoutedEventArgs e) { _sample.EmpiricalReliabilityFunction(); }
+        private void KaplanMeierEstimation_Click(object sender, RoutedEventArgs e) { _sample.KaplanMeierEstimation(); }
+        private void NelsonAalenEstimation_Click(object sender, RoutedEventArgs e) { _sample.NelsonAalenEstimation(); }
+        private void DensityEstimation_Click(object sender, RoutedEventArgs e) { _sample.DensityEstimation(); }
+        private void IntensityEstimation_Click(object sender, RoutedEventArgs e) { _sample.IntensityEstimation(); }
+    }
+}
