@@ -53,11 +53,11 @@ namespace Brarevan.Shell
         }
 
         /// <summary>
-        /// Shows the settings. The settings dialog (with its ISettingsPage pages) is one of the
-        /// windows still to be written (issue 12); until then there is nothing to show.
+        /// Shows the settings dialog; its OK saves every settings page.
         /// </summary>
         public void Settings()
         {
+            new SettingsDialog().ShowDialog();
         }
 
         /// <summary>

@@ -98,6 +98,15 @@ namespace Brarevan.Shell {
       Log.Instance.Add (LogLevel.Project, string.Format (Resources.Log_AddToProject, item.Name));
     }
 
+    /// <summary>
+    /// Closes every window and empties the project (New project and Close project).
+    /// </summary>
+    public void Close () {
+      App.CloseWindows ();
+      _root.Items.Clear ();
+      OtherItems.Models.Items.Clear ();
+    }
+
     public void Save () {
       var dialog = new SaveFileDialog {
         Filter = Resources.ProjectFileFilter,

@@ -17,21 +17,23 @@ namespace Brarevan.Core.Properties
         /// <summary>
         /// Число знаков после десятичной точки при выводе чисел
         /// </summary>
-        [ApplicationScopedSetting]
+        [UserScopedSetting]
         [DefaultSettingValue("4")]
         public int NumberDecimalDigits
         {
             get { return (int)this["NumberDecimalDigits"]; }
+            set { this["NumberDecimalDigits"] = value; }
         }
 
         /// <summary>
         /// Метод построения доверительных интервалов
         /// </summary>
-        [ApplicationScopedSetting]
+        [UserScopedSetting]
         [DefaultSettingValue("LikelihoodRatio")]
         public ConfidenceIntervalMethod ConfidenceIntervalMethod
         {
             get { return (ConfidenceIntervalMethod)this["ConfidenceIntervalMethod"]; }
+            set { this["ConfidenceIntervalMethod"] = value; }
         }
     }
 }

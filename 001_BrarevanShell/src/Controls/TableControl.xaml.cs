@@ -509,8 +509,11 @@ namespace Brarevan.Shell.Controls
         /// </summary>
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var settingColumn = new SettingsColumnDialog { Column = Table.Columns[1] };
-            settingColumn.ShowDialog();
+            // The column is the one whose header was right-clicked (ColumnInfo); its new name is
+            // the caption, since the samples read their columns by name.
+            var settingColumn = new SettingsColumnDialog { Column = Table.Columns[Settings.Default.ColumnIndex] };
+            if (settingColumn.ShowDialog() == true)
+                DataGrid.Columns[Settings.Default.ColumnIndex].Header = settingColumn.Column.Caption;
         }
 
         /// <summary>
@@ -519,7 +522,19 @@ namespace Brarevan.Shell.Controls
         private void Filtering_Click(object sender, RoutedEventArgs e)
         {
             var filteringDialog = new FilteringDialog();
-            filteringDialog.ShowDialog();
+            if (filteringDialog.ShowDialog() != true)
+                return;
+            try
+            {
+                // The grid shows the table's default view, so the filter hides the other rows.
+                Table.DefaultView.RowFilter = filteringDialog.Filter;
+            }
+            catch (Exception error)
+            {
+                // A malformed expression (EvaluateException, SyntaxErrorException) leaves the rows as
+                // they were.
+                Log.Instance.Add(LogLevel.Shell, error.Message, LogNotification.Critical);
+            }
         }
 
         /// <summary>
@@ -528,7 +543,18 @@ namespace Brarevan.Shell.Controls
         private void Recoding_Click(object sender, RoutedEventArgs e)
         {
             var recodingDialog = new RecodingDialog();
-            recodingDialog.ShowDialog();
+            if (recodingDialog.ShowDialog() != true)
+                return;
+            // Recodes the column whose header was right-clicked (ColumnInfo); only numbers are
+            // recoded.
+            int column = Settings.Default.ColumnIndex;
+            foreach (DataRow row in Table.Rows)
+            {
+                if (row.RowState != DataRowState.Deleted && row[column] is double && (double)row[column] == recodingDialog.OldValue)
+                    row[column] = recodingDialog.NewValue;
+            }
+            DataGrid.BeginEdit();
+            DataGrid.CommitEdit();
         }
 
         #endregion

@@ -73,6 +73,12 @@ namespace Brarevan.Shell.Dialogs
             tableDepTime.Visibility = Visibility.Hidden;
         }
 
+        private void BtnOkClick(object sender, RoutedEventArgs e)
+        {
+            Column.Caption = txtName.Text;
+            DialogResult = true;
+        }
+
         #endregion События управления
     }
 }

@@ -111,6 +111,7 @@ namespace Brarevan.Shell.ViewModel
                             Label = Resources.Project,
                             SmallImage = new System.Uri("pack://application:,,,/Images/NewProject_32x32.png"),
                             ToolTipTitle = Resources.NewProjectToolTip,
+                            Command = new DelegateCommand(() => Project.Instance.Close(), CommonData.DefaultCanExecute),
                         };
                         DataCollection["New Project"] = item;
                     }
@@ -606,6 +607,7 @@ namespace Brarevan.Shell.ViewModel
                             Label = Resources.Print,
                             SmallImage = new System.Uri("pack://application:,,,/Images/Print_32x32.png"),
                             ToolTipTitle = Resources.PrintToolTip,
+                            Command = new DelegateCommand(() => CommonData.CurrentControl<Controls.GraphControl>().Print(), CommonData.CanExecute<Controls.GraphControl>),
                         };
                         DataCollection["Print"] = item;
                     }
@@ -665,6 +667,7 @@ namespace Brarevan.Shell.ViewModel
                         {
                             Label = Resources.CloseProject,
                             SmallImage = new System.Uri("pack://application:,,,/Images/CloseProject_32x32.png"),
+                            Command = new DelegateCommand(() => Project.Instance.Close(), CommonData.DefaultCanExecute),
                         };
                         DataCollection["Close Project"] = item;
                     }
