@@ -16,8 +16,7 @@ namespace Brarevan.Tests
 	public class ModelTests
 	{
 		/// <summary>A plan of one group per covariate value, and a sample of one observation a group.</summary>
-		public Sample<ObservationWithCovariate> S(params double[] xs) { return Seed(xs); }
-		internal static Sample<ObservationWithCovariate> Seed(params double[] xs)
+		private static Sample<ObservationWithCovariate> Seed(params double[] xs)
 		{
 			var plan = new PlanExperiment();
 			foreach (var x in xs)
@@ -74,7 +73,134 @@ namespace Brarevan.Tests
 			Tasks.HypotesisTest(sample, model, new List<string> { Resources.NameKolmogorovStatistic }, 0.05, HypotesisTestParameters.Approximation, informer);
 			Assert.True(report.Any(l => l.Contains(Resources.HypothesisNotRejected)), string.Join("\n", report.Skip(10)));
 			Tasks.Prognosis(model, 1, sample[0].Stress, informer);
-			Assert.Contains(report, l => l.Contains(Brarevan.Core.Convert.ToString(Math.Exp(-Math.Exp(model.RegressParameters[0].Value * 0.5) / model.RVParameters[ParameterType.Scale].Value))));
+			Assert.Equal(Brarevan.Core.Convert.ToString(Math.Exp(-Math.Exp(model.RegressParameters[0].Value * 0.5) * model.Rvariate.H(1))), report.Last().Split(' ').Last());
+		}
+	
+		[Fact]
+		public void AftModelIsEstimated()
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithFreeTerm);
+			Assert.Equal(2, StatsFactory.GetСovariateFunctions(Resources.NameAft).Count);
+			var truth = StatsFactory.CreateModel(Resources.NameAft, Seed(0.5, 1, 2), cf, new RVGamma(0, 1, 2), 2);
+			truth.RegressParameters[0].Value = 0.5;
+			truth.RegressParameters[1].Value = 1;
+			var sample = Simulate(truth, 100);
+
+			var model = StatsFactory.CreateModel(Resources.NameAft, sample, cf, new RVGamma(0, 1, 2), 2);
+			var informer = new ProgressInformer();
+			Tasks.Estimation(sample, model, null, informer);
+			Assert.InRange(model.RegressParameters[0].Value, 0.2, 0.8);
+			Assert.InRange(model.RegressParameters[1].Value, 0.75, 1.25);
+		}
+
+		[Fact]
+		public void SemiparametricCoxIsEstimatedWithoutALaw()
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var truth = StatsFactory.CreateModel(Resources.NameCox, Seed(0.5, 1, 2), cf, new RVExponential(0, 2), 1);
+			truth.RegressParameters[0].Value = 1;
+			var sample = Simulate(truth, 50);
+
+			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricCox, sample, cf, 1);
+			Tasks.Estimation(sample, model, null, new ProgressInformer());
+			Assert.InRange(model.RegressParameters[0].Value, 0.6, 1.4);
+			// Under the model the Cox-Snell residuals average about one.
+			Assert.InRange(model.ResidualSample().Mean(), 0.8, 1.2);
+		}
+
+		[Fact]
+		public void SimulatedEstimatesAndStatisticsComeFromTheRefittedModels()
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var seed = StatsFactory.CreateModel(Resources.NameCox, Seed(0.5, 1, 2), cf, new RVExponential(0, 2), 1);
+			seed.RegressParameters[0].Value = 1;
+			var truth = (ParametricModel)seed.Copy(Simulate(seed, 30));
+			var estimates = Tasks.SimulateEstimateDistributionWithCovariate(truth, 6, ModellingCensoringType.Complete, 0, null, 0, null, null, new ProgressInformer());
+			var beta = Assert.Single(estimates);
+			Assert.Equal(6, beta.Size);
+			Assert.True(beta.Distinct().Count() > 1);
+			Assert.InRange(beta.Mean(), 0.7, 1.3);
+			Assert.Equal(1, truth.RegressParameters[0].Value);
+
+			var statistics = Tasks.SimulateStatisticDistributionWithCovariate(truth.Sample, truth, new List<string> { Resources.NameKolmogorovStatistic }, 4, new ProgressInformer(), true);
+			Assert.Equal(4, Assert.Single(statistics).Size);
+		}
+
+		[Fact]
+		public void SamplesAndModelsAreSavedAndOpened()
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var truth = StatsFactory.CreateModel(Resources.NameCox, Seed(0.5, 2), cf, new RVExponential(0, 2), 1);
+			truth.RegressParameters[0].Value = 0.75;
+			var model = (ParametricModel)truth.Copy(Simulate(truth, 5));
+			var informer = new ProgressInformer();
+			var report = Report(informer);
+			Tasks.DescriptiveStatistics(model.Sample, informer);
+			Assert.Contains(string.Format(Resources.ForCovariate, 1), report);
+
+			var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(dir);
+			var file = Path.Combine(dir, "m.xml");
+			model.Save(file);
+			Assert.Null(SemiparametricModel.Open(file));
+			var opened = ParametricModel.Open(file);
+			Assert.IsType<MCox>(opened);
+			Assert.Equal(0.75, opened.RegressParameters[0].Value);
+			Assert.Equal(2, opened.Rvariate[ParameterType.Scale]);
+			Assert.Equal(model.Sample.Select(o => o.Value * (o.GroupNumber + 1)), opened.Sample.Select(o => o.Value * (o.GroupNumber + 1)));
+			Assert.Equal(2.0, opened.Sample[9].Stress.X[0]);
+
+			var semi = StatsFactory.CreateModel(Resources.NameSemiparamtricCox, model.Sample, cf, 1);
+			semi.RegressParameters[0].Value = 0.5;
+			semi.Save(file);
+			var root = XElement.Load(Directory.GetFiles(dir, "m.Sample*").First()).Name.LocalName;
+			Assert.Equal("SampleOfObservationWithCovariate", root);
+			var reopened = SemiparametricModel.Open(file);
+			Assert.IsType<MSemiparametricCox>(reopened);
+			Assert.Equal(0.5, reopened.RegressParameters[0].Value);
+			Directory.Delete(dir, true);
+		}
+
+		[Theory]
+		[InlineData("NameLinWithoutFreeTerm", 1.5, 2.0, 0.0)]
+		[InlineData("NameLogLinWithFreeTerm", 4.4816890703380645, 4.4816890703380645, 4.4816890703380645)]
+		public void MissingCovariateFunctionsAreRegistered(string key, double f, double df0, double ddf00)
+		{
+			// x = (2, 3): without a free term β = (0.75, 0); with one β = (0.5, 0.5, 0), so F = e^1.5.
+			var cf = StatsFactory.CreateCovariateFunction(Utilites.GetResource(key));
+			var x = new Vector(new[] { 2.0, 3.0 });
+			var beta = cf.IsHaveFreeTerm ? new Vector(new[] { 0.5, 0.5, 0 }) : new Vector(new[] { 0.75, 0 });
+			Assert.Equal(f, cf.F(x, beta), 10);
+			Assert.Equal(df0, cf.dF(0, x, beta), 10);
+			Assert.Equal(ddf00, cf.ddF(0, 0, x, beta), 10);
+			Assert.Equal(x[1] * cf.F(x, beta) * (cf.IsHaveFreeTerm ? 1 : 0) + (cf.IsHaveFreeTerm ? 0 : x[1]), cf.dF(cf.IsHaveFreeTerm ? 2 : 1, x, beta), 10);
+			foreach (var model in new[] { Resources.NameCox, Resources.NameAft, Resources.NameSemiparamtricCox })
+				Assert.NotEmpty(StatsFactory.GetСovariateFunctions(model));
+		}
+	
+		[Fact]
+		public void SemiparametricAftIsEstimatedSimulatedAndTested()
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var truth = StatsFactory.CreateModel(Resources.NameAft, Seed(0.5, 1, 2), cf, new RVGamma(0, 1, 2), 1);
+			truth.RegressParameters[0].Value = 1;
+			var sample = Simulate(truth, 20);
+
+			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricAft, sample, cf, 1);
+			Assert.IsType<MSemiparametricAft>(model);
+			Tasks.Estimation(sample, model, null, new ProgressInformer());
+			Assert.InRange(model.RegressParameters[0].Value, 0.7, 1.3);
+
+			var simulated = SampleOperations.CreateSample(model, new[] { 200, 200, 200 });
+			Assert.Equal(600, simulated.Size);
+			// Under the fitted model the median grows as e^(β·x).
+			var median = new Func<int, double>(g => new Sample<Observation>(new Wintellect.PowerCollections.BigList<Observation>(simulated.Where(o => o.GroupNumber == g).Select(o => new Observation(o.Value)))).Median);
+			Assert.InRange(median(2) / median(0), 2.5, 8);
+
+			var informer = new ProgressInformer();
+			var report = Report(informer);
+			Tasks.HypotesisTest(sample, model, new List<string> { Resources.NameKolmogorovStatistic }, 0.05, HypotesisTestParameters.Approximation, informer);
+			Assert.True(report.Any(l => l.Contains(Resources.HypothesisNotRejected)), string.Join("\n", report));
 		}
 	}
 }

@@ -336,6 +336,8 @@ namespace Brarevan.Core
                     }
                 }
             }
+            // The caller evaluates its own statistic with rv afterwards, so the source fit is put back.
+            rv.ApplyParameters(parameters);
 
             if (censoredPercent != null)
             {

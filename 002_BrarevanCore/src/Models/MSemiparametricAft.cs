@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Brarevan.Optimization;
 using Brarevan.LinearAlgebra;
 using Brarevan.SpecialFunctionsWrapper;
@@ -6,12 +7,16 @@ using Brarevan.Core.SpecialVariates;
 using Brarevan.Core.CovariateFunctions;
 using Brarevan.Core.ContinuousVariates;
 using Brarevan.Core.NonparametricMethods;
+using Brarevan.Core.Attributes;
+using Brarevan.RandomGeneratorWrapper;
 
 namespace Brarevan.Core.Models
 {
     /// <summary>
     /// Класс полупараметрических моделей ускоренной наработки
     /// </summary>
+    [StatsObject("NameSemiparamtricAft", "Images/Models/MSemiparametricAft.gif")]
+    [CovariateFunctions("NameLogLinWithoutFreeTerm")]
     public sealed class MSemiparametricAft : SemiparametricModel
     {
         /// <summary>
@@ -107,9 +112,9 @@ namespace Brarevan.Core.Models
                                 resOfDerivatives[k] += Model.Plan.Groups[obs.GroupNumber].Stresses[0].X[k] - gamma2[k];
                             }
                     }
-                // Square() is treated as the sum of squares, so the result is the length of the
-                // score vector.
-                return Math.Sqrt(resOfDerivatives.Square());
+                // Square() is treated as the sum of squares, so the result is minus the length of
+                // the score vector: every estimation maximises it, which drives the score to zero.
+                return -Math.Sqrt(resOfDerivatives.Square());
             }
         }
 
@@ -197,13 +202,28 @@ namespace Brarevan.Core.Models
             }
             return residual;
         }
+        /// <summary>
+        /// One simulated value for each observation of the sample, in its group, drawn by
+        /// inverting the estimated survival function.
+        /// </summary>
         public override Sample<ObservationWithCovariate> CreateSample()
         {
-            throw new NotImplementedException();
+            var result = new Sample<ObservationWithCovariate>();
+            foreach (ObservationWithCovariate obs in Sample)
+                result.AddObservation(new ObservationWithCovariate(SInv(Generator.Rnd(), obs.Stresses[0]), Plan, obs.GroupNumber));
+            return result;
         }
+
+        /// <summary>
+        /// countObs[g] simulated values in group g of the plan, in group order.
+        /// </summary>
         public override Sample<ObservationWithCovariate> CreateSample(int[] countObs)
         {
-            throw new NotImplementedException();
+            var result = new Sample<ObservationWithCovariate>();
+            for (int g = 0; g < Plan.GroupsNumber; g++)
+                for (int i = 0; i < countObs[g]; i++)
+                    result.AddObservation(new ObservationWithCovariate(SInv(Generator.Rnd(), Plan.Groups[g].Stresses[0]), Plan, g));
+            return result;
         }
 
         /// <summary>
@@ -304,12 +324,30 @@ namespace Brarevan.Core.Models
 
         public override double H(ObservationWithCovariate obs)
         {
-            throw new NotImplementedException();
+            return -Math.Log(S(obs));
         }
 
+        /// <summary>
+        /// Under constant load the time t at which S(t) = alpha: the product-limit estimate of the
+        /// modified times T/F(X) falls to alpha at some modified time u, and t = u·F(X).
+        /// </summary>
         public override double SInv(double alpha, Covariate covariate)
         {
-            throw new NotImplementedException();
+            Vector beta = ParametersToVector();
+            var modified = Sample.Select(o => new { U = o.Value / CovariateFunction.F(o.Stresses[0].X, beta), o.Type })
+                .OrderBy(o => o.U).ToList();
+            double s = 1, u = modified[modified.Count - 1].U;
+            for (int i = 0; i < modified.Count; i++)
+            {
+                if (modified[i].Type != ObservationType.Complete) continue;
+                s *= 1.0 - 1.0 / (modified.Count - i);
+                if (s <= alpha)
+                {
+                    u = modified[i].U;
+                    break;
+                }
+            }
+            return u * CovariateFunction.F(covariate.X, beta);
         }
 
         public override RVContinuous ResidualsLimitingDistribution()

@@ -90,8 +90,9 @@ namespace Brarevan.Core.TestStatistics
                     SampleOperations.GroupingEquiprobable(Sample, K, rvariate, z);
                     break;
             }
-
-
+            // Beyond the largest observation nothing is at risk and the compensator of the
+            // Nelson-Aalen estimate stops, so the boundaries are cut there.
+            for (int i = 0; i <= K; i++) z[i] = Math.Min(z[i], Sample[Sample.Size - 1].Value);
 
             Vector v = new Vector(K);
             for (int i = 0; i < K; i++)
@@ -112,12 +113,12 @@ namespace Brarevan.Core.TestStatistics
 
             double[] Zi = new double[K];
 
-            // Z_i scales the gap between the Nelson-Aalen estimate and the model cumulative hazard
-            // H by sqrt(v_i); the first term uses only the left boundary.
-            Zi[0] = Math.Sqrt(v[0]) * (na.NonParametricEstimation(z[0]) - rvariate.H(z[0]));
-            for (int i = 1; i < K; i++)
+            // Z_i scales the gap between the increments of the Nelson-Aalen estimate and of the model
+            // cumulative hazard H over the interval (z[i], z[i+1]] by sqrt(n).
+            double n = Sample.Size;
+            for (int i = 0; i < K; i++)
             {
-                Zi[i] = Math.Sqrt(v[i]) * ((na.NonParametricEstimation(z[i]) - rvariate.H(z[i])) - (na.NonParametricEstimation(z[i - 1]) - rvariate.H(z[i - 1])));
+                Zi[i] = Math.Sqrt(n) * ((na.NonParametricEstimation(z[i + 1]) - rvariate.H(z[i + 1])) - (na.NonParametricEstimation(z[i]) - rvariate.H(z[i])));
             }
 
             double[] D = new double[K];
@@ -128,9 +129,9 @@ namespace Brarevan.Core.TestStatistics
                 {
                     if (Sample[ind].Type == ObservationType.Complete)
                     {
-                        // For each complete observation, with r being its rank inside the
-                        // interval, v/(v-r)^2 is added; with v = 3 the terms are 1/3, 3/4 and 3.
-                        D[i] += v[i] / Math.Pow(v[i] - r, 2);
+                        // n - ind observations are at risk at the sorted observation ind, so D_i
+                        // is n times the variance estimate of the Nelson-Aalen increment.
+                        D[i] += n / Math.Pow(n - ind, 2);
                     }
                     ind++;
                 }
@@ -149,7 +150,7 @@ namespace Brarevan.Core.TestStatistics
             // With no estimated parameter the quadratic form below is empty, and T is the sum of
             // Z_i^2/D_i alone.
             if (numberEstParam == 0)
-                return Zi.Select((zi, i) => zi * zi / D[i]).Sum();
+                return Zi.Select((zi, i) => D[i] > 0 ? zi * zi / D[i] : 0).Sum();
 
             ind = 0;
             for (int i = 0; i < K; i++)
@@ -171,8 +172,8 @@ namespace Brarevan.Core.TestStatistics
                             if (rvariate.Parameters[(ParameterType)j].IsEstimated)
                             {
                                 // The bracket is the score term f'/f plus F'/(1-F) for parameter
-                                // j, weighted by 1/(v_i - r).
-                                DG[i][buf] += (1 / rvariate.f(t) * rvariate.df((ParameterType)j, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)j, t)) * 1 / (v[i] - r);
+                                // j, weighted by 1/(n - ind), the inverse of the risk set size.
+                                DG[i][buf] += (1 / rvariate.f(t) * rvariate.df((ParameterType)j, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)j, t)) * 1 / (n - ind);
                                 buf++;
                             }
                         }
@@ -207,7 +208,7 @@ namespace Brarevan.Core.TestStatistics
                             {
                                 if (rvariate.Parameters[(ParameterType)l].IsEstimated)
                                 {
-                                    B[buf1, buf2] += (1 / rvariate.f(t) * rvariate.df((ParameterType)l, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)l, t)) * temp / v[i];
+                                    B[buf1, buf2] += (1 / rvariate.f(t) * rvariate.df((ParameterType)l, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)l, t)) * temp / n;
                                     buf2++;
                                 }
                             }
@@ -221,12 +222,13 @@ namespace Brarevan.Core.TestStatistics
 
             for (int i = 0; i < K; i++)
             {
-                // & is taken as the outer product, so this adds G_i G_i^T / D_i; an interval with
-                // D_i = 0 divides by zero.
-                BigDW += DG[i] & (DG[i] * (1 / D[i]));
+                // & is taken as the outer product, so this adds G_i G_i^T / D_i; an interval
+                // without complete observations (D_i = 0) carries no information and is skipped.
+                if (D[i] > 0) BigDW += DG[i] & (DG[i] * (1 / D[i]));
             }
             
-            BigDW -= B;
+            // The information B less the sum above: the covariance of the score part is positive.
+            BigDW = B - BigDW;
             
             // Inverted in place; a singular matrix gives no usable result.
             BigDW.Inverse(BigDW);
@@ -238,6 +240,7 @@ namespace Brarevan.Core.TestStatistics
 
             for (int i = 0; i < K; i++)
             {
+                if (D[i] == 0) continue;
                 sum1 += (Math.Pow(Zi[i], 2) / D[i]);
                 buf3 += Zi[i] / D[i] * DG[i];
             }
