@@ -228,7 +228,8 @@ namespace Brarevan.Core
 
 		private static void InitializeTestStatistics()
 		{
-			_testStatistics = new Dictionary<string, Type>();
+			// Filled before it is published, so a caller on another thread never sees it half built.
+			var testStatistics = new Dictionary<string, Type>();
 
 			var assembly = Assembly.GetExecutingAssembly();
 			var exportedTypes = assembly.GetExportedTypes();
@@ -241,10 +242,11 @@ namespace Brarevan.Core
 
 					if (info != null && !string.IsNullOrEmpty(info.Name))
 					{
-						_testStatistics.Add(info.Name, type);
+						testStatistics.Add(info.Name, type);
 					}
 				}
 			}
+			_testStatistics = testStatistics;
 		}
 
 		[CanBeNull]

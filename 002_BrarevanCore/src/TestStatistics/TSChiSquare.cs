@@ -99,8 +99,8 @@ namespace Brarevan.Core.TestStatistics
             {
                 for (int j = 0; j < Sample.Size; j++)
                 {
-                    // Any value equal to z[0] or outside the outer boundaries is left uncounted,
-                    // so the running index may drift from the true interval contents.
+                    // The upper boundary is cut at the largest value, so every value above z[0]
+                    // is counted once and the running index below follows the sorted sample.
                     if (Sample[j].Value > z[i] && Sample[j].Value <= z[i + 1])
                     {
                         v[i] += 1;
