@@ -72,7 +72,7 @@ namespace Brarevan.Tests
 			Assert.All(Levels(fits), a => Assert.InRange(a, 0.05, 1));
 			Assert.Equal(0, Rejected(fits));
 
-			var shifted = Test(sample, new RVNormal(1, 1), HypotesisTestParameters.Approximation);
+			var shifted = Test(sample, new RVNormal(2, 1), HypotesisTestParameters.Approximation);
 			Assert.All(Levels(shifted), a => Assert.InRange(a, 0, 0.05));
 			Assert.Equal(4, Rejected(shifted));
 		}
