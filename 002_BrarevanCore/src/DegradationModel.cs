@@ -364,8 +364,9 @@ namespace Brarevan.Core
             TrendParameters = new Parameter[parametersCount];
             for (int i = 0; i < parametersCount; ++i)
             {
-                // Each trend parameter starts at 0 with an empty name.
-                TrendParameters[i] = new Parameter(0, "");
+                // Each trend parameter starts at 1 with an empty name: at 0 the trend, and so the
+                // scale of the increments, would be zero and the likelihood undefined.
+                TrendParameters[i] = new Parameter(1, "");
             }
 
             this.TFunction = trendFunction;
