@@ -1,7 +1,10 @@
 using System;
+using Brarevan.Core.Attributes;
+using Brarevan.Core.Properties;
 
 namespace Brarevan.Core.CovariateFunctions
 {
+    [StatsObject("NameLogWithoutFreeTermExtended")]
     public sealed class CFLogWithoutFreeTermExtended : ICovariateFunction
     {
         #region ICovariateFunction Members
@@ -14,7 +17,7 @@ namespace Brarevan.Core.CovariateFunctions
         #endregion
         public string Name
         {
-            get { return ""; }
+            get { return Resources.NameLogWithoutFreeTermExtended; }
         }
         #region Properties
 
