@@ -155,14 +155,15 @@ namespace Brarevan.Optimization
                 vxprev = vxcur;
                 ai *= 2;
                 xcur = x0 + ai;
+                // An open bound is not admissible, so the interval then ends halfway to it.
                 if (xcur > b)
                 {
-                    Interval = new Interval(xprev, b);
+                    Interval = new Interval(xprev, Function.Variables[VariableIndex].IsCorrect(b) ? b : 0.5 * (x0 + b));
                     return;
                 }
                 if (xcur < a)
                 {
-                    Interval = new Interval(a, xprev);
+                    Interval = new Interval(Function.Variables[VariableIndex].IsCorrect(a) ? a : 0.5 * (x0 + a), xprev);
                     return;
                 }
                 vxcur = UnivariateFunction(xcur);
