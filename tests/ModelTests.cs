@@ -65,7 +65,7 @@ namespace Brarevan.Tests
 			Assert.InRange(model.RegressParameters[0].Value, 0.7, 1.3);
 			Assert.InRange(model.RVParameters[ParameterType.Scale].Value, 1.4, 2.8);
 
-			Tasks.CalculateConfidenceIntervals(model, 0.95, informer);
+			Tasks.CalculateConfidenceIntervals(model, 0.05, informer);
 			var ci = model.RegressParameters[0].ConfidenceInterval;
 			Assert.True(ci.IsContain(model.RegressParameters[0].Value) && ci.B - ci.A > 0.05, ci + string.Join("\n", report));
 			Tasks.ParametersHypothesisTest(model, new List<string> { Constants.NameLikelihoodRatio, Constants.NameWald, Constants.NameWaldEveryParameter }, 0.05, informer);

@@ -1537,13 +1537,14 @@ namespace Brarevan.Core
             Vector prevRv = model.ParametersToVector();
             ConfidenceInterval ci;
 
+            // The intervals take the confidence level, 1 - alpha.
             switch (Settings.Default.ConfidenceIntervalMethod)
             {
                 case ConfidenceIntervalMethod.LikelihoodRatio:
-                    ci = new ConfidenceIntervals.CILikelihoodRatio(model, alpha);
+                    ci = new ConfidenceIntervals.CILikelihoodRatio(model, 1 - alpha);
                     break;
                 case ConfidenceIntervalMethod.Wald:
-                    ci = new ConfidenceIntervals.CIWald(model, alpha);
+                    ci = new ConfidenceIntervals.CIWald(model, 1 - alpha);
                     break;
                 default:
                     throw new ArgumentException("Неизвестный метод вычисления доверительных интервалов.");

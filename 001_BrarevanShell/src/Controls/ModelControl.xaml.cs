@@ -128,7 +128,7 @@ namespace Brarevan.Shell.Controls
 			new LongOperationDialog(Properties.Resources.ParametersEstimationTitle, informer).StartOperation(() =>
 			{
 				Tasks.Estimation(choice.Item1, model, null, informer);
-				Tasks.CalculateConfidenceIntervals(model, 0.95, informer);
+				Tasks.CalculateConfidenceIntervals(model, 0.05, informer);
 				Tasks.CalculateWaldStatistic(model, informer);
 				return null;
 			});
