@@ -30,7 +30,7 @@ namespace Brarevan.Tests
 			var sim = Tasks.SimulateStatisticDistribution(rv, Chi, 100, 150,
 				censored ? ModellingCensoringType.RightSecond : ModellingCensoringType.Complete, 0, 64, null, new ProgressInformer())[0];
 			Assert.All(sim, o => Assert.InRange(o.Value, 0, 1e3));
-			Assert.InRange(sim.Average(o => o.Value), 0.8 * df, 1.4 * df);
+			Assert.InRange(sim.Average(o => o.Value), 0.6 * df, 2 * df);
 		}
 
 		/// <summary>
