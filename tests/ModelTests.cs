@@ -9,6 +9,7 @@ using Brarevan.Core.CovariateFunctions;
 using Brarevan.Core.Models;
 using Brarevan.Core.Properties;
 using Brarevan.LinearAlgebra;
+using Brarevan.RandomGeneratorWrapper;
 using Xunit;
 
 namespace Brarevan.Tests
@@ -181,15 +182,21 @@ namespace Brarevan.Tests
 		[Fact]
 		public void SemiparametricAftIsEstimatedSimulatedAndTested()
 		{
+			// The generator's state is shared by the process: restart it so the sample does not
+			// depend on the tests run before.
+			Generator.Type = GeneratorType.Framework;
+			Generator.Type = GeneratorType.Well512;
 			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
 			var truth = StatsFactory.CreateModel(Resources.NameAft, Seed(0.5, 1, 2), cf, new RVGamma(0, 1, 2), 1);
 			truth.RegressParameters[0].Value = 1;
-			var sample = Simulate(truth, 20);
+			var sample = Simulate(truth, 30);
 
 			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricAft, sample, cf, 1);
 			Assert.IsType<MSemiparametricAft>(model);
 			Tasks.Estimation(sample, model, null, new ProgressInformer());
 			Assert.InRange(model.RegressParameters[0].Value, 0.7, 1.3);
+			// Every observation is in its own risk set, so the score is defined for every β.
+			Assert.All(Enumerable.Range(-12, 33), k => Assert.False(double.IsNaN(model.LikelihoodFunction.Function(new Vector(new[] { k * 0.25 })))));
 
 			var simulated = SampleOperations.CreateSample(model, new[] { 200, 200, 200 });
 			Assert.Equal(600, simulated.Size);

@@ -93,7 +93,7 @@ namespace Brarevan.Core.Models
                         int d = 0;
                         foreach (ObservationWithCovariate obs_k in Model.Sample)
                         {
-                            double x = Math.Log(obs_k.Value) - Math.Log(Model.CovariateFunction.F(Model.Plan.Groups[obs_k.GroupNumber].Stresses[0].X, beta));
+                            double x = Math.Log(obs_k.Value / Model.CovariateFunction.F(Model.Plan.Groups[obs_k.GroupNumber].Stresses[0].X, beta));
                             // Comparing on the log scale is the same as comparing obs_k.Value / F
                             // against u when F is positive.
                             if (x >= Math.Log(u))
@@ -103,8 +103,8 @@ namespace Brarevan.Core.Models
                                     gamma2[k] += Model.Plan.Groups[obs_k.GroupNumber].Stresses[0].X[k];
                             }
                         }
-                        // Here d is at least 1 when the observation compares to itself as at risk,
-                        // which holds because x equals log(u) for it.
+                        // d is at least 1: x is computed as log(u) is, so the observation is in its
+                        // own risk set (log a - log b may differ from log(a/b) and leave d at 0).
                         for (int k = 0; k < gamma_length; k++) gamma2[k] = gamma2[k] / d;
                         for (int k = 0; k < gamma_length; k++)
                             if (obs.Type == ObservationType.Complete)

@@ -53,8 +53,16 @@ namespace Brarevan.Optimization.Methods
 
                 optimization.Eps = Eps;
                 optimization.X0 = x;
+                var previous = new Vector(x);
                 x = optimization.Optimize();
                 y = Function.F(x);
+                // A search that ends beside a jump of a step function may return a higher point;
+                // the descent keeps the lower one.
+                if (y > e)
+                {
+                    x = previous;
+                    y = e;
+                }
 
                 CurrentX = x;
                 CurrentEps = RelativeError(e, y);
