@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Brarevan.Optimization;
 using Brarevan.LinearAlgebra;
@@ -28,6 +29,17 @@ namespace Brarevan.Core.Models
             public MSemiparametricAft Model;
 
             public override double Function(Vector beta)
+            {
+                // Square() is treated as the sum of squares, so the result is minus the length of
+                // the score vector: every estimation maximises it, which drives the score to zero.
+                return -Math.Sqrt(Score(beta, null).Square());
+            }
+
+            /// <summary>
+            /// The score vector at beta; each complete observation's term is also added to terms
+            /// when it is given.
+            /// </summary>
+            public Vector Score(Vector beta, List<Vector> terms)
             {
                 // Covariate length is taken from the first stress of the first group; every stress
                 // in the plan is assumed to have the same vector size.
@@ -82,6 +94,8 @@ namespace Brarevan.Core.Models
                             {
                                 resOfDerivatives[k] += Model.Plan.Groups[obs.GroupNumber].Stresses[i].X[k] - gamma2[k];
                             }
+                        if (terms != null && obs.Type == ObservationType.Complete)
+                            terms.Add(Model.Plan.Groups[obs.GroupNumber].Stresses[i].X - gamma2);
                     }
                 else//постоянная нагрузка
                     foreach (ObservationWithCovariate obs in Model.Sample)
@@ -111,10 +125,10 @@ namespace Brarevan.Core.Models
                             {
                                 resOfDerivatives[k] += Model.Plan.Groups[obs.GroupNumber].Stresses[0].X[k] - gamma2[k];
                             }
+                        if (terms != null && obs.Type == ObservationType.Complete)
+                            terms.Add(Model.Plan.Groups[obs.GroupNumber].Stresses[0].X - gamma2);
                     }
-                // Square() is treated as the sum of squares, so the result is minus the length of
-                // the score vector: every estimation maximises it, which drives the score to zero.
-                return -Math.Sqrt(resOfDerivatives.Square());
+                return resOfDerivatives;
             }
         }
 
@@ -317,9 +331,32 @@ namespace Brarevan.Core.Models
             return sum_statistic;
         }
 
+        /// <summary>
+        /// Information of the estimating equation U(β) = 0: AᵀV⁻¹A, with A the Jacobian of the score
+        /// by central differences and V the sum of the outer products of its terms, so that its
+        /// inverse is the sandwich covariance A⁻¹VA⁻ᵀ of the estimate. The score is a step function
+        /// of β, so the step is of the order of the estimate's spread, 1/√n.
+        /// </summary>
         public override Matrix FisherMatrix()
         {
-            throw new NotImplementedException();
+            var score = (SemiparametricAftLikelihoodFunction)LikelihoodFunction;
+            Vector p = ParametersToVector();
+            double h = 1 / Math.Sqrt(Sample.Size);
+            Matrix a = new Matrix(p.Size, p.Size), v = new Matrix(p.Size, p.Size);
+            var terms = new List<Vector>();
+            score.Score(p, terms);
+            foreach (Vector t in terms)
+                v = v + (t & t);
+            for (int j = 0; j < p.Size; j++)
+            {
+                Vector q1 = new Vector(p), q2 = new Vector(p);
+                q1[j] += h;
+                q2[j] -= h;
+                Vector d = (score.Score(q1, null) - score.Score(q2, null)) * (0.5 / h);
+                for (int i = 0; i < p.Size; i++)
+                    a[i, j] = d[i];
+            }
+            return a.Transposed() * v.Inverted() * a;
         }
 
         public override double H(ObservationWithCovariate obs)

@@ -1,0 +1,64 @@
+using Brarevan.Core;
+using Brarevan.Core.ContinuousVariates;
+using Brarevan.Core.Models;
+using Brarevan.Core.Properties;
+using Brarevan.LinearAlgebra;
+using Brarevan.RandomGeneratorWrapper;
+using Xunit;
+
+namespace Brarevan.Tests
+{
+	public class SemiparametricAftWaldTests
+	{
+		/// <summary>A sample of the parametric AFT model with β = 1 on covariates 0.5, 1, 2, n a group.</summary>
+		private static Sample<ObservationWithCovariate> Simulate(int n)
+		{
+			var plan = new PlanExperiment();
+			foreach (var x in new[] { 0.5, 1, 2 })
+			{
+				var g = new GroupPlan();
+				g.AddStress(new Covariate(0, new Vector(new[] { x })));
+				plan.Groups.Add(g);
+			}
+			var seed = new Sample<ObservationWithCovariate>();
+			for (var i = 0; i < 3; i++)
+				seed.AddObservation(new ObservationWithCovariate(1, plan, i));
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var truth = StatsFactory.CreateModel(Resources.NameAft, seed, cf, new RVGamma(0, 1, 2), 1);
+			truth.RegressParameters[0].Value = 1;
+			var sample = SampleOperations.CreateSample(truth, new[] { n, n, n });
+			sample.Name = "sim";
+			return sample;
+		}
+
+		[Fact]
+		public void WaldIntervalOfSemiparametricAftCoversTheTruth()
+		{
+			// The generator's state is shared by the process: restart it so the samples do not
+			// depend on the tests run before.
+			Generator.Type = GeneratorType.Framework;
+			Generator.Type = GeneratorType.Well512;
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var sample = Simulate(30);
+			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricAft, sample, cf, 1);
+			Tasks.Estimation(sample, model, null, new ProgressInformer());
+
+			var method = Settings.Default.ConfidenceIntervalMethod;
+			Settings.Default.ConfidenceIntervalMethod = ConfidenceIntervalMethod.Wald;
+			try
+			{
+				Tasks.CalculateConfidenceIntervals(model, 0.05, new ProgressInformer());
+			}
+			finally
+			{
+				Settings.Default.ConfidenceIntervalMethod = method;
+			}
+			var ci = model.RegressParameters[0].ConfidenceInterval;
+			Assert.InRange(1.0, ci.A, ci.B);
+
+			// Over 100 such samples the estimate spreads with sd 0.11 and 96 of these intervals
+			// cover 1, so the half-width is near 1.96·0.11.
+			Assert.InRange((ci.B - ci.A) / 2, 0.12, 0.32);
+		}
+	}
+}
