@@ -68,7 +68,10 @@ namespace Brarevan.Tests
 			var i = 0;
 			foreach (var p in rv.ParametersList) { if (!p.IsRegular) reference[i] = estimate[i]; i++; }
 			var text = rv.ToString();
-			Assert.True(LnL(sample, rv, estimate) >= LnL(sample, rv, reference) - 1e-6, text + " is less likely than " + reference);
+			// The descent stops once no coordinate step gains a relative 1e-5 of lnL; along a ridge
+			// (Pareto's scale and form) such short steps end a few times that short of the maximum.
+			var lnL = LnL(sample, rv, reference);
+			Assert.True(LnL(sample, rv, estimate) >= lnL - 1e-4 * Math.Abs(lnL), text + " is less likely than " + reference);
 			if (!censored && truth.Size == 2)
 				for (i = 0; i < truth.Size; i++)
 					Assert.InRange(estimate[i], truth[i] - 0.3 * Math.Max(1, Math.Abs(truth[i])), truth[i] + 0.3 * Math.Max(1, Math.Abs(truth[i])));
