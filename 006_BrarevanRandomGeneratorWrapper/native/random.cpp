@@ -1,18 +1,25 @@
 // random.dll: the uniform generators behind Brarevan.RandomGeneratorWrapper.Generator.
 // rnd() returns a double strictly inside (0, 1); ChangeGenerator selects the kind, restarts it from
 // its fixed seed and returns the previous kind. Calls are serialised by the C# side (a lock).
-// The C-linkage exports at the end are the targets of the <dllentry> lines of
+// Under MSVC the two functions are exported with the decorated names the wrapper declares; elsewhere
+// the C-linkage exports at the end are the targets of the <dllentry> lines of
 // Brarevan.RandomGeneratorWrapper.dll.config (ELF cannot carry the MSVC-decorated names).
 #include <cmath>
 #include <cstdint>
+
+#ifdef _MSC_VER
+#define RG_API __declspec(dllexport)
+#else
+#define RG_API
+#endif
 
 namespace RandomGenerator
 {
 	/// Values equal to C# GeneratorType (Framework is handled by the C# side).
 	enum UniformType : int { Framework = 0, Standart, Fraction, BasedOnPi, Well512, Well1024, Well19937, Well44497 };
 
-	UniformType ChangeGenerator(UniformType type);
-	double rnd();
+	RG_API UniformType ChangeGenerator(UniformType type);
+	RG_API double rnd();
 
 	namespace
 	{
