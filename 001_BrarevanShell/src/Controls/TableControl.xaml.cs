@@ -215,7 +215,7 @@ namespace Brarevan.Shell.Controls
             var arrayStatus = ObservationTypeSelector.Items;
 
             // Matches either the selector's item text or the digit. Any other text stays
-            // Untracked: "0" gives Untracked, "1" gives Tracked, "x" gives Untracked.
+            // RightCensored: "0" gives RightCensored, "1" gives Complete, "x" gives RightCensored.
             if (statusData == arrayStatus[0] || statusData == "0")
             {
                 type = ObservationType.RightCensored;
@@ -476,7 +476,7 @@ namespace Brarevan.Shell.Controls
             {
                 if (itemCell.Column is DataGridComboBoxColumn)
                 {
-                    // Key 1 stores Untracked and key 0 stores Tracked. The row is found by its
+                    // Key 1 stores RightCensored and key 0 stores Complete. The row is found by its
                     // position in Items.
                     if ((e.Key == Key.D1 || e.Key == Key.NumPad1))
                     {
