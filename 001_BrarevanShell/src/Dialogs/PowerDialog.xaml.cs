@@ -18,6 +18,8 @@ namespace Brarevan.Shell.Dialogs
         {
             InitializeComponent();
             Owner = Application.Current.MainWindow;
+            // The samples of the project without covariates, the items the OK casts expect.
+            cbSamplesH0.ItemsSource = cbSamplesH1.ItemsSource = System.Linq.Enumerable.ToList(Project.Instance.SamplesWithoutCovariate);
         }
 
         #region События управления
