@@ -272,8 +272,7 @@ namespace Brarevan.Core.Models
         /// </summary>
         public override Sample<ObservationWithCovariate> CensoredToCompleteRandom()
         {
-            // Only right-censored observations produce output; complete ones are not copied into
-            // the returned sample.
+            // Right-censored observations are replaced by draws; the others are copied unchanged.
             Sample<ObservationWithCovariate> completeSample = new Sample<ObservationWithCovariate>();
             Vector beta = RegressParametersToVector();
             double u, temp;
@@ -299,6 +298,8 @@ namespace Brarevan.Core.Models
                     temp += Plan.Groups[obs.GroupNumber].Stresses[obs.StressNumber].Value;
                     completeSample.AddObservation(new ObservationWithCovariate(temp, Plan, obs.GroupNumber));
                 }
+                else
+                    completeSample.AddObservation(new ObservationWithCovariate(obs.Value, Plan, obs.GroupNumber));
             }
             return completeSample;
         }
