@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Brarevan.Core;
@@ -45,7 +46,8 @@ namespace Brarevan.Shell.WizardForSampleWithCovariate
             var parameters = rbApproximation.IsChecked == true ? HypotesisTestParameters.Approximation : HypotesisTestParameters.Modelling;
             var alpha = txtAlpha.Value;
             if (model != null && names.Count != 0)
-                WizardPages.Run(_sample.ProjectItem, PageName, informer => Tasks.HypotesisTest(_sample.Sample, model, names, alpha, parameters, informer));
+                WizardPages.Run(_sample.ProjectItem, PageName, informer => Tasks.HypotesisTest(_sample.Sample, model, names, alpha, parameters, informer,
+                    StatsFactory.GetFailureDistributions().Select(a => a.Name).ToList()));
         }
 
         private void Parameters_Click(object sender, RoutedEventArgs e)
