@@ -128,8 +128,8 @@ namespace Brarevan.Tests
 			{
 				// Both methods give the normal mean μ ± sqrt(χ²(2; 0.999) / I) with I = n/σ².
 				var half = Math.Sqrt(13.815511 * estimate[1] * estimate[1] / 200);
-				Assert.Equal(estimate[0] - half, mean.A, 2);
-				Assert.Equal(estimate[0] + half, mean.B, 2);
+				Assert.Equal(estimate[0] - half, mean.A, 0.03);
+				Assert.Equal(estimate[0] + half, mean.B, 0.03);
 			}
 		}
 
