@@ -92,6 +92,11 @@ namespace Brarevan.Tests
 			Tasks.Estimation(sample, model, null, informer);
 			Assert.InRange(model.RegressParameters[0].Value, 0.2, 0.8);
 			Assert.InRange(model.RegressParameters[1].Value, 0.75, 1.25);
+
+			// The randomisation for the approximate test completes each censored time past itself.
+			sample.CensoringFirstType(1.0);
+			var completed = model.CensoredToCompleteRandom();
+			Assert.All(sample.Select((o, i) => completed[i].Value - o.Value), d => Assert.True(d >= 0));
 		}
 
 		[Fact]

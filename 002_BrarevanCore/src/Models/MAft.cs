@@ -281,7 +281,8 @@ namespace Brarevan.Core.Models
             {
                 if (obs.Type == ObservationType.RightCensored)
                 {
-                    // Scaling by S(obs) keeps u in [0, S(obs)).
+                    // Scaling by S(obs) keeps u in [0, S(obs)), so the time where the survival
+                    // falls to u lies past the censoring time.
                     u = Generator.Rnd() * S(obs);
                     temp = 0;
                     for (k = 0; k < obs.StressNumber; ++k)
@@ -290,7 +291,7 @@ namespace Brarevan.Core.Models
                                  CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta));
                     }
                     //Учтем диапазон испытаний < t
-                    temp += Rvariate.FInv(u);
+                    temp += Rvariate.SInv(u);
                     // Step boundaries and covariates come from the plan group of the observation,
                     // not from the observation itself.
                     temp *= CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[obs.StressNumber].X, beta);
