@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Brarevan.Core;
+using Brarevan.RandomGeneratorWrapper;
 using Brarevan.Core.ContinuousVariates;
 using Brarevan.Core.Properties;
 using Brarevan.Core.TestStatistics;
@@ -10,7 +11,7 @@ using Xunit;
 
 namespace Brarevan.Tests
 {
-	public class ChiSquareTests
+	public class ChiSquareTests : RestartedGenerator
 	{
 		private static readonly List<string> Chi = new List<string> { Resources.NameChiSquareStatistic };
 

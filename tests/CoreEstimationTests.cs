@@ -9,7 +9,7 @@ using Xunit;
 namespace Brarevan.Tests
 {
 	[Collection("Generator")]
-	public class CoreEstimationTests
+	public class CoreEstimationTests : RestartedGenerator
 	{
 		static Sample<Observation> Censored(params double[] values)
 		{

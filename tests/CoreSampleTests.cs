@@ -11,7 +11,7 @@ using CoreConvert = Brarevan.Core.Convert;
 
 namespace Brarevan.Tests
 {
-	public class CoreSampleTests
+	public class CoreSampleTests : RestartedGenerator
 	{
 		public static IEnumerable<object[]> Laws()
 		{

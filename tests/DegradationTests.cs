@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Brarevan.Tests
 {
-	public class DegradationTests
+	public class DegradationTests : RestartedGenerator
 	{
 		/// <summary>
 		/// The model draws 40 paths of increments ΔZ = (α0 + α1·Δt)·Z, Z ~ Gamma(scale 1, form 3),

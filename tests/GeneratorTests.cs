@@ -5,6 +5,19 @@ using Xunit;
 
 namespace Brarevan.Tests
 {
+	/// <summary>
+	/// Each test of a class derived from this restarts the generator's sequence (the state is
+	/// process-wide), so its samples do not depend on the tests run before it.
+	/// </summary>
+	public abstract class RestartedGenerator
+	{
+		protected RestartedGenerator()
+		{
+			Generator.Type = GeneratorType.Framework;
+			Generator.Type = GeneratorType.Well512;
+		}
+	}
+
 	/// <summary>The generator's state is process-wide, so these tests run alone.</summary>
 	[CollectionDefinition("Generator", DisableParallelization = true)]
 	[Collection("Generator")]

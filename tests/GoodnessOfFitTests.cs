@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Brarevan.Tests
 {
-	public class GoodnessOfFitTests
+	public class GoodnessOfFitTests : RestartedGenerator
 	{
 		private static readonly List<string> Names = new List<string>
 			{ Resources.NameKolmogorovStatistic, Resources.NameOmegaSmall, Resources.NameOmegaBig, Resources.NameChiSquareStatistic };

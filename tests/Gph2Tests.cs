@@ -7,15 +7,11 @@ using Xunit;
 
 namespace Brarevan.Tests
 {
-	public class Gph2Tests
+	public class Gph2Tests : RestartedGenerator
 	{
 		[Fact]
 		public void Gph2ModelIsSimulatedAndEstimated()
 		{
-			// The generator's state is shared by the process: restart it so the sample does not
-			// depend on the tests run before (about one sample in ten has its MLE outside the range).
-			Generator.Type = GeneratorType.Framework;
-			Generator.Type = GeneratorType.Well512;
 			// Groups x = 0.25 and 1 (largest component 1, so estimation's norming changes nothing);
 			// the truth's baseline is the estimate on an even seed of 40 times.
 			var plan = new PlanExperiment();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brarevan.Core;
+using Brarevan.RandomGeneratorWrapper;
 using Brarevan.Core.ContinuousVariates;
 using Brarevan.Core.Properties;
 using Brarevan.Core.TestStatistics;
@@ -17,7 +18,7 @@ namespace Brarevan.Tests
 	/// Estimation, identification, confidence intervals, parameter tests, prognosis and the
 	/// simulation of estimates for a law, through Tasks as the Shell calls them.
 	/// </summary>
-	public class LawEstimationTests
+	public class LawEstimationTests : RestartedGenerator
 	{
 		public static IEnumerable<object[]> LawsCensored()
 		{

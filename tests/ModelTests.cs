@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Brarevan.Tests
 {
-	public class ModelTests
+	public class ModelTests : RestartedGenerator
 	{
 		/// <summary>A plan of one group per covariate value, and a sample of one observation a group.</summary>
 		private static Sample<ObservationWithCovariate> Seed(params double[] xs)
@@ -187,10 +187,6 @@ namespace Brarevan.Tests
 		[Fact]
 		public void SemiparametricAftIsEstimatedSimulatedAndTested()
 		{
-			// The generator's state is shared by the process: restart it so the sample does not
-			// depend on the tests run before.
-			Generator.Type = GeneratorType.Framework;
-			Generator.Type = GeneratorType.Well512;
 			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
 			var truth = StatsFactory.CreateModel(Resources.NameAft, Seed(0.5, 1, 2), cf, new RVGamma(0, 1, 2), 1);
 			truth.RegressParameters[0].Value = 1;

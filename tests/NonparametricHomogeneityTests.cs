@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brarevan.Core;
+using Brarevan.RandomGeneratorWrapper;
 using Brarevan.Core.ContinuousVariates;
 using Brarevan.Core.NonparametricMethods;
 using Brarevan.Core.Properties;
@@ -9,7 +10,7 @@ using Xunit;
 
 namespace Brarevan.Tests
 {
-	public class NonparametricHomogeneityTests
+	public class NonparametricHomogeneityTests : RestartedGenerator
 	{
 		/// <summary>The law's quantiles at (i - shift)/n: a sample of that law with no randomness.</summary>
 		private static Sample<Observation> Quantiles(RVContinuous rv, int n, double shift = 0.5)

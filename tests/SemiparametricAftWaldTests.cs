@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Brarevan.Tests
 {
-	public class SemiparametricAftWaldTests
+	public class SemiparametricAftWaldTests : RestartedGenerator
 	{
 		/// <summary>A sample of the parametric AFT model with β = 1 on covariates 0.5, 1, 2, n a group.</summary>
 		private static Sample<ObservationWithCovariate> Simulate(int n)
@@ -34,10 +34,6 @@ namespace Brarevan.Tests
 		[Fact]
 		public void WaldIntervalOfSemiparametricAftCoversTheTruth()
 		{
-			// The generator's state is shared by the process: restart it so the samples do not
-			// depend on the tests run before.
-			Generator.Type = GeneratorType.Framework;
-			Generator.Type = GeneratorType.Well512;
 			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
 			var sample = Simulate(30);
 			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricAft, sample, cf, 1);
