@@ -619,6 +619,26 @@ namespace Brarevan.Core
         #region Идентификация закона распределения с ковариатой
 
         /// <summary>
+        /// Marks the model's parameters for estimation, as identification fits them
+        /// </summary>
+        public static void MarkEstimatedParameters(ParametricModel model)
+        {
+            foreach (var param in model.ParametersList)
+                param.IsEstimated = true;
+
+            // The shift of the underlying law is never estimated in these models.
+            model.RVParameters[ParameterType.Shift].IsEstimated = false;
+
+            // For AFT the scale is fixed at 1, because the regression terms already carry the
+            // scale.
+            if (model is MAft)
+            {
+                model.RVParameters[ParameterType.Scale].IsEstimated = false;
+                model.RVParameters[ParameterType.Scale].Value = 1;
+            }
+        }
+
+        /// <summary>
         /// Идентифицирует закон распределения
         /// </summary>
         /// <param name="sample">выборка по которой идентифицируется закон распределения</param>
@@ -677,20 +697,7 @@ namespace Brarevan.Core
                     Informer = new ProgressInformer(informer)
                 };
 
-                foreach (var param in model.ParametersList)
-                    param.IsEstimated = true;
-
-                // The shift of the underlying law is never estimated in these models.
-                model.RVParameters[ParameterType.Shift].IsEstimated = false;
-
-                // For AFT the scale is fixed at 1, because the regression terms already carry the
-                // scale.
-                if (model is MAft)
-                {
-                    model.RVParameters[ParameterType.Scale].IsEstimated = false;
-                    model.RVParameters[ParameterType.Scale].Value = 1;
-                }
-
+                MarkEstimatedParameters(model);
                 identEst.Estimate(model, sample);
 
                 Vector msv = model.ParametersToVector();
@@ -1361,20 +1368,9 @@ namespace Brarevan.Core
                         OptimumType = OptimumType.Maximum
                     };
 
-                    foreach (var param in newModel.ParametersList)
-                    {
-                        param.IsEstimated = true;
-                    }
-
-                    // The shift is frozen the same way as in the real fit, so the simulated
+                    // The parameters are marked the same way as in the real fit, so the simulated
                     // statistic matches the way the observed one was produced.
-                    newModel.RVParameters[ParameterType.Shift].IsEstimated = false;
-
-                    if (newModel is MAft)
-                    {
-                        newModel.RVParameters[ParameterType.Scale].IsEstimated = false;
-                        newModel.RVParameters[ParameterType.Scale].Value = 1;
-                    }
+                    MarkEstimatedParameters(newModel);
 
                     estimation.Estimate(newModel, sampleMod);
                     Vector msv = newModel.ParametersToVector();

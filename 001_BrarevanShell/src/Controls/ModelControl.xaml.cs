@@ -122,6 +122,8 @@ namespace Brarevan.Shell.Controls
 				: StatsFactory.CreateModel(choice.Item3, choice.Item1, choice.Item4, choice.Item5);
 			if (model == null)
 				return;
+			if (model is ParametricModel)
+				Tasks.MarkEstimatedParameters((ParametricModel)model);
 
 			var informer = new ProgressInformer();
 			var window = new ResultControl(choice.Item2, informer);
