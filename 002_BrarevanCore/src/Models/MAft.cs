@@ -315,8 +315,8 @@ namespace Brarevan.Core.Models
         public override Matrix FisherMatrix()
         {
             // The first two diagonal entries stay 1 with zero off-diagonals. From index 2 on,
-            // entries are the negative second derivatives of the log-likelihood divided by the
-            // sample size.
+            // entries are the negative second derivatives of the log-likelihood: the whole
+            // sample's information, as the other models give it.
             int parsCount = ParametersToVector().Size;
             Matrix fi = new Matrix(parsCount, parsCount);
             //В матрицу Фишера выбираются особые параметры. Тот, от которого зависит
@@ -327,7 +327,7 @@ namespace Brarevan.Core.Models
             for (int i = 2; i < parsCount; ++i)
             {
                 for (int j = 2; j < parsCount; ++j)
-                    fi[i, j] = -this.LikelihoodFunction.ddFunction(pars, i, j) / Sample.Size;
+                    fi[i, j] = -this.LikelihoodFunction.ddFunction(pars, i, j);
             }
             return fi;
         }
