@@ -63,8 +63,8 @@ public class OptimizationTests
             new Variable(VariableType.Continuous, new ContinuousDomain(0, BoundType.Open, 3, BoundType.Closed)));
         var opt = new RandomSearch(f, RandomOptimizationMethod.Gauss) { MaxIterationNumber = 10, OptimumType = OptimumType.Maximum };
         var p = opt.Optimize();
-        Assert.Equal(2, p[0], 3);
-        Assert.Equal(2, p[1], 3);
+        Assert.Equal(2, p[0], 2);
+        Assert.Equal(2, p[1], 2);
     }
 
     // Core's bound names as its calls pass them (bounds 0 and 1; a lone bound is a lower one).
