@@ -571,7 +571,7 @@ namespace Brarevan.Core
 				Sample<ObservationWithCovariate>[] sampleGroups = new Sample<ObservationWithCovariate>[groupCount];
 				for (int i = 0; i < groupCount; i++) sampleGroups[i] = new Sample<ObservationWithCovariate>();
 
-				foreach (ObservationWithCovariate observation in sample) sampleGroups[observation.GroupNumber].AddObservation(observation);
+				foreach (ObservationWithCovariate observation in sample) sampleGroups[observation.GroupNumber].AddObservation((ObservationWithCovariate)observation.Clone());
 
 				for (int i = 0; i < groupCount; i++)
 				{
@@ -580,8 +580,7 @@ namespace Brarevan.Core
 					for (j = sampleGroups[i].Size - 1; j >= 0 && sampleGroups[i][j].Type != ObservationType.Complete; j--) ;
 					int k;
 					for (k = sampleGroups[i].Size - 1; k >= j + 1 && sampleGroups[i][k].Value == sampleGroups[i][k - 1].Value; k--) ;
-					// In the grouped branch, types are flipped in place, so the source sample is
-					// changed as well.
+					// The groups hold clones, so flipping their types leaves the source sample as it is.
 					for (int u = 0; u < k; u++) sampleGroups[i][u].Type = sampleGroups[i][u].Type == ObservationType.Complete ? ObservationType.RightCensored : ObservationType.Complete;
 				}
                 for (int i = 0; i < groupCount; i++)

@@ -1290,7 +1290,7 @@ namespace Brarevan.Core
             Sample<ObservationWithCovariate> inversed = SampleOperations.Inverse(sample);
             SemiparametricModel semiModel = model.ParametricToSemiparametric(inversed);
             // Цензурирование проводится не по цензурирующей выборке новой модели, а по стартовой -> трейтим ее как цензурилку
-            double[] plan = semiModel.Plan.NormPlan();
+            double[] plan;
 
             // Multiply censored source data needs a fitted censoring model. For the other types
             // CensoringAuto alone reproduces the censoring.
@@ -1301,9 +1301,11 @@ namespace Brarevan.Core
                 {
                     Log.Instance.Add(LogLevel.Stats, Resources.Log_AftImpossibleModelling, LogNotification.Critical);
                     // AFT cannot be simulated under multiple censoring. The caller gets null and
-                    // the event is logged as critical.
+                    // the event is logged as critical; the plan is normed only after this.
                     return null;
                 }
+
+                plan = semiModel.Plan.NormPlan();
 
                 Estimation semiEstimation = new Estimation(semiModel.LikelihoodFunction)
                 {
