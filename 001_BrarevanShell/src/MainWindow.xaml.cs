@@ -174,7 +174,7 @@ namespace Brarevan.Shell
                     sample.CensoringFirstType(point);
                     break;
                 case ModellingCensoringType.RightSecond:
-                    sample.CensoringSecondType(sample.Size - (int)Math.Round(sample.Size * degree));
+                    sample.CensoringSecondType(sample.Size - (int)Math.Round(sample.Size * degree) - 1);
                     break;
                 case ModellingCensoringType.RightMulti:
                     sample.CensoringThirdType(failureDistribution);

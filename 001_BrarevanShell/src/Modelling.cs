@@ -77,11 +77,11 @@ namespace Brarevan.Shell
             var c = dialog.CensoringControl;
             ModellingCensoringType type = c.CensoringType;
             double point = c.CensoringPoint.Value;
-            // A plan with groups takes the point and the count of each group, the same share
+            // A plan with groups takes the point and the exact complete count of each group, the same share
             // censored in every group.
             var groups = Enumerable.Range(0, model.Plan.GroupsNumber).ToArray();
             var points = groups.Select(g => point).ToArray();
-            var counts = groups.Select(g => CompleteCount(c, model.Sample.Count(o => o.GroupNumber == g))).ToArray();
+            var counts = groups.Select(g => CompleteCount(c, model.Sample.Count(o => o.GroupNumber == g)) + 1).ToArray();
             int count = CompleteCount(c, model.Sample.Size);
             Simulate(title, informer => Tasks.SimulateEstimateDistributionWithCovariate(model, runs, type, point, points, count, counts, modelCens, informer));
         }
@@ -122,12 +122,12 @@ namespace Brarevan.Shell
         }
 
         /// <summary>
-        /// The number of complete observations of n when the censored share is the control's
-        /// degree (type II censoring).
+        /// The number of complete observations of n, less one as Core's whole-sample type II
+        /// censoring takes it, when the censored share is the control's degree.
         /// </summary>
         private static int CompleteCount(CensoringControl censoring, int n)
         {
-            return n - (int)Math.Round(n * censoring.CensoringDegree.Value);
+            return n - (int)Math.Round(n * censoring.CensoringDegree.Value) - 1;
         }
 
         /// <summary>

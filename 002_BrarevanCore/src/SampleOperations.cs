@@ -121,14 +121,16 @@ namespace Brarevan.Core
 			for (int i = 0; i < failCounts.Length; i++)
 			{
 				int completeCount = 0;
+				int last = 0;
 				int j;
 				// The scan runs over the whole sorted sample but counts only complete observations
-				// of group i, so j ends past that group's failCounts[i]-th failure.
+				// of group i, so j ends past that group's failCounts[i]-th failure, at index last.
 				for (j = 0; j < sample.Size && completeCount < failCounts[i]; j++)
 				{
 					if (sample[j].Type == ObservationType.Complete && sample[j].GroupNumber == i)
 					{
 						completeCount++;
+						last = j;
 					}
 				}
 
@@ -136,9 +138,8 @@ namespace Brarevan.Core
 				{
 					if (sample[j].GroupNumber == i)
 					{
-						// The value is taken from the overall position completeCount, not from
-						// within group i.
-						sample[j].Value = sample[completeCount].Value;
+						// Censored at group i's last counted failure.
+						sample[j].Value = sample[last].Value;
 						sample[j].Type = ObservationType.RightCensored;
 					}
 				}
