@@ -19,11 +19,16 @@ namespace Brarevan.Tests
 		/// <summary>A plan of one group per covariate value, and a sample of one observation a group.</summary>
 		private static Sample<ObservationWithCovariate> Seed(params double[] xs)
 		{
+			return Seed(xs.Select(x => new[] { x }).ToArray());
+		}
+
+		private static Sample<ObservationWithCovariate> Seed(double[][] xs)
+		{
 			var plan = new PlanExperiment();
 			foreach (var x in xs)
 			{
 				var g = new GroupPlan();
-				g.AddStress(new Covariate(0, new Vector(new[] { x })));
+				g.AddStress(new Covariate(0, new Vector(x)));
 				plan.Groups.Add(g);
 			}
 			var s = new Sample<ObservationWithCovariate> { Name = "seed" };
@@ -97,6 +102,61 @@ namespace Brarevan.Tests
 			sample.CensoringFirstType(1.0);
 			var completed = model.CensoredToCompleteRandom();
 			Assert.All(sample.Select((o, i) => completed[i].Value - o.Value), d => Assert.True(d >= 0));
+		}
+
+		/// <summary>An AFT model with Gamma(form 2) and β = (0.3, 0.8, 0) on two covariates, n a group of four,
+		/// fitted as the model window does: the law by name, its parameters marked as identification marks them.</summary>
+		private static ParametricModel FittedAft(int n)
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithFreeTerm);
+			var truth = StatsFactory.CreateModel(Resources.NameAft, Seed(new[] { new[] { 0.5, 1 }, new[] { 1.5, 0.5 }, new[] { 1, 2.0 }, new[] { 2, 1.5 } }), cf, new RVGamma(0, 1, 2), 3);
+			truth.RegressParameters[0].Value = 0.3;
+			truth.RegressParameters[1].Value = 0.8;
+			var sample = Simulate(truth, n);
+			var model = StatsFactory.CreateModel(Resources.NameAft, sample, cf, StatsFactory.CreateDistribution(Resources.NameGamma), 3);
+			Tasks.MarkEstimatedParameters(model);
+			Tasks.Estimation(sample, model, null, new ProgressInformer());
+			return model;
+		}
+
+		[Fact]
+		public void AftWaldTestRejectsOnlyTheNonZeroCoefficient()
+		{
+			var model = FittedAft(75);
+			Assert.InRange(model.RVParameters[ParameterType.Form].Value, 1.5, 2.7);
+			var informer = new ProgressInformer();
+			var report = Report(informer);
+			Tasks.ParametersHypothesisTest(model, new List<string> { Constants.NameWaldEveryParameter }, 0.05, informer);
+			Assert.DoesNotContain("не отвергается", report.Single(l => l.Contains("β1 значению")));
+			Assert.Contains("не отвергается", report.Single(l => l.Contains("β2 значению")));
+		}
+
+		[Fact]
+		public void SimulatedAftStatisticsLeaveTheCompleteGroupedSampleAsItWas()
+		{
+			var model = FittedAft(10);
+			// Models sort their samples, so the observations are compared in order of time.
+			var state = new Func<List<Tuple<double, ObservationType, double, double>>>(() => model.Sample.OrderBy(o => o.Value).Select(o => Tuple.Create(o.Value, o.Type, o.Stress.X[0], o.Stress.X[1])).ToList());
+			var before = state();
+			var names = new List<string> { Resources.NameKolmogorovStatistic };
+			var statistics = Tasks.SimulateStatisticDistributionWithCovariate(model.Sample, model, names, 2, new ProgressInformer(), true);
+			Assert.Equal(2, Assert.Single(statistics).Size);
+			Assert.Equal(before, state());
+		}
+
+		[Fact]
+		public void GroupedTypeTwoCensoringCensorsEachGroupAtItsOwnLastFailure()
+		{
+			var plan = Seed(1, 2)[0].Plan;
+			var sample = new Sample<ObservationWithCovariate>();
+			foreach (var t in new[] { 1, 2, 3, 4, 5 })
+			{
+				sample.AddObservation(new ObservationWithCovariate(t, plan, 0));
+				sample.AddObservation(new ObservationWithCovariate(10 * t, plan, 1));
+			}
+			sample.CensoringSecondType(new[] { 3, 3 });
+			var censored = sample.Where(o => o.Type == ObservationType.RightCensored);
+			Assert.Equal(new[] { 3.0, 3, 30, 30 }, censored.Select(o => o.Value).OrderBy(v => v));
 		}
 
 		[Fact]
