@@ -827,20 +827,8 @@ namespace Brarevan.Core
                     OptimumType = OptimumType.Maximum
                 };
 
-                foreach (var param in newModel.ParametersList)
-                {
-                    param.IsEstimated = true;
-                }
-
-                // The same parameter freezing as in identification: the shift is never estimated,
-                // and for AFT the scale is fixed at 1.
-                newModel.RVParameters[ParameterType.Shift].IsEstimated = false;
-
-                if (newModel is MAft)
-                {
-                    newModel.RVParameters[ParameterType.Scale].IsEstimated = false;
-                    newModel.RVParameters[ParameterType.Scale].Value = 1;
-                }
+                // The same parameter marking as in identification.
+                MarkEstimatedParameters(newModel);
 
                 estimation.Estimate(newModel, sample);
                 Vector msv = newModel.ParametersToVector();
