@@ -1,13 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
-using Brarevan.Shell.Controls;
 using Brarevan.Shell.Interfaces;
 
 namespace Brarevan.Shell.WizardForSample
 {
     /// <summary>
-    /// Estimation of a chosen law's parameters and identification of the best law of a sample;
-    /// each law found joins the sample's models.
+    /// Estimation of a chosen law's parameters (or regression model) and identification of the best
+    /// law of a sample; each law or model found joins the sample's models.
     /// </summary>
     public partial class ModelPage : TabItem, IWizardPage
     {
@@ -18,7 +17,7 @@ namespace Brarevan.Shell.WizardForSample
             get { return (string)Header; }
         }
 
-        public ModelPage(SampleControl sampleControl)
+        public ModelPage(ISampleControl sampleControl)
         {
             InitializeComponent();
             _sample = sampleControl;

@@ -1,12 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
-using Brarevan.Shell.Controls;
 using Brarevan.Shell.Interfaces;
 
 namespace Brarevan.Shell.WizardForSample
 {
     /// <summary>
-    /// The functions of a law of the sample's models, and the prognosis by it.
+    /// The functions of a law or model of the sample's models, and the prognosis by it.
     /// </summary>
     public partial class PrognosisPage : TabItem, IWizardPage
     {
@@ -15,7 +14,7 @@ namespace Brarevan.Shell.WizardForSample
             get { return (string)Header; }
         }
 
-        public PrognosisPage(SampleControl sampleControl)
+        public PrognosisPage(ISampleControl sampleControl)
         {
             InitializeComponent();
             cbModels.ItemsSource = sampleControl.ProjectItem.Models.Items;
