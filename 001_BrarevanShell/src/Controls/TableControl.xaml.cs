@@ -5,6 +5,7 @@ namespace Brarevan.Shell.Controls
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Data;
+    using System.Linq;
     using System.Text;
     using System.Windows;
     using System.Windows.Controls;
@@ -137,16 +138,21 @@ namespace Brarevan.Shell.Controls
         public void RemoveRow()
         {
             // SelectedItems is live: removing a row drops it from the grid and from the selection,
-            // which is what moves the loop on.
+            // which is what moves the loop on. The new-row placeholder is not a DataRowView and
+            // stays selected, so the loop ends once only it is left.
             var selectedRows = DataGrid.SelectedItems;
 
             while (selectedRows.Count > 0)
             {
-                var dataRowView = selectedRows[0] as DataRowView;
+                var dataRowView = selectedRows.OfType<DataRowView>().FirstOrDefault();
 
                 if (dataRowView != null)
                 {
                     Table.Rows.Remove(dataRowView.Row);
+                }
+                else
+                {
+                    break;
                 }
             }
         }
