@@ -194,7 +194,7 @@ namespace Brarevan.Shell.Controls
 
             foreach (var item in DataGrid.Items)
             {
-                DataGrid.CurrentCell = new DataGridCellInfo(item, DataGrid.Columns[columnHeader.Column.DisplayIndex]);
+                DataGrid.CurrentCell = new DataGridCellInfo(item, columnHeader.Column);
                 DataGrid.SelectedCells.Add(DataGrid.CurrentCell);
             }
         }
@@ -242,14 +242,17 @@ namespace Brarevan.Shell.Controls
         {
             try
             {
-                // Values are addressed by DisplayIndex, used as the column's index in the row.
-                IList<DataGridCellInfo> cells = ((TableControl)sender).DataGrid.SelectedCells;
+                // Values are addressed by the column's place in Columns, which follows the table's
+                // columns however the user reorders them. Status cells have no zero and are kept.
+                DataGrid dataGrid = ((TableControl)sender).DataGrid;
+                IList<DataGridCellInfo> cells = dataGrid.SelectedCells;
 
                 foreach (var cell in cells)
                 {
                     DataGridColumn column = cell.Column;
                     DataRowView dataRow = (DataRowView)cell.Item;
-                    dataRow[column.DisplayIndex] = Brarevan.Core.Convert.ToDouble("0");
+                    if (!(column is DataGridComboBoxColumn))
+                        dataRow[dataGrid.Columns.IndexOf(column)] = Brarevan.Core.Convert.ToDouble("0");
                 }
             }
             catch (Exception)
@@ -277,16 +280,20 @@ namespace Brarevan.Shell.Controls
         private static void CutCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             DataGrid dataGrid = ((TableControl)sender).DataGrid;
-            IList<DataGridCellInfo> cells = dataGrid.SelectedCells;
+            // The new-row placeholder holds no values, so its cells are left out.
+            IList<DataGridCellInfo> cells = dataGrid.SelectedCells.Where(cell => cell.Item is DataRowView).ToList();
 
             var s = new StringBuilder();
 
-            // CanExecute enables Cut only with at least one selected cell, so cells[0] exists.
+            // CanExecute enables Cut only with at least one selected cell of a row, so cells[0]
+            // exists. Values are addressed by the column's place in Columns, which follows the
+            // table's columns however the user reorders them; status cells are copied but kept.
             DataGridColumn column = cells[0].Column;
             DataRowView dataRow = (DataRowView)cells[0].Item;
-            object val = dataRow[column.DisplayIndex];
+            object val = dataRow[dataGrid.Columns.IndexOf(column)];
             s.Append(val);
-            dataRow[column.DisplayIndex] = 0;
+            if (!(column is DataGridComboBoxColumn))
+                dataRow[dataGrid.Columns.IndexOf(column)] = 0;
 
             for (int i = 1; i < cells.Count; i++)
             {
@@ -305,9 +312,10 @@ namespace Brarevan.Shell.Controls
                 }
 
                 dataRow = (DataRowView)cells[i].Item;
-                val = dataRow[column.DisplayIndex];
+                val = dataRow[dataGrid.Columns.IndexOf(column)];
                 s.Append(val);
-                dataRow[column.DisplayIndex] = 0;
+                if (!(column is DataGridComboBoxColumn))
+                    dataRow[dataGrid.Columns.IndexOf(column)] = 0;
             }
 
             Clipboard.SetText(s.ToString());
@@ -322,7 +330,7 @@ namespace Brarevan.Shell.Controls
         /// </summary>
         private static void CutCommand_CanExecuted(object sender, CanExecuteRoutedEventArgs e)
         {
-            if ((((TableControl)sender).DataGrid.SelectedCells.Count > 0))
+            if ((((TableControl)sender).DataGrid.SelectedCells.Any(cell => cell.Item is DataRowView)))
             {
                 e.CanExecute = true;
                 e.Handled = true;
@@ -590,9 +598,10 @@ namespace Brarevan.Shell.Controls
             }
 
             var columnHeader = parent as DataGridColumnHeader;
-            // Records the clicked header's display index and text; nothing is recorded for clicks
-            // outside a header.
-            Settings.Default.ColumnIndex = columnHeader.Column.DisplayIndex;
+            // Records the clicked header's place in Columns, which is the table column's index
+            // however the user reorders them, and its text; nothing is recorded for clicks outside
+            // a header.
+            Settings.Default.ColumnIndex = DataGrid.Columns.IndexOf(columnHeader.Column);
             Settings.Default.ColumnName = columnHeader.Column.Header.ToString();
         }
     }
