@@ -359,9 +359,12 @@ namespace Brarevan.Shell.Controls
                     var lines = pasteString.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
 
                     // Pasting starts at the current cell. With no current cell, CurrentColumn is
-                    // null and the exception is caught and logged below.
+                    // null and the exception is caught and logged below. Lines go to the rows in
+                    // the order the grid shows them (sorted or filtered) when the paste starts,
+                    // and fields to the columns in the order they are shown.
                     int currentRowIndex = dataGrid.Items.IndexOf(dataGrid.CurrentItem);
                     int currentColumnDisplayIndex = dataGrid.CurrentColumn.DisplayIndex;
+                    var rows = dataGrid.Items.OfType<DataRowView>().ToList();
 
                     bool stopPaste = true;
                     for (int i = 0; i < lines.Length && stopPaste != false; i++)
@@ -370,7 +373,7 @@ namespace Brarevan.Shell.Controls
                         // Lines past the last row are dropped and no rows are added. Empty lines
                         // do not advance the row, so a trailing newline or a blank line adds no
                         // gap.
-                        if (currentRowIndex < dataTable.Rows.Count && line.Length > 0)
+                        if (currentRowIndex < rows.Count && line.Length > 0)
                         {
                             var parseArray = line.Split('\t');
 
@@ -381,19 +384,20 @@ namespace Brarevan.Shell.Controls
                                 // at column 2 writes columns 2 and 4.
                                 if (currentColumnDisplayIndex + j < dataTable.Columns.Count && parseArray[j].Length > 0)
                                 {
+                                    int columnIndex = dataGrid.Columns.IndexOf(dataGrid.ColumnFromDisplayIndex(currentColumnDisplayIndex + j));
                                     // Only status and double columns are written; fields for other
                                     // column types are skipped.
-                                    if (dataTable.Columns[currentColumnDisplayIndex + j].DataType == typeof(ObservationTypeSelector))
+                                    if (dataTable.Columns[columnIndex].DataType == typeof(ObservationTypeSelector))
                                     {
-                                        dataTable.Rows[currentRowIndex][currentColumnDisplayIndex + j] = new ObservationTypeSelector(ToObservationType(parseArray[j]));
+                                        rows[currentRowIndex].Row[columnIndex] = new ObservationTypeSelector(ToObservationType(parseArray[j]));
                                         continue;
                                     }
 
-                                    if (dataTable.Columns[currentColumnDisplayIndex + j].DataType == typeof(double))
+                                    if (dataTable.Columns[columnIndex].DataType == typeof(double))
                                     {
                                         // A parse failure throws and ends the paste; cells already
                                         // written keep their new values.
-                                        dataTable.Rows[currentRowIndex][currentColumnDisplayIndex + j] = Brarevan.Core.Convert.ToDouble(parseArray[j]);
+                                        rows[currentRowIndex].Row[columnIndex] = Brarevan.Core.Convert.ToDouble(parseArray[j]);
                                     }
                                 }
                             }
