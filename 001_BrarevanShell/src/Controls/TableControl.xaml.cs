@@ -479,7 +479,7 @@ namespace Brarevan.Shell.Controls
                 if (e.Key == Key.Up || e.Key == Key.Down || ((e.Key == Key.Right) && (itemBox.CaretIndex == itemBox.Text.Length)) || ((e.Key == Key.Left) && (itemBox.CaretIndex == 0)))
                 {
                     DataGridCellInfo cell = DataGrid.CurrentCell;
-                    columnIndex = cell.Column.DisplayIndex;
+                    columnIndex = DataGrid.Columns.IndexOf(cell.Column);
                     index = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
 
                     DataGrid.CommitEdit();
@@ -492,16 +492,17 @@ namespace Brarevan.Shell.Controls
             var itemCell = e.OriginalSource as DataGridCell;
             if (itemCell != null)
             {
-                if (itemCell.Column is DataGridComboBoxColumn)
+                // The new-row placeholder has no row to store a status in.
+                if (itemCell.Column is DataGridComboBoxColumn && DataGrid.CurrentCell.Item is DataRowView)
                 {
-                    // Key 1 stores RightCensored and key 0 stores Complete. The row is found by its
-                    // position in Items.
+                    // Key 1 stores Complete and key 0 stores RightCensored, as pasted 1 and 0 do. The
+                    // row is found by its position in Items, the column by its place in Columns.
                     if ((e.Key == Key.D1 || e.Key == Key.NumPad1))
                     {
                         DataGridCellInfo cell = DataGrid.CurrentCell;
-                        columnIndex = cell.Column.DisplayIndex;
+                        columnIndex = DataGrid.Columns.IndexOf(cell.Column);
                         index = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
-                        Table.Rows[index][columnIndex] = new ObservationTypeSelector(ObservationType.RightCensored);
+                        ((DataRowView)DataGrid.Items[index]).Row[columnIndex] = new ObservationTypeSelector(ObservationType.Complete);
 
                         DataGrid.BeginEdit();
                         DataGrid.CommitEdit();
@@ -511,9 +512,9 @@ namespace Brarevan.Shell.Controls
                     if ((e.Key == Key.D0 || e.Key == Key.NumPad0))
                     {
                         DataGridCellInfo cell = DataGrid.CurrentCell;
-                        columnIndex = cell.Column.DisplayIndex;
+                        columnIndex = DataGrid.Columns.IndexOf(cell.Column);
                         index = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
-                        Table.Rows[index][columnIndex] = new ObservationTypeSelector(ObservationType.Complete);
+                        ((DataRowView)DataGrid.Items[index]).Row[columnIndex] = new ObservationTypeSelector(ObservationType.RightCensored);
 
                         DataGrid.BeginEdit();
                         DataGrid.CommitEdit();
