@@ -392,7 +392,9 @@ namespace Brarevan.Shell.Controls
         /// <remarks>Saves the current table and removes the notification</remarks>
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            // Only the in-memory sample is updated; nothing is written to file.
+            // Only the in-memory sample is updated; nothing is written to file. The table name is
+            // set from Sample.Name first, as on saving to file, so a rename is kept.
+            TableEditor.Table.TableName = Sample.Name;
             Sample = TableEditor.Table.ToSample();
             txtNotification.Visibility = Visibility.Collapsed;
         }
