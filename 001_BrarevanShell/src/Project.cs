@@ -151,16 +151,18 @@ namespace Brarevan.Shell {
 
     public void ReadXml (XmlReader reader) {
       App.CloseWindows ();
-      // Only the samples are cleared; models already under OtherItems are kept.
+      // The samples and the models under OtherItems are cleared, as Close does.
       Instance._root.Items.Clear ();
+      Instance.OtherItems.Models.Items.Clear ();
 
       XElement root = XElement.Load(reader);
-      // A missing "Models" or "Samples" element, or a missing File attribute, throws
-      // NullReferenceException.
+      // A missing "Models" or "Samples" element throws NullReferenceException. An item written
+      // without a File attribute (its Save As was cancelled) is skipped, with a sample's models.
       foreach (var model in root.Element ("Models").Elements ("Model")) {
         ReadModel (model, Instance.OtherItems);
       }
       foreach (var sample in root.Element ("Samples").Elements ("Sample")) {
+        if (sample.Attribute ("File") == null) continue;
         var fileName = sample.Attribute ("File").Value;
 
         WindowControl sampleControl;
@@ -211,6 +213,7 @@ namespace Brarevan.Shell {
     }
 
     static void ReadModel (XElement element, SampleProjectItem sampleItem) {
+      if (element.Attribute ("File") == null) return;
       var fileName = element.Attribute ("File").Value;
 
       WindowControl control;
