@@ -187,12 +187,12 @@ namespace Brarevan.Shell.Controls
             {
                 case Key.PageUp:
                 case Key.Up:
-                    Value += Increment;
+                    Value = (int)Math.Min((long)Value + Increment, Maximum);
                     e.Handled = true;
                     break;
                 case Key.PageDown:
                 case Key.Down:
-                    Value -= Increment;
+                    Value = (int)Math.Max((long)Value - Increment, Minimum);
                     e.Handled = true;
                     break;
                 default:
@@ -205,8 +205,8 @@ namespace Brarevan.Shell.Controls
             // Any positive delta is one step up regardless of size; a delta of 0 counts as a step
             // down.
             if (e.Delta > 0)
-                Value += Increment;
-            else Value -= Increment;
+                Value = (int)Math.Min((long)Value + Increment, Maximum);
+            else Value = (int)Math.Max((long)Value - Increment, Minimum);
         }
 
         private void OnTextChanged(object sender, TextChangedEventArgs e)

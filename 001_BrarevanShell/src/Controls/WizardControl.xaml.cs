@@ -37,13 +37,13 @@ namespace Brarevan.Shell.Controls
             Title = ((ManagedContent)projectItem.Control).Title;
             DataContext = this;
 
-            // Any change to the model collection, removal included, enables every page; nothing
-            // here disables a page again.
+            // Any change to the model collection applies the rule again: the first two pages stay
+            // enabled, hypothesis testing and prognosis only while the sample has a model.
             projectItem.Models.Items.CollectionChanged += delegate(object sender, NotifyCollectionChangedEventArgs e)
             {
                 foreach (IWizardPage page in Pages)
                 {
-                    page.IsEnabled = true;
+                    page.IsEnabled = Pages.IndexOf(page) < 2 || projectItem.Models.Items.Count != 0;
                 }
             };
         }
