@@ -108,12 +108,12 @@ namespace Brarevan.Shell
             FileName = fileName;
             // find the index for the filter.
             int index = 1;
-            // Picks out extensions written as "|*.ext" and followed by another "|". For
-            // "Text|*.txt|All|*.*" only ".txt" matches, because "*.*" has no word character after
-            // the dot.
-            MatchCollection mc = Regex.Matches(filter, @"(?<=\|\*)\.\w+(?=\|)");
+            // Takes the filter entry by entry ("description|pattern"), the last one included, and
+            // picks the entry whose pattern is "*" + defaultExt. For "Text|*.txt|All|*.*" and
+            // ".txt" that is the first entry.
+            MatchCollection mc = Regex.Matches(filter, @"(?:^|\|)[^|]*\|([^|]*)");
             for (int i = 0; i < mc.Count; i++)
-                if (mc[i].Value == defaultExt)
+                if (mc[i].Groups[1].Value == "*" + defaultExt)
                 {
                     // FilterIndex is 1-based, so the first match gives 1.
                     index = i + 1;
