@@ -30,6 +30,19 @@ public class LinearAlgebraTests
     {
         Assert.Equal(-2, new Matrix(3, 3, new double[] { 0, 1, 2, 1, 0, 3, 4, -3, 8 }).Determinant(), 9);
         Assert.Equal(1, new Matrix(3, 3, new double[] { 1, 2, 3, 2, 4, 7, 1, 1, 1 }).Determinant(), 9);
+        // A copy shares its pool until written; triangulating it keeps its values.
+        var copy = new Matrix(new Matrix(2, 2, new double[] { 2, 1, 4, 5 }));
+        copy.Triangulated();
+        Assert.True(copy == new Matrix(2, 2, new double[] { 2, 1, 0, 3 }));
+    }
+
+    [Fact]
+    public void GeneralInverseOfAWideMatrix()
+    {
+        // Columns 2 and 3 depend on column 1: the pseudoinverse of [1 2 3] is its transpose / 14.
+        var g = new Matrix(1, 3, new double[] { 1, 2, 3 }).GeneralInverse();
+        for (int i = 0; i < 3; i++)
+            Assert.Equal((i + 1) / 14.0, g[i, 0], 9);
     }
 
     [Fact]

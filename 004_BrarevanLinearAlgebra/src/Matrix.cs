@@ -252,9 +252,9 @@ namespace Brarevan.LinearAlgebra
         /// </summary>
         public void Triangulated()
         {
-            // Elimination runs in place, so a shared pool is replaced first.
+            // Elimination runs in place, so a shared pool is first copied to a private one.
             if (this.Pool == null || this.Pool.Links > 1)
-                Allocate(this.size);
+                AllocAndCopy();
             // n is the flat index of the diagonal element (k, k) and advances by Columns + 1 each
             // step.
             for (int n = 0, k = 0; k < Rows; n += 1 + Columns, k++)
@@ -709,7 +709,9 @@ namespace Brarevan.LinearAlgebra
                     }
                     else
                     {
-                        // aT is reused to hold the i products of the earlier rows of A with a.
+                        // aT is replaced by the i products of the earlier rows of A with a; i can
+                        // exceed Rows in a wide matrix.
+                        aT = new Vector(i);
                         for (int j = 0; j < i; ++j)
                         {
                             aT.Pool.Data[j] = 0.0;
