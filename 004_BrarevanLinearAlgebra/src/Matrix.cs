@@ -87,9 +87,11 @@ namespace Brarevan.LinearAlgebra
             if (this.Pool != null)
             {
                 // Only a shared pool has its count lowered; an unshared one is simply let go with
-                // the reference.
-                if (this.Pool.Links > 1)
-                    this.Pool.Links--;
+                // the reference. The finalizer thread runs this too, so the count is changed under
+                // the pool's lock.
+                lock (this.Pool)
+                    if (this.Pool.Links > 1)
+                        this.Pool.Links--;
                 this.Pool = null;
             }
         }
@@ -177,7 +179,8 @@ namespace Brarevan.LinearAlgebra
             // either matrix copies the data first.
             this.Pool = A.Pool;
             if (this.Pool != null)
-                this.Pool.Links++;
+                lock (this.Pool)
+                    this.Pool.Links++;
         }
 
         /// <summary>

@@ -60,7 +60,8 @@ namespace Brarevan.LinearAlgebra
             // Links. Indexer writes, Initial and Copy later split the two apart.
             Pool = v.Pool;
             if (Pool != null)
-                Pool.Links += 1;
+                lock (Pool)
+                    Pool.Links += 1;
         }
 
         ///<summary>
@@ -110,11 +111,13 @@ namespace Brarevan.LinearAlgebra
             if (Pool != null)
             {
                 // A link is only removed from the count when other vectors still hold the pool.
-                // The reference is cleared either way.
-                if (Pool.Links > 1)
-                {
-                    Pool.Links--;
-                }
+                // The reference is cleared either way. The finalizer thread runs this too, so the
+                // count is changed under the pool's lock.
+                lock (Pool)
+                    if (Pool.Links > 1)
+                    {
+                        Pool.Links--;
+                    }
                 Pool = null;
             }
         }
