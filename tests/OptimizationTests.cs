@@ -98,4 +98,37 @@ public class OptimizationTests
         Assert.Equal(new[] { leftIn, true, rightIn, false, lone },
             new[] { d.IsCorrect(0), d.IsCorrect(0.5), d.IsCorrect(right), d.IsCorrect(-1e-3), d.IsCorrect(right + 1e-3) });
     }
+
+    [Fact]
+    public void ContinuousDomainKeepsEachBoundsTypeWhenGivenRightToLeft()
+    {
+        // (0; 1]: the closed 1 is passed first, the open 0 second.
+        var d = new ContinuousDomain(1, BoundType.Closed, 0, BoundType.Open);
+        Assert.Equal(new[] { false, true, true }, new[] { d.IsCorrect(0), d.IsCorrect(0.5), d.IsCorrect(1) });
+        Assert.Equal(1, d.Max);
+    }
+
+    [Fact]
+    public void ContinuousDomainMinAndMaxLieInsideOpenBoundsAwayFromZero()
+    {
+        // As LogLogist's form domain, with a left bound of 20.
+        var d = new ContinuousDomain(20, BoundType.Open, 100000, BoundType.Infinite);
+        Assert.True(d.IsCorrect(d.Min));
+        Assert.True(d.IsCorrect(d.Max));
+    }
+
+    [Fact]
+    public void ExpressionTreeReadsDotConstantsUnderACommaCulture()
+    {
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+        try
+        {
+            Assert.Equal(2, new RegularExpressionTree("0.5*4").Value);
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
 }

@@ -6,8 +6,8 @@ namespace Brarevan.Optimization
     public class ContinuousDomain : Domain
     {
         /// <summary>
-        /// Open bounds are moved inward by this step in Min and Max. For example, an open left
-        /// bound at 2 gives Min = 2 + 1E-15.
+        /// Open bounds are moved inward by this step, scaled by Step, in Min and Max. For example,
+        /// an open left bound at 0.5 gives Min = 0.5 + 1E-15 and one at 20 gives Min = 20 + 2E-14.
         /// </summary>
         private const double Epsilon = 1E-15;
 
@@ -66,7 +66,7 @@ namespace Brarevan.Optimization
             else
                 Type = DomainType.Interval;
             // Bounds are ordered by their values at construction, and each keeps its own bound
-            // type when they are swapped.
+            // type, open or closed, on its new side when they are swapped.
             if (left.Value <= right.Value)
             {
                 _leftBound = left;
@@ -78,8 +78,8 @@ namespace Brarevan.Optimization
             {
                 _leftBound = right;
                 _rightBound = left;
-                _leftBoundType = rightType;
-                _rightBoundType = leftType;
+                _leftBoundType = rightType == BoundType.RightIn ? BoundType.LeftIn : BoundType.LeftOut;
+                _rightBoundType = leftType == BoundType.LeftIn ? BoundType.RightIn : BoundType.RightOut;
             }
         }
 
@@ -92,6 +92,16 @@ namespace Brarevan.Optimization
             if (type <= BoundType.RightOut) return type;
             if (left) return type < BoundType.ClosedOpen ? BoundType.LeftOut : BoundType.LeftIn;
             return type == BoundType.OpenClosed || type > BoundType.ClosedOpen ? BoundType.RightIn : BoundType.RightOut;
+        }
+
+        /// <summary>
+        /// Epsilon times the bound's magnitude when that is above 1, so that the step is not lost
+        /// to rounding. A bound at Double.MinValue or MaxValue, as Min and Max give an unbounded
+        /// side, or an infinite one keeps the plain Epsilon.
+        /// </summary>
+        private static double Step(double bound)
+        {
+            return Math.Abs(bound) < Double.MaxValue ? Epsilon * Math.Max(1, Math.Abs(bound)) : Epsilon;
         }
 
         public override Double Min
@@ -121,7 +131,7 @@ namespace Brarevan.Optimization
                             }
                             else
                             {
-                                min = _leftBound.Value + Epsilon;
+                                min = _leftBound.Value + Step(_leftBound.Value);
                             }
                         }
                         break;
@@ -133,7 +143,7 @@ namespace Brarevan.Optimization
                         }
                         else
                         {
-                            min = _leftBound.Value + Epsilon;
+                            min = _leftBound.Value + Step(_leftBound.Value);
                         }
                         break;
                 }
@@ -163,7 +173,7 @@ namespace Brarevan.Optimization
                             }
                             else
                             {
-                                max = _rightBound.Value - Epsilon;
+                                max = _rightBound.Value - Step(_rightBound.Value);
                             }
                         }
                         break;
@@ -175,7 +185,7 @@ namespace Brarevan.Optimization
                         }
                         else
                         {
-                            max = _rightBound.Value - Epsilon;
+                            max = _rightBound.Value - Step(_rightBound.Value);
                         }
                         break;
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Brarevan.Optimization
 {
@@ -76,14 +77,14 @@ namespace Brarevan.Optimization
                 if (temp != "")
                 {
                     // A token that matches a variable name is used as that variable. Any other
-                    // token must parse as a number under the current culture.
+                    // token must parse as a number, with a dot or a comma before its fraction.
                     if (_variables.TryGetValue(temp, out tempValue))
                     {
                         _ppn.Add(tempValue);
                     }
                     else
                     {
-                        _ppn.Add(new Expression(System.Convert.ToDouble(temp)));
+                        _ppn.Add(new Expression(System.Convert.ToDouble(temp.Replace(',', '.'), CultureInfo.InvariantCulture)));
                     }
                 }
 
@@ -136,7 +137,7 @@ namespace Brarevan.Optimization
                 }
                 else
                 {
-                    _ppn.Add(new Expression(System.Convert.ToDouble(temp)));
+                    _ppn.Add(new Expression(System.Convert.ToDouble(temp.Replace(',', '.'), CultureInfo.InvariantCulture)));
                 }
             }
 
@@ -154,7 +155,19 @@ namespace Brarevan.Optimization
         {
             get
             {
-                if (_ppn == null) CreatePpn();
+                if (_ppn == null)
+                {
+                    // A parse that fails is not kept, so the next read parses again.
+                    try
+                    {
+                        CreatePpn();
+                    }
+                    catch
+                    {
+                        _ppn = null;
+                        throw;
+                    }
+                }
 
                 double temp = 0;
                 var stack = new Stack<Expression>();
