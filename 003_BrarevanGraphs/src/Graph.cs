@@ -383,6 +383,10 @@ namespace Brarevan.Graphs
 
 			Console.WriteLine("xmin {0} {1} {2} {3} {4}", x, y, error, lx, ShellLaunches);
 
+			// lx never reaches rx, so a search that found no change on the left half is noted
+			// here; with none on the right half either, the function is flat and both bounds
+			// fall back below.
+			bool flatLeft = error < 0.01;
 			if (lx >= rx)
 			{
 				lx = -50;
@@ -404,8 +408,9 @@ namespace Brarevan.Graphs
 
 			Console.WriteLine("xmax {0} {1} {2} {3} {4}", x, y, error, rx, ShellLaunches);
 
-			if (rx <= lx)
+			if (rx <= lx || (flatLeft && error < 0.01))
 			{
+				lx = -50;
 				rx = 50;
 			}
 
