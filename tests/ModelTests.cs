@@ -83,6 +83,18 @@ namespace Brarevan.Tests
 		}
 	
 		[Fact]
+		public void ModelIntervalOfAnEstimatedShiftComesFromTheSampleMinimum()
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var model = StatsFactory.CreateModel(Resources.NameCox, Seed(0.5, 1, 2), cf, new RVExponential(0, 2), 1);
+			model.RVParameters[ParameterType.Shift].IsEstimated = true;
+			var ci = new Brarevan.Core.ConfidenceIntervals.CIWald(model, 0.95).Interval(ParameterType.Shift);
+			// P(min > x) = (1 − F(x))³ for the three observations.
+			Assert.Equal(model.Rvariate.FInv(1 - Math.Pow(0.975, 1.0 / 3)), ci.A, 10);
+			Assert.Equal(model.Rvariate.FInv(1 - Math.Pow(0.025, 1.0 / 3)), ci.B, 10);
+		}
+
+		[Fact]
 		public void AftModelIsEstimated()
 		{
 			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithFreeTerm);

@@ -54,7 +54,8 @@ namespace Brarevan.Core
             _model = model;
             _alpha = alpha;
             _parametersToVector = _model.ParametersToVector;
-            // The model path leaves _sample unset, which NotRegularConfidenceInterval reads.
+            // NotRegularConfidenceInterval reads the size of the model's sample.
+            _sample = new Sample<Observation>(new Wintellect.PowerCollections.BigList<Observation>(model.Sample));
             _parameters = model.Parameters;
             var parametricModel = model as ParametricModel;
             if (parametricModel != null)
