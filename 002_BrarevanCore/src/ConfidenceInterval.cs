@@ -164,8 +164,8 @@ namespace Brarevan.Core
                 x = typeLimit == 0 ? x - Math.Exp(i) : x + Math.Exp(i);
                 i++;
             }
-            // After 22 failed steps it gives up and returns NaN.
-            if (i == 20) return double.NaN;
+            // After 22 steps without the statistic turning positive it gives up and returns NaN.
+            if (i == 20 && StatisticFunction(x, 0, k, typeLimit) <= 0) return double.NaN;
             
             return x;
         }
@@ -214,8 +214,8 @@ namespace Brarevan.Core
 				if(x <= minleft) return minleft;
 				if(x >= maxright) return maxright;
 
-                yp = y;
                 y = StatisticFunction(x, t, k, typeLimit);
+                yp = y;
 
             }
             return x;
