@@ -94,6 +94,28 @@ namespace Brarevan.Tests
 			Assert.Equal(model.Rvariate.FInv(1 - Math.Pow(0.025, 1.0 / 3)), ci.B, 10);
 		}
 
+		[Theory]
+		[InlineData("NameCox", "ModelingLimitingDistribution")]
+		[InlineData("NameSemiparamtricCox", "FailureDistributionIdentification")]
+		[InlineData("NameSemiparamtricCox", "ModelingLimitingDistribution")]
+		public void CoxTestsCancelledWhileIdentifyingOrSimulatingStop(string modelKey, string statusKey)
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var truth = StatsFactory.CreateModel(Resources.NameCox, Seed(0.5, 1, 2), cf, new RVExponential(0, 2), 1);
+			truth.RegressParameters[0].Value = 1;
+			var sample = Simulate(truth, 10);
+			var model = modelKey == "NameCox" ? truth.Copy(sample) : StatsFactory.CreateModel(Resources.NameSemiparamtricCox, sample, cf, 1);
+			// The user cancels at the first progress after the status of that step.
+			var informer = new ProgressInformer();
+			var step = Utilites.GetResource(statusKey).Split('{')[0];
+			var started = false;
+			informer.StatusChanged += (o, e) => started |= e.Argument.StartsWith(step);
+			informer.ProgressChanged += (o, e) => { if (started) informer.StopOperation(); };
+			Tasks.HypotesisTest(sample, model, new List<string> { Resources.NameKolmogorovStatistic }, 0.05, HypotesisTestParameters.Modelling, informer,
+				new List<string> { Resources.NameExponential, Resources.NameWeibull, Resources.NameGamma });
+			Assert.True(informer.CancelOperation);
+		}
+
 		[Fact]
 		public void AftModelIsEstimated()
 		{

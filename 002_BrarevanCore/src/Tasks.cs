@@ -1027,6 +1027,11 @@ namespace Brarevan.Core
                             // isParametricModel = true makes each replicate refit a parametric
                             // copy of newModel.
                             simulatedStatistic = SimulateStatisticDistributionWithCovariate(newSample, newModel, statisticNames, 100, informer, true);
+
+                            // The simulation returns null on cancellation, and the test then stops
+                            // without adding any results.
+                            if (simulatedStatistic == null)
+                                return;
                         }
 
                         alphaReach = 1 - simulatedStatistic[i].EmpiricalDistributionFunction(ts.Function(exponential.ParametersToVector()));
@@ -1164,8 +1169,10 @@ namespace Brarevan.Core
             informer.ChangeStatus(string.Format(Resources.FailureDistributionIdentification, sample.Name));
             // The baseline failure distribution is identified first, and the best parametric Cox
             // fit is used to simulate the statistics. tuple itself is null if identification was
-            // cancelled.
+            // cancelled, and its model is null if no distribution fitted; the test then stops.
             var tuple = FailureDistributionIdentification(Resources.NameCox, sample, model.CovariateFunction, model.RegressParameters.Length, rvNames, new ProgressInformer(informer));
+            if (tuple == null || tuple.Item1 == null)
+                return;
             informer.ChangeStatus(string.Format(Resources.BestDistribution, tuple.Item2));
 
             for (int i = 0; i < statsCount; i++)
@@ -1223,6 +1230,10 @@ namespace Brarevan.Core
                     // covers every name. Each run uses only column i.
                     Sample<Observation>[] simulatedStatistic = SimulateStatisticDistributionWithCovariate(sample, tuple.Item1,
                         statisticNames, 100, informer, false);
+
+                    // The simulation returns null on cancellation.
+                    if (simulatedStatistic == null)
+                        return;
 
                     // The index i is the position in statisticNames, which matches the column
                     // order of the simulation.
