@@ -131,6 +131,19 @@ namespace Brarevan.Tests
 		}
 
 		[Fact]
+		public void GroupPlansAreReadBackOneAfterAnother()
+		{
+			var plans = new List<GroupPlan> { new GroupPlan(), new GroupPlan() };
+			plans[0].AddStress(new Covariate(1, new Brarevan.LinearAlgebra.Vector(new[] { 1.0 })));
+			plans[1].AddStress(new Covariate(2, new Brarevan.LinearAlgebra.Vector(new[] { 2.0 })));
+			var serializer = new System.Xml.Serialization.XmlSerializer(typeof(List<GroupPlan>));
+			var xml = new StringWriter();
+			serializer.Serialize(xml, plans);
+			var read = (List<GroupPlan>)serializer.Deserialize(new StringReader(xml.ToString()));
+			Assert.Equal(new[] { 1.0, 2.0 }, read.Select(g => g.Stresses[0].Value));
+		}
+
+		[Fact]
 		public void EmptySampleIsRefused()
 		{
 			var e = Assert.Throws<ArgumentException>(() => Tasks.CreateSample(new RVExponential(), 0, new ProgressInformer()));

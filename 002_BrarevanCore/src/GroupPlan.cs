@@ -86,7 +86,7 @@ namespace Brarevan.Core
 		public void ReadXml(XmlReader reader)
 		{
 			// The first call consumes the element that wraps this object, the second the
-			// "Stresses" element written by WriteXml.
+			// "Stresses" element written by WriteXml; both end elements are read at the end.
 			reader.ReadStartElement();
 			reader.ReadStartElement();
 
@@ -101,6 +101,7 @@ namespace Brarevan.Core
 				Stresses.Add(stress);
 			}
 
+			reader.ReadEndElement();
 			reader.ReadEndElement();
 		}
 

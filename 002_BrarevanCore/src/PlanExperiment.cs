@@ -110,8 +110,6 @@ namespace Brarevan.Core
 			{
 				var group = new GroupPlan();
 				group.ReadXml(reader);
-				// GroupPlan.ReadXml stops after its Stresses element; the GroupPlan end tag is left.
-				reader.ReadEndElement();
 				Groups.Add(group);
 			}
 			reader.ReadEndElement();
