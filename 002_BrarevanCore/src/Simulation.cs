@@ -76,9 +76,9 @@ namespace Brarevan.Core
 					}
 					if (Informer != null)
 					{
-						// The sequential loop reports the zero-based index, so the last report is
-						// count - 1.
-						Informer.ChangeIteration(i);
+						// The sequential loop reports the number drawn so far, so the last report is
+						// count.
+						Informer.ChangeIteration(i + 1);
 					}
 				}
 			}
