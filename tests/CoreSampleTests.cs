@@ -64,6 +64,12 @@ namespace Brarevan.Tests
 			second.CensoringSecondType(60);
 			Assert.Equal(CensoringType.RightSecond, second.CensoringType);
 			Assert.Equal(39, second.CensoredObservationsCount);
+			// After an earlier censored time the count is of failures: the second, 3, ends the test.
+			var mixed = Sample(1, 2, 3, 4, 5);
+			mixed[1].Type = ObservationType.RightCensored;
+			mixed.CensoringSecondType(1);
+			Assert.Equal(new[] { 1.0, 3 }, mixed.Where(o => o.Type == ObservationType.Complete).Select(o => o.Value));
+			Assert.Equal(new[] { 2.0, 3, 3 }, mixed.Where(o => o.Type == ObservationType.RightCensored).Select(o => o.Value));
 
 			var multi = SampleOperations.CreateSample(rv, 100);
 			multi.CensoringThirdType(rv);

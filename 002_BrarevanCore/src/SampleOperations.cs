@@ -91,18 +91,22 @@ namespace Brarevan.Core
 			}
 			sample.Sort();
 			int i = 0;
-			for (var j = 0; j < sample.Size && i < completeCount; j++)
+			int last = 0;
+			int j;
+			// j ends past the (completeCount + 1)-th failure, at index last.
+			for (j = 0; j < sample.Size && i <= completeCount; j++)
 			{
 				T observation = sample[j];
 				if (observation.Type == ObservationType.Complete)
 				{
 					i++;
+					last = j;
 				}
 			}
-			for (var j = i + 1; j < sample.Size; j++)
+			for (; j < sample.Size; j++)
 			{
 				T observation = sample[j];
-				observation.Value = sample[i].Value;
+				observation.Value = sample[last].Value;
 				observation = sample[j];
 				observation.Type = ObservationType.RightCensored;
 			}
