@@ -1341,10 +1341,9 @@ namespace Brarevan.Core
                 model.ApplyParameters(parameters);
                 Sample<ObservationWithCovariate> sampleMod = SampleOperations.CreateSample(model);
 
-                // semiModel is always set by this point. When the source is not multiply censored
-                // it is still unfitted, and the censoring it applies here still happens for
-                // non-AFT models.
-                if (semiModel != null && !(model is MAft))
+                // Only a multiply censored source has a fitted censoring model; for the other
+                // types CensoringAuto alone reproduces the censoring.
+                if (censoredPercent != null && !(model is MAft))
                     SampleOperations.CensoringThirdType(sampleMod, semiModel);
                 SampleOperations.CensoringAuto(sampleMod, sample);
 
