@@ -75,6 +75,27 @@ namespace Brarevan.Tests
 			var shifted = Test(sample, new RVNormal(2, 1), HypotesisTestParameters.Approximation);
 			Assert.All(Levels(shifted), a => Assert.InRange(a, 0, 0.05));
 			Assert.Equal(4, Rejected(shifted));
+			// A law far off makes F equal 1 at most sample values: Ω² takes its penalty as a bad fit.
+			Assert.Equal(1, Rejected(Test(sample, new RVNormal(-10, 1), HypotesisTestParameters.Approximation, new List<string> { Resources.NameOmegaBig })));
+		}
+
+		/// <summary>
+		/// Failures at 1 and 2, the two largest values censored: Kaplan–Meier leaves F̂(2) = 0.5,
+		/// and the Kolmogorov and Smirnov statistics take that step, not 1, against Exp(4).
+		/// </summary>
+		[Fact]
+		public void CensoredTailKeepsTheKaplanMeierStep()
+		{
+			var sample = new Sample<Observation>();
+			sample.AddObservation(new Observation(1));
+			sample.AddObservation(new Observation(2));
+			sample.AddObservation(new Observation(3, ObservationType.RightCensored));
+			sample.AddObservation(new Observation(4, ObservationType.RightCensored));
+			var rv = new RVExponential(0, 4);
+			// The largest deviation at and just before each failure time.
+			var d = new[] { 0.25 - rv.F(1), 0.5 - rv.F(2), rv.F(1), rv.F(2) - 0.25 }.Max();
+			Assert.Equal((12 * d + 1) / (6 * Math.Sqrt(2)), new TSKolmogorov(sample, rv).Function(rv.ParametersToVector()), 9);
+			Assert.Equal((12 * d + 1) * (12 * d + 1) / 18, new TSSmirnov(sample, rv).Function(rv.ParametersToVector()), 9);
 		}
 
 		[Fact]

@@ -27,15 +27,13 @@ namespace Brarevan.Core.TestStatistics
             //Vektor ocene porazdelitvene funkcije v zapisanih izpadnih casih
             var f_m = new double[km.FailureTime.Length + 2];
             // Entry 0 is a zero sentinel, so the step-below comparison at i = 1 measures against
-            // 0; the last entry is pinned to 1.
+            // 0.
             s_km[0] = 0;
-            // Entry i holds one minus the estimate at the previous failure time, i.e. the
-            // estimated distribution function just before FailureTime[i-1].
-            for (int i = 1; i < km.FailureTime.Length; i++)
+            // Entry i holds one minus the estimate at FailureTime[i-1], i.e. the estimated
+            // distribution function at that failure time; the last entry stays below 1 when the
+            // largest observations are censored.
+            for (int i = 1; i < km.FailureTime.Length + 1; i++)
                 s_km[i] = 1 - km.NonParametricEstimation(km.FailureTime[i - 1]);
-            // The last entry is forced to 1 instead of taken from the estimate at the last failure
-            // time.
-            s_km[km.FailureTime.Length] = 1;
 
             // f_m is padded by one more slot than s_km; index Length + 1 is written but never read
             // by the deviation loop below.

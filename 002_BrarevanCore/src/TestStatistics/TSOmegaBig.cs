@@ -62,7 +62,7 @@ namespace Brarevan.Core.TestStatistics
                 }
                 else if (x1[i] == 1)
                 {
-                    z -= 1E10;
+                    z += 1E10;
                 }
                 else
                 {

@@ -20,13 +20,12 @@ namespace Brarevan.Core.TestStatistics
         {
             Rvariate.ApplyParameters(x);
             var km = new KaplanMeier(Sample);
-            // fnx holds the empirical CDF before each failure time, with 0 and 1 padded at the
-            // ends; fx holds the model CDF, padded likewise.
+            // fnx holds the empirical CDF at each failure time, with 0 padded before the first; fx
+            // holds the model CDF, padded with 0 and 1 at the ends.
             var fnx = new double[km.FailureTime.Length + 1];
             var fx = new double[km.FailureTime.Length + 2];
             fnx[0] = 0;
-            for (int i = 1; i < km.FailureTime.Length; i++) fnx[i]=1-km.NonParametricEstimation(km.FailureTime[i-1]); 
-            fnx[km.FailureTime.Length] = 1;
+            for (int i = 1; i < km.FailureTime.Length + 1; i++) fnx[i]=1-km.NonParametricEstimation(km.FailureTime[i-1]); 
             fx[0] = 0;
             for (int i = 1; i < km.FailureTime.Length + 1; i++) fx[i] = Rvariate.F(km.FailureTime[i - 1]);
             fx[km.FailureTime.Length + 1] = 1;
