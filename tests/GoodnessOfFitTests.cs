@@ -231,5 +231,20 @@ namespace Brarevan.Tests
 			var chi = new TSChiSquare(sample, rv).Function(rv.ParametersToVector());
 			Assert.InRange(chi, 0, 1);
 		}
+
+		/// <summary>
+		/// Pearson's cells (−∞, 1), [1, 2), [2, 3), [3, ∞): an empty cell between two values keeps
+		/// its place, and the cells above the largest value are still there.
+		/// </summary>
+		[Theory]
+		[InlineData(new[] { 0.5, 2.5, 3.5, 3.6 }, new[] { 1.0, 0, 1, 2 })]
+		[InlineData(new[] { 0.5, 1.5 }, new[] { 1.0, 1, 0, 0 })]
+		public void PearsonCountsEveryCell(double[] values, double[] cells)
+		{
+			var sample = new Sample<Observation>();
+			foreach (var v in values)
+				sample.AddObservation(new Observation(v));
+			Assert.Equal(cells, TSPearson.CreateIntervals(sample, new List<double> { 1, 2, 3 }).Select(o => o.Value));
+		}
 	}
 }

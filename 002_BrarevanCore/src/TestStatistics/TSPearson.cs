@@ -37,10 +37,16 @@ namespace Brarevan.Core.TestStatistics
             {
                 if (observation.Value >= intervals[k])
                 {
-                    k++;
+                    // Each boundary the observation reaches closes a cell, so a cell it skips is
+                    // emitted empty.
+                    while (k < intervals.Count && observation.Value >= intervals[k])
+                    {
+                        k++;
+                        sample.AddObservation(new Observation(tempCount));
+                        tempCount = 0;
+                    }
                     // The observation that crosses a boundary opens the next cell, hence tempCount
                     // restarts at 1.
-                    sample.AddObservation(new Observation(tempCount));
                     tempCount = 1;
                 }
                 else
@@ -53,6 +59,14 @@ namespace Brarevan.Core.TestStatistics
                     break;
                 }
                 z++;
+            }
+            // When the largest observation lies below the last boundary, its cell and the cells
+            // above it, the last open one included, are emitted here.
+            if (k < intervals.Count)
+            {
+                for (; k < intervals.Count; k++, tempCount = 0)
+                    sample.AddObservation(new Observation(tempCount));
+                sample.AddObservation(new Observation(0));
             }
             return sample;
         }
