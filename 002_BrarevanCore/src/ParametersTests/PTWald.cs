@@ -57,14 +57,8 @@ namespace Brarevan.Core.ParametersTests
             var diffPar = _parametersToVector();
             var ps = new double[diffPar.Size];
 
-            var matrix = _fisherMatrix();
-            try
-            {
-                matrix = matrix.Inverted();
-            }
-            catch (Exception)
-            {
-            }
+            // A Fisher matrix that cannot be inverted gives no variances, so its error is passed on.
+            var matrix = _fisherMatrix().Inverted();
 
             for (var i = 0; i < diffPar.Size; i++)
                 ps[i] = (diffPar[i] - beta0[i]) * (diffPar[i] - beta0[i]) / matrix[i, i];
