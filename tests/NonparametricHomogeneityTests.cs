@@ -100,11 +100,24 @@ namespace Brarevan.Tests
 		[Theory]
 		[InlineData("NameGehan", 0.408248)]      // W = -1, D = 2·2·18/(4·3)
 		[InlineData("NameCoxMantel", 0.242536)]  // U = -1/6, I = 1/4 + 2/9
-		[InlineData("NameLogRank", 0.287678)]    // 1/6 over sqrt(12/64 + 4/27)
+		[InlineData("NameLogRank", 0.242536)]    // 1/6 over sqrt(12/48 + 4/18)
 		public void StatisticsOfCensoredSamples(string key, double expected)
 		{
 			var test = StatsFactory.CreateHomogeneityTestStatistic(Resources.ResourceManager.GetString(key), Censored(1, -3), Censored(2, 4));
 			Assert.Equal(expected, test.Statistic(), 5);
+		}
+
+		[Fact]
+		public void TiedFailuresAndLargeSamplesKeepTheStatistic()
+		{
+			// Sample 1 = {1, 1, 3}, sample 2 = {2, 4}: the tie at 1 is one event time with d = 2.
+			var logRank = StatsFactory.CreateHomogeneityTestStatistic(Resources.NameLogRank, Censored(1, 1, 3), Censored(2, 4));
+			Assert.Equal((0.8 - 1 / 3.0 + 0.5) / Math.Sqrt(0.36 + 2 / 9.0 + 0.25), logRank.Statistic(), 9);
+			// Odd and even values interleaved: ranks 2i - 1 and 2j give 1/(4m).
+			const int m = 1100;
+			var odd = Censored(Enumerable.Range(0, m).Select(i => 2.0 * i + 1).ToArray());
+			var even = Censored(Enumerable.Range(1, m).Select(i => 2.0 * i).ToArray());
+			Assert.Equal(1 / (4.0 * m), StatsFactory.CreateHomogeneityTestStatistic(Resources.NameLehmannRosenblatt, odd, even).Statistic(), 9);
 		}
 
 		/// <summary>

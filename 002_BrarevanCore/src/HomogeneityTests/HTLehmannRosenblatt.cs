@@ -86,7 +86,7 @@ namespace Brarevan.Core.HomogeneityTests
 
             // Lehmann–Rosenblatt statistic: weighted sums of squared rank differences, minus the
             // centering term (4mn-1)/(6(m+n)).
-            return (Sample1.Size*res1 + Sample2.Size * res2) / (n*Sample1.Size*Sample2.Size) -
+            return (Sample1.Size*res1 + Sample2.Size * res2) / ((double)n*Sample1.Size*Sample2.Size) -
                 (4.0 * Sample1.Size * Sample2.Size - 1) / (6.0 * n);
         }
 

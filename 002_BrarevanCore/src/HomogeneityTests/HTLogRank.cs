@@ -41,14 +41,15 @@ namespace Brarevan.Core.HomogeneityTests
                     int d1 = Sample1.Count(obs => obs.Value == o1.Value && obs.Type == ObservationType.Complete);
                     int d = d1 + Sample2.Count(obs => obs.Value == o1.Value && obs.Type == ObservationType.Complete);
                     // d1 - n1*d/n is the observed minus the expected events of sample 1 at this
-                    // time.
-                    n1n2mn = n1n2mn + d1 - (double)n1 * (double)d / (double)n
+                    // time; each of the d tied complete observations adds 1/d of it, so the time
+                    // counts once.
+                    n1n2mn = n1n2mn + (d1 - (double)n1 * (double)d / (double)n) / d
                             ;
-                    // This is the hypergeometric variance term without the usual n - 1 divisor.
-                    v = v + ((double)n1 * n2 * d * (n - d)) / Math.Pow((double)n, 3);
+                    // The hypergeometric variance term n1*n2*d*(n-d)/(n^2*(n-1)), 0 when n = 1.
+                    v = v + ((double)n1 * n2 * d * (n - d)) / ((double)n * n * Math.Max(n - 1, 1)) / d;
                 }
-            // Sample2 repeats the same sum, so a tie is counted once for every complete
-            // observation holding that value.
+            // Sample2 repeats the same sum, so a tie shared by both samples is also split over
+            // all its complete observations.
             foreach (var o2 in Sample2)
                 if (o2.Type == ObservationType.Complete)
                 {
@@ -57,8 +58,8 @@ namespace Brarevan.Core.HomogeneityTests
                     int n = n1 + n2;
                     int d1 = Sample1.Count(obs => obs.Value == o2.Value && obs.Type == ObservationType.Complete);
                     int d = d1 + Sample2.Count(obs => obs.Value == o2.Value && obs.Type == ObservationType.Complete);
-                    n1n2mn = n1n2mn + d1 - (double)n1 * (double)d / (double)n;
-                    v = v + ((double)n1 * n2 * d * (n - d)) / Math.Pow((double)n, 3);
+                    n1n2mn = n1n2mn + (d1 - (double)n1 * (double)d / (double)n) / d;
+                    v = v + ((double)n1 * n2 * d * (n - d)) / ((double)n * n * Math.Max(n - 1, 1)) / d;
                 }
             // The standardised difference is standard normal; its absolute value makes the test
             // two-sided. v is 0 when there are no complete observations or when every risk set is
