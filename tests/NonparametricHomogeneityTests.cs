@@ -4,6 +4,7 @@ using System.Linq;
 using Brarevan.Core;
 using Brarevan.RandomGeneratorWrapper;
 using Brarevan.Core.ContinuousVariates;
+using Brarevan.Core.HomogeneityTests;
 using Brarevan.Core.NonparametricMethods;
 using Brarevan.Core.Properties;
 using Xunit;
@@ -118,6 +119,18 @@ namespace Brarevan.Tests
 			var odd = Censored(Enumerable.Range(0, m).Select(i => 2.0 * i + 1).ToArray());
 			var even = Censored(Enumerable.Range(1, m).Select(i => 2.0 * i).ToArray());
 			Assert.Equal(1 / (4.0 * m), StatsFactory.CreateHomogeneityTestStatistic(Resources.NameLehmannRosenblatt, odd, even).Statistic(), 9);
+		}
+
+		/// <summary>Paired tests of two equal-size samples, called directly.</summary>
+		[Fact]
+		public void PairedTestsOfEqualSizeSamples()
+		{
+			var steps = Censored(Enumerable.Range(1, 20).Select(i => (double)i).ToArray());
+			Assert.Equal(0, new HTNelson(steps, Censored(steps.Select(o => 10 * o.Value + 5).ToArray())).Statistic(0.05));
+			// Ordered by sample 1, sample 2 runs 10, 20 | 30, 40; for n = 5 the pair (5, 50) is dropped.
+			Assert.Equal(2, new HTSwedeEisenhart(Censored(3, 1, 2, 4), Censored(30, 10, 20, 40)).Statistic());
+			Assert.Equal(2, new HTSwedeEisenhart(Censored(2, 3, 4, 5, 1), Censored(20, 30, 40, 50, 10)).Statistic());
+			Assert.Throws<Exception>(() => new HTKen(Censored(1, 2, 3, 4, 5, 6, 7), Censored(7, 6, 5, 4, 3, 2, 1)).Statistic());
 		}
 
 		/// <summary>

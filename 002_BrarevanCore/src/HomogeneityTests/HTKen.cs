@@ -24,14 +24,13 @@ namespace Brarevan.Core.HomogeneityTests
             int n = Sample2.Size;
             int[] seq = { 2, 3, 4, 5, 6, 8, 10 };
             int k = seq[0];
-            // Stops at the first entry of seq that divides n. If none does, k is left at 10 and
-            // the warning below is only printed; execution still continues.
+            // Stops at the first entry of seq that divides n. If none does, k is left at 10, the
+            // warning below is printed and Statistic(k) throws.
             for (int i = 1; ((n % k) != 0) && (i < seq.Length); k = seq[i], i++);
             if (n % k != 0)
             {
                Console.WriteLine("Sorry! Impossible to match the number of groups");
             }
-            // With a non-dividing k, Statistic(k) groups only the first (n / k) * k elements.
             return Statistic(k);
          }
          else
@@ -52,12 +51,10 @@ namespace Brarevan.Core.HomogeneityTests
             int n = Sample2.Size;
             if (n % k != 0)
             {
-               Console.WriteLine("Неправильное количество групп!");
+               throw new Exception("Неправильное количество групп!");
             }
             int i2 = 0;
             int i1 = 0;
-            // Integer division, so with n = 13 and k = 10, m = 1 and elements 10..12 fall outside
-            // every group. They are still counted in the final loop.
             int m = n / k;
             double temp;
 

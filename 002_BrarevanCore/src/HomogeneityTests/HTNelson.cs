@@ -53,8 +53,8 @@ namespace Brarevan.Core.HomogeneityTests
                     z10 = z1;
                     z20 = z2;
                     }
-                // The smaller of the concordant and discordant step counts is returned.
-                return  Math.Min(ns, nr);
+                // The larger of the concordant and discordant step counts is returned.
+                return  Math.Max(ns, nr);
             }
             else
             {
@@ -100,8 +100,8 @@ namespace Brarevan.Core.HomogeneityTests
                     z10 = z1;
                     z20 = z2;
                 }
-                // Rejects (returns 0) only when the smaller count exceeds the threshold strictly.
-                if (Math.Min(nsR, ns) > Critical(alf, nr))
+                // Rejects (returns 0) only when the larger count exceeds the threshold strictly.
+                if (Math.Max(nsR, ns) > Critical(alf, nr))
                     return 0;
 
                 return 1;

@@ -57,9 +57,7 @@ namespace Brarevan.Core.HomogeneityTests
                 /// отсортируем массив
                 for (i1 = 1; i1 < n; i1++)
                 {
-                    // This bubble sort starts at index 1, so pair 0 never takes part in the
-                    // ordering and stays first.
-                    for (i2 = 1; i2 < n - i1; i2++)
+                    for (i2 = 0; i2 < n - i1; i2++)
                     {
                         if (data[0][i2] > data[0][i2 + 1])
                         {                            
@@ -85,11 +83,11 @@ namespace Brarevan.Core.HomogeneityTests
                 /// вычислим условие по таблице условий
                 int is2_1 = (data[1][0] < Med) ? 0 : 1;
                 int is2_2;
-                // The foreach runs over the whole array, including the stale last element left
-                // after the odd-n shift.
-                foreach (double d in data[1]) 
+                // Only the first n values take part; the stale last element of the odd-n shift
+                // is left out.
+                for (int j = 0; j < n; j++)
                 {
-                    is2_2 = (d < Med) ? 0 : 1;
+                    is2_2 = (data[1][j] < Med) ? 0 : 1;
                     if (is2_1 != is2_2)
                     {
                         r++;
