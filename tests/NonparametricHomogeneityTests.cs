@@ -7,6 +7,7 @@ using Brarevan.Core.ContinuousVariates;
 using Brarevan.Core.HomogeneityTests;
 using Brarevan.Core.NonparametricMethods;
 using Brarevan.Core.Properties;
+using Brarevan.LinearAlgebra;
 using Xunit;
 
 namespace Brarevan.Tests
@@ -69,6 +70,20 @@ namespace Brarevan.Tests
 				Assert.Equal(0, density.NonParametricEstimation(normal.Max + 0.1));
 				Assert.InRange(intensity.NonParametricEstimation(1), 0.25, 1.3);
 			}
+		}
+
+		/// <summary>Leave-one-out with equal kernel weights is Kaplan–Meier: psi is the mean log of the other three.</summary>
+		[Fact]
+		public void SquareErrorOfEqualCovariatesIsTheLeaveOneOutMeanError()
+		{
+			var plan = new PlanExperiment();
+			plan.Groups.Add(new GroupPlan());
+			plan.Groups[0].AddStress(new Covariate(0, new Vector(1.0)));
+			var sample = new Sample<ObservationWithCovariate>();
+			foreach (var l in new[] { 0, 1, 2, 3 })
+				sample.AddObservation(new ObservationWithCovariate(Math.Exp(l), plan, 0));
+			// psi - log t = (6 - 4 log t)/3 = 2, 2/3, -2/3, -2.
+			Assert.Equal(20 / 9.0, new SquareError(sample, new GaussKernel()).Function(new Vector(1.0)), 9);
 		}
 
 		private static int Verdicts(Sample<Observation> s1, Sample<Observation> s2, string verdict)

@@ -52,7 +52,7 @@ namespace Brarevan.Core.NonparametricMethods
                     {
                         // Product over earlier complete observations forms a kernel-weighted
                         // survival weight for observation j.
-                        for (int k = 0; k < j - 1; k++)
+                        for (int k = 0; k < j; k++)
                         {
                             if (sampleI[k].Type == ObservationType.Complete)
                             {
