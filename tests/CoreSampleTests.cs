@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Brarevan.Core;
 using Brarevan.Core.ContinuousVariates;
+using Brarevan.Core.SpecialVariates;
 using Brarevan.Core.Properties;
 using Xunit;
 using CoreConvert = Brarevan.Core.Convert;
@@ -48,6 +49,14 @@ namespace Brarevan.Tests
 				Assert.Equal(1, rv.h(x) * (1 - p) / f, 3);
 				Assert.Equal(1, rv.H(x) / -Math.Log(1 - p), 3);
 			}
+		}
+
+		[Fact]
+		public void LawsKeepTheirValuesAtLargeShapeOrDegreesOfFreedom()
+		{
+			// Shape-to-mean ratio 20: the tail term exp(40)·Φ(x2) must not swamp F.
+			Assert.Equal(0.5440652680922194, new RVInvGauss(0, 1, 20, 1).F(1), 10);
+			Assert.Equal(0.3986930196379281, new RVStudent(400).f(0), 10);
 		}
 
 		[Fact]

@@ -77,8 +77,16 @@ namespace Brarevan.Core.ContinuousVariates
             // value; the sign picks the half of the curve. At t 0 this gives 0.5.
             double N1 = 0.5 + 0.5 * Math.Sign(x1) * SpecialFunctions.IncGamma(0.5 * x1 * x1, 0.5) / Math.Sqrt(Math.PI);
             double N2 = 0.5 + 0.5 * Math.Sign(x2) * SpecialFunctions.IncGamma(0.5 * x2 * x2, 0.5) / Math.Sqrt(Math.PI);
-            // For large alpha/nu the factor exp(2*alpha/nu) can overflow while N2 tends to zero,
-            // which can make the product NaN.
+            // For large alpha/nu N2 is a difference of nearly equal numbers that the factor
+            // exp(2*alpha/nu) magnifies, or overflows to NaN. Below x2 = -3 the product is taken as
+            // phi(x1) times the Mills ratio of -x2, since exp(2*alpha/nu)*phi(x2) = phi(x1); the
+            // ratio is the continued fraction 1/(t + 1/(t + 2/(t + ...))), summed from its tail.
+            if (x2 < -3.0)
+            {
+                double m = -x2;
+                for (int k = 100; k > 0; k--) m = -x2 + k / m;
+                return N1 + Math.Exp(-0.5 * x1 * x1) / (Math.Sqrt(2.0 * Math.PI) * m);
+            }
             return N1 + Math.Exp(2.0 * alpha / nu) * N2;
         }
 

@@ -24,9 +24,10 @@ namespace Brarevan.Core.SpecialVariates
 
         protected override double fInDomain(double x)
         {
-            // Closed-form Student t density, Γ((n+1)/2)(1+x²/n)^(-(n+1)/2) / (Γ(n/2)√(nπ)).
-            return (SpecialFunctions.Gamma(_n / 2.0 + 0.5) * Math.Pow(1 + x * x / _n, -_n / 2.0 - 0.5)) /
-                (SpecialFunctions.Gamma(_n / 2.0) * Math.Sqrt(_n * Math.PI));
+            // Closed-form Student t density, Γ((n+1)/2)(1+x²/n)^(-(n+1)/2) / (Γ(n/2)√(nπ)), with
+            // Γ((n+1)/2)/(Γ(n/2)√π) taken as 1/B(1/2, n/2), which does not overflow for large n.
+            return Math.Pow(1 + x * x / _n, -_n / 2.0 - 0.5) /
+                (SpecialFunctions.Beta(0.5, _n / 2.0) * Math.Sqrt(_n));
         }
 
         protected override double FInDomain(double x)
