@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Brarevan.Core;
 using Brarevan.Core.ContinuousVariates;
+using Brarevan.Core.DiscreteVariates;
 using Brarevan.Core.SpecialVariates;
 using Brarevan.Core.Properties;
 using Xunit;
@@ -57,6 +59,21 @@ namespace Brarevan.Tests
 			// Shape-to-mean ratio 20: the tail term exp(40)·Φ(x2) must not swamp F.
 			Assert.Equal(0.5440652680922194, new RVInvGauss(0, 1, 20, 1).F(1), 10);
 			Assert.Equal(0.3986930196379281, new RVStudent(400).f(0), 10);
+		}
+
+		[Fact]
+		public async Task DiscreteLawsKeepTheWholeSupport()
+		{
+			// Zero failures carry p and p^r; the hypergeometric outcome m = n carries C(D,n)/C(N,n).
+			Assert.Equal(0.5, new RVGeometric(0.5).f(0), 12);
+			Assert.Equal(0.25, new RVNegativeBinomial(2, 0.5).f(0), 12);
+			var hypergeometric = new RVHypergeometric(10, 4, 2);
+			Assert.Equal(6.0 / 45, hypergeometric.f(2), 12);
+			// At alpha = 1 the walk ends at the last value of positive probability; with n > N - D
+			// it steps over the values of zero probability below the first positive one.
+			var quantiles = Task.Run(() => new[] { hypergeometric.FInv(1), new RVHypergeometric(10, 8, 5).FInv(0.5) });
+			Assert.Same(quantiles, await Task.WhenAny(quantiles, Task.Delay(10000)));
+			Assert.Equal(new[] { 2.0, 4.0 }, await quantiles);
 		}
 
 		[Fact]

@@ -17,7 +17,9 @@ namespace Brarevan.Core
         public override double FInv(double alpha)
         {
             // Walks upward from the lowest value of the domain, taking probabilities off alpha
-            // until it turns negative.
+            // until it turns negative, or until the probabilities run out past the first
+            // positive one (alpha at or near 1). Values of zero probability below the first
+            // positive one are stepped over with f, since the ratio cannot leave a zero.
             var x0 = (int)Domain.Min;
             var p = alpha;
             var s = f(x0);
@@ -25,14 +27,14 @@ namespace Brarevan.Core
             do
             {
                 p -= s;
-                s *= r(x0);
+                s = s > 0 ? s * r(x0) : f(x0 + 1);
                 x0++;
             }
 
-            while (p >= 0.0);
+            while (p >= 0.0 && (s > 0 || p == alpha));
 
-            // x0 has already been incremented past the value whose probability sent p below zero,
-            // so one is subtracted.
+            // x0 has already been incremented past the value whose probability sent p below zero
+            // (or the last one taken), so one is subtracted.
             return x0 - 1;
         }
 

@@ -26,7 +26,7 @@ namespace Brarevan.Core.DiscreteVariates
 			Parameters.Add(ParameterType.Shift, new RVParameter(ParameterType.Shift, parameterDomain, p));
 
 			// определение области определения случайной величины
-			Domain = new ContinuousDomain(new Expression(0d), BoundType.Open);
+			Domain = new ContinuousDomain(new Expression(0d), BoundType.Closed);
 		}
 
 		protected override double fInDomain(double x)

@@ -31,14 +31,13 @@ namespace Brarevan.Core.DiscreteVariates
                 ParameterType.Scale,
                 new ContinuousDomain(new Expression(0), BoundType.Closed, new Expression(Parameters[ParameterType.Shift]), BoundType.Open), D));
 
-            // Form holds n, also bounded by N; the support runs from 0 up to, but not including,
-            // n.
+            // Form holds n, also bounded by N; the support runs from 0 up to and including n.
             Parameters.Add(
                 ParameterType.Form, new RVDiscreteParameter(
                 ParameterType.Form,
                 new ContinuousDomain(new Expression(0), BoundType.Closed, new Expression(Parameters[ParameterType.Shift]), BoundType.Open), n));
 
-            Domain = new ContinuousDomain(new Expression(0), BoundType.Closed, new Expression(Parameters[ParameterType.Form]), BoundType.Open);
+            Domain = new ContinuousDomain(new Expression(0), BoundType.Closed, new Expression(Parameters[ParameterType.Form]), BoundType.Closed);
         }
 
         protected override double fInDomain(double x)

@@ -25,7 +25,7 @@ namespace Brarevan.Core.DiscreteVariates
             // p must lie in (0, 1]; p = 0 would make every probability zero.
             d = new ContinuousDomain(0, BoundType.Exclusive, 1, BoundType.Inclusive);
             Parameters.Add(ParameterType.Scale, new RVParameter(ParameterType.Scale, d, p));
-            Domain = new ContinuousDomain(0, BoundType.Exclusive);
+            Domain = new ContinuousDomain(0, BoundType.Inclusive);
         }
 
         protected override double fInDomain(double x)
