@@ -104,9 +104,8 @@ namespace Brarevan.Core.ContinuousVariates
                 double a = Parameters[ParameterType.Shift].Value;
                 double b = Parameters[ParameterType.Scale].Value;
                 double u = (x - a) / b;
-                // Divides by u, so at x equal to the shift the mixed term is 0 times infinity and
-                // gives NaN.
-                return 0.5 * ddFInDomain(x) * (u - 1 / u);
+                // d²F/da db = (1 - u²)/(πb²(1+u²)²), which is 1/(πb²) at x equal to the shift.
+                return (1 - u * u) / (Math.PI * b * b * Math.Pow(1 + u * u, 2));
             }
             else if (pt1 == ParameterType.Scale && pt2 == ParameterType.Scale)
             {
