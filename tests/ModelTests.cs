@@ -277,7 +277,25 @@ namespace Brarevan.Tests
 			foreach (var model in new[] { Resources.NameCox, Resources.NameAft, Resources.NameSemiparamtricCox })
 				Assert.NotEmpty(StatsFactory.GetСovariateFunctions(model));
 		}
-	
+
+		[Fact]
+		public void ExtendedLogCovariateFunctionDerivativesAreThoseOfF()
+		{
+			// x·β = 0.1 and Γ·x = 0.8, so 1 - Γ·x·e^(x·β)·A is positive.
+			var cf = new CFLogWithoutFreeTermExtended { Gamma = new Vector(new[] { 0.1, 0.2 }), A = 0.5 };
+			var x = new Vector(new[] { 2.0, 3.0 });
+			var beta = new Vector(new[] { 0.2, -0.1 });
+			const double d = 1e-6;
+			var dBeta = (cf.F(x, new Vector(new[] { 0.2 + d, -0.1 })) - cf.F(x, new Vector(new[] { 0.2 - d, -0.1 }))) / (2 * d);
+			Assert.Equal(dBeta, cf.dF(0, x, beta), 6);
+			cf.Gamma = new Vector(new[] { 0.1 + d, 0.2 });
+			var up = cf.F(x, beta);
+			cf.Gamma = new Vector(new[] { 0.1 - d, 0.2 });
+			var down = cf.F(x, beta);
+			cf.Gamma = new Vector(new[] { 0.1, 0.2 });
+			Assert.Equal((up - down) / (2 * d), cf.dF(2, x, beta), 6);
+		}
+
 		[Fact]
 		public void SemiparametricAftIsEstimatedSimulatedAndTested()
 		{

@@ -46,11 +46,11 @@ namespace Brarevan.Core.CovariateFunctions
             double c = 1 + 1 / (Gamma * x);
             if (number < beta.Size)
             {
-                ret = x[number] * (Math.Pow(1 - a * b, -c) + Math.Exp(2 * x * beta) * a * A * c * Math.Pow(1 - a * b, -1 - c));
+                ret = x[number] * (Math.Exp(x * beta) * Math.Pow(1 - a * b, -c) + Math.Exp(2 * x * beta) * a * A * c * Math.Pow(1 - a * b, -1 - c));
             }
             else
             {
-                ret = x[number - beta.Size] * Math.Pow(1 - a * b, -c)*
+                ret = x[number - beta.Size] * Math.Exp(x * beta) * Math.Pow(1 - a * b, -c)*
                       (Math.Log(1 - a * b) / Math.Pow(a, 2) + c * b / (1 - a * b));
             }
 
