@@ -297,6 +297,20 @@ namespace Brarevan.Tests
 		}
 
 		[Fact]
+		public void CumulativeHazardDerivativeIsThatOfH()
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var seed = Seed(0.5, 1, 2);
+			var model = StatsFactory.CreateModel(Resources.NameCox, seed, cf, new RVExponential(0, 2), 1);
+			model.RegressParameters[0].Value = 1;
+			// H = -ln S, so dH = -dS/S for the law's scale and for the coefficient (at t = 3, where
+			// H and h differ).
+			var obs = new ObservationWithCovariate(3, seed[0].Plan, 0);
+			foreach (var i in new[] { 1, 2 })
+				Assert.Equal(-model.dS(i, obs) / model.S(obs), model.dH(i, obs), 6);
+		}
+	
+		[Fact]
 		public void SemiparametricAftIsEstimatedSimulatedAndTested()
 		{
 			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);

@@ -124,11 +124,10 @@ namespace Brarevan.Core
         {
             var RVarParamCount = RVParameters.Count;
 
-            // This differentiates h, the same as dh does.
             if (parameter < RVarParamCount)
-                return FirstDerivative(h, (ParameterType)parameter, obs);
+                return FirstDerivative(H, (ParameterType)parameter, obs);
 
-            return base.FirstDerivative(h, parameter - RVarParamCount, obs);
+            return base.FirstDerivative(H, parameter - RVarParamCount, obs);
         }
 
         public virtual double df(int parameter, ObservationWithCovariate obs)
