@@ -62,6 +62,27 @@ namespace Brarevan.Tests
 		}
 
 		[Fact]
+		public void ParetoFormIntervalStaysAboveOne()
+		{
+			// Pareto is a law only for form above 1; the likelihood ratio bound stays there.
+			var rv = new RVPareto(0, 1, 1.5);
+			var sample = Tasks.CreateSample(rv, 8, new ProgressInformer());
+			foreach (var p in rv.ParametersList) p.IsEstimated = true;
+			Tasks.Estimation(sample, rv, null, new ProgressInformer());
+			var setting = Settings.Default.ConfidenceIntervalMethod;
+			Settings.Default["ConfidenceIntervalMethod"] = ConfidenceIntervalMethod.LikelihoodRatio;
+			try
+			{
+				Tasks.CalculateConfidenceIntervals(sample, rv, 0.05, new ProgressInformer());
+			}
+			finally
+			{
+				Settings.Default["ConfidenceIntervalMethod"] = setting;
+			}
+			Assert.True(rv.Parameters[ParameterType.Form].ConfidenceInterval.A > 1, rv.Parameters[ParameterType.Form].ConfidenceInterval.ToString());
+		}
+
+		[Fact]
 		public async Task DiscreteLawsKeepTheWholeSupport()
 		{
 			// Zero failures carry p and p^r; the hypergeometric outcome m = n carries C(D,n)/C(N,n).

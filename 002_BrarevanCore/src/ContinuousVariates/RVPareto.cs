@@ -6,7 +6,7 @@ namespace Brarevan.Core.ContinuousVariates
 {
     /// <summary>
     /// class RVPareto representing the Pareto distribution
-    /// domain for shift (resp. scale and form) parameter = real (resp. strictly positive)
+    /// domain for shift (resp. scale, form) parameter = real (resp. strictly positive, above 1)
     /// default values of shift, scale and form parameters = 0, 1 and 2 
     /// calculation of the cdf F (resp. density f) at x: FInDomain(x) (resp. fInDomain(x))
     /// calculation of the hazard rate at x: hInDomain(x)
@@ -25,9 +25,9 @@ namespace Brarevan.Core.ContinuousVariates
             : base(shift, scale)
         {
             Name = Resources.NamePareto;
-            // Form is kept in (1e-5, 100000]; the open lower bound keeps it strictly positive, and
-            // form = 1 gives a zero density and a division by zero in the inverse functions.
-            var p = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(1e-5),
+            // Form is kept in (1, 100000]; the open lower bound keeps it above 1, since form = 1
+            // gives a zero density and a division by zero in the inverse functions.
+            var p = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(1),
                 Brarevan.Optimization.BoundType.Open, new Brarevan.Optimization.Expression(100000), Brarevan.Optimization.BoundType.Closed);
             this.Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, p, form));
             RVParameter pShift = this.Parameters[ParameterType.Shift];
