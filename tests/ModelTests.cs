@@ -138,6 +138,29 @@ namespace Brarevan.Tests
 			Assert.All(sample.Select((o, i) => completed[i].Value - o.Value), d => Assert.True(d >= 0));
 		}
 
+		[Fact]
+		public void ShortLifetimesAreFittedWhereTheLogLikelihoodIsPositive()
+		{
+			// Lifetimes of hundredths have densities far above one, so the log-likelihood at the fit is above zero.
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var cox = StatsFactory.CreateModel(Resources.NameCox, Seed(0.5, 1, 2), cf, new RVExponential(0, 0.01), 1);
+			cox.RegressParameters[0].Value = 1;
+			var model = StatsFactory.CreateModel(Resources.NameCox, Simulate(cox, 30), cf, new RVExponential(0, 1), 1);
+			Tasks.MarkEstimatedParameters(model);
+			Tasks.Estimation(model.Sample, model, null, new ProgressInformer());
+			Assert.InRange(model.RVParameters[ParameterType.Scale].Value, 0.006, 0.016);
+			Assert.InRange(model.RegressParameters[0].Value, 0.5, 1.5);
+
+			var aftCf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithFreeTerm);
+			var aft = StatsFactory.CreateModel(Resources.NameAft, Seed(0.5, 1, 2), aftCf, new RVGamma(0, 1, 2), 2);
+			aft.RegressParameters[0].Value = -4;
+			aft.RegressParameters[1].Value = 1;
+			model = StatsFactory.CreateModel(Resources.NameAft, Simulate(aft, 30), aftCf, new RVGamma(0, 1, 2), 2);
+			Tasks.Estimation(model.Sample, model, null, new ProgressInformer());
+			Assert.InRange(model.RegressParameters[0].Value, -4.5, -3.5);
+			Assert.InRange(model.RegressParameters[1].Value, 0.6, 1.4);
+		}
+
 		/// <summary>An AFT model with Gamma(form 2) and β = (0.3, 0.8, 0) on two covariates, n a group of four,
 		/// fitted as the model window does: the law by name, its parameters marked as identification marks them.</summary>
 		private static ParametricModel FittedAft(int n)

@@ -831,9 +831,7 @@ namespace Brarevan.Core.Models
                         else res -= 1e10;
                     }
                 }
-                // The returned value is always negative: a total of zero or more is replaced by
-                // -1e10.
-                return res < 0 ? res : -1e10;
+                return res;
             }
 
             public override double dFunction(Vector beta, int number)

@@ -418,9 +418,7 @@ namespace Brarevan.Core.Models
                     double Hf = Model.Rvariate.H(tmp.Value);
                     f -= index * Hf;
                 }
-                // A non-negative total is replaced by −1e10, so the optimizer only sees negative
-                // values.
-                return f < 0 ? f : -1e10;
+                return f;
             }
 
             /// <summary>
