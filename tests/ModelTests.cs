@@ -161,6 +161,28 @@ namespace Brarevan.Tests
 			Assert.InRange(model.RegressParameters[1].Value, 0.6, 1.4);
 		}
 
+		[Theory]
+		[InlineData(1.5)]
+		[InlineData(0.8)]
+		public void AftRandomisationCompletesAStepStressTimeAtTheDrawnSurvival(double censoring)
+		{
+			// One group under x = 0.5 up to time 1 and x = 1 after it; times censored at 0.8 are mostly completed past the step.
+			var plan = Seed(0.5)[0].Plan;
+			plan.Groups[0].AddStress(new Covariate(1, new Vector(new[] { 1.0 })));
+			var sample = new Sample<ObservationWithCovariate>();
+			foreach (var t in new[] { 0.5, 1.2, 2, 3 })
+				sample.AddObservation(new ObservationWithCovariate(t, plan, 0));
+			sample.CensoringFirstType(censoring);
+			var model = StatsFactory.CreateModel(Resources.NameAft, sample, StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm), new RVExponential(0, 1), 1);
+			model.RegressParameters[0].Value = 1;
+			var completed = model.CensoredToCompleteRandom();
+			// Each censored time is completed where the survival falls to its draw times the survival at the censoring time.
+			Generator.Type = GeneratorType.Framework;
+			Generator.Type = GeneratorType.Well512;
+			foreach (var i in Enumerable.Range(0, 4).Where(i => model.Sample[i].Type == ObservationType.RightCensored))
+				Assert.Equal(Generator.Rnd() * model.S(model.Sample[i]), model.S(completed[i]), 10);
+		}
+
 		/// <summary>An AFT model with Gamma(form 2) and β = (0.3, 0.8, 0) on two covariates, n a group of four,
 		/// fitted as the model window does: the law by name, its parameters marked as identification marks them.</summary>
 		private static ParametricModel FittedAft(int n)

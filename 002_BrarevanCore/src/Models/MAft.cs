@@ -285,18 +285,22 @@ namespace Brarevan.Core.Models
                     // falls to u lies past the censoring time.
                     u = Generator.Rnd() * S(obs);
                     temp = 0;
-                    for (k = 0; k < obs.StressNumber; ++k)
+                    // The steps before the censoring one are passed, and so is each later step
+                    // that ends before the drawn resource SInv(u) is reached.
+                    for (k = 0; k < obs.StressNumber || k + 1 < Plan.Groups[obs.GroupNumber].StressNumber &&
+                         temp + (Plan.Groups[obs.GroupNumber].Stresses[k + 1].Value - Plan.Groups[obs.GroupNumber].Stresses[k].Value) /
+                         CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta) < Rvariate.SInv(u); ++k)
                     {
                         temp += ((Plan.Groups[obs.GroupNumber].Stresses[k + 1].Value - Plan.Groups[obs.GroupNumber].Stresses[k].Value) /
                                  CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta));
                     }
                     //Учтем диапазон испытаний < t
-                    temp += Rvariate.SInv(u);
+                    temp = Rvariate.SInv(u) - temp;
                     // Step boundaries and covariates come from the plan group of the observation,
                     // not from the observation itself.
-                    temp *= CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[obs.StressNumber].X, beta);
+                    temp *= CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta);
                     //Прибавим ошибку испытаний
-                    temp += Plan.Groups[obs.GroupNumber].Stresses[obs.StressNumber].Value;
+                    temp += Plan.Groups[obs.GroupNumber].Stresses[k].Value;
                     completeSample.AddObservation(new ObservationWithCovariate(temp, Plan, obs.GroupNumber));
                 }
                 else
