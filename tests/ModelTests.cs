@@ -183,6 +183,21 @@ namespace Brarevan.Tests
 				Assert.Equal(Generator.Rnd() * model.S(model.Sample[i]), model.S(completed[i]), 10);
 		}
 
+		[Fact]
+		public void AftNikulinStatisticIsZeroWhenEachIntervalHoldsItsExpectedFailures()
+		{
+			// With F = 1 and the unit exponential the total risk is the sum of the times, 8, and the
+			// interval ends 0.317, 0.731 and 1.45 leave two failures in each of the four intervals.
+			var plan = Seed(1, 2)[0].Plan;
+			var sample = new Sample<ObservationWithCovariate>();
+			var times = new[] { 0.025, 0.075, 0.375, 0.6, 0.825, 1.2, 2.025, 2.875 };
+			for (var i = 0; i < times.Length; i++)
+				sample.AddObservation(new ObservationWithCovariate(times[i], plan, i % 2));
+			var model = (MAft)StatsFactory.CreateModel(Resources.NameAft, sample, StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithFreeTerm), new RVExponential(0, 1), 2);
+			Tasks.MarkEstimatedParameters(model);
+			Assert.Equal(0, model.TSNikulinAft(model.ParametersToVector(), 4), 9);
+		}
+
 		/// <summary>An AFT model with Gamma(form 2) and β = (0.3, 0.8, 0) on two covariates, n a group of four,
 		/// fitted as the model window does: the law by name, its parameters marked as identification marks them.</summary>
 		private static ParametricModel FittedAft(int n)

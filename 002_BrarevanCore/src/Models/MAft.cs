@@ -584,7 +584,7 @@ namespace Brarevan.Core.Models
             {
                 double Hal = 0;
                 ObservationWithCovariate curvar = Sample[i];
-                for (int j = 0; j < i - 1; ++j)
+                for (int j = 0; j < i; ++j)
                 {
                     ObservationWithCovariate var = Sample[j];
                     Covariate covariate = new Covariate(var.Stress.Value, var.Stress.X);
@@ -614,12 +614,12 @@ namespace Brarevan.Core.Models
                 // any other distribution t[i+1] stays 0.
                 if (Rvariate.Name == Properties.Resources.NameExponential)
                 {
-                    for (int j = 0; j < ind - 1; ++j)
+                    for (int j = 0; j < ind; ++j)
                     {
                         ObservationWithCovariate var = Sample[j];
                         theta += var.Value / CovariateFunction.F(var.Stress.X, pars);
                     }
-                    for (int j = ind - 1; j < n; ++j)
+                    for (int j = ind; j < n; ++j)
                     {
                         ObservationWithCovariate var = Sample[j];
                         denum += 1.0 / CovariateFunction.F(var.Stress.X, pars);
@@ -629,12 +629,12 @@ namespace Brarevan.Core.Models
                 else if (Rvariate.Name == Properties.Resources.NameWeibull)
                 {
                     double form = Rvariate.Parameters[ParameterType.Form].Value;
-                    for (int j = 0; j < ind - 1; ++j)
+                    for (int j = 0; j < ind; ++j)
                     {
                         ObservationWithCovariate var = Sample[j];
                         theta += Math.Pow(var.Value / CovariateFunction.F(var.Stress.X, pars), form);
                     }
-                    for (int j = ind - 1; j < Sample.Size; ++j)
+                    for (int j = ind; j < Sample.Size; ++j)
                     {
                         ObservationWithCovariate var = Sample[j];
                         denum += 1.0 / Math.Pow(CovariateFunction.F(var.Stress.X, pars), form);
