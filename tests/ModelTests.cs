@@ -269,6 +269,21 @@ namespace Brarevan.Tests
 		}
 
 		[Fact]
+		public void SemiparametricCoxInformationIsMinusTheCurvatureOfThePartialLikelihood()
+		{
+			// F = β·x is linear, so each failure adds (x/F)², not x²/F, to the information.
+			var plan = Seed(new[] { new[] { 1, 1.0 }, new[] { 1, 3.0 } })[0].Plan;
+			var sample = new Sample<ObservationWithCovariate>();
+			foreach (var t in new[] { 1, 2, 3, 4, 5, 6 })
+				sample.AddObservation(new ObservationWithCovariate(t, plan, t % 2));
+			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricCox, sample, StatsFactory.CreateCovariateFunction(Resources.NameLinWithoutFreeTerm), 2);
+			model.RegressParameters[0].Value = 1;
+			model.RegressParameters[1].Value = 0.5;
+			var lnl = new Func<double, double>(b => model.LikelihoodFunction.Function(new Vector(new[] { 1, b })));
+			Assert.Equal(-(lnl(0.501) - 2 * lnl(0.5) + lnl(0.499)) / 1e-6, model.FisherMatrix()[1, 1], 4);
+		}
+
+		[Fact]
 		public void SimulatedEstimatesAndStatisticsComeFromTheRefittedModels()
 		{
 			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);

@@ -263,7 +263,7 @@ namespace Brarevan.Core.Models
                             // log-likelihood.
                             sum += (CovariateFunction.dF(index, obs.Stresses[0].X, parameters) * CovariateFunction.dF(index1, obs.Stresses[0].X, parameters)
                                 - covariate * CovariateFunction.ddF(index, index1, obs.Stresses[0].X, parameters))
-                                / covariate - (summand0 * summand02 - summand1 * summand2) / (summand1 * summand1);
+                                / (covariate * covariate) - (summand0 * summand02 - summand1 * summand2) / (summand1 * summand1);
                         }
                     }
                     fisher[index, index1] = sum;
