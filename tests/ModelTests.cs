@@ -284,6 +284,22 @@ namespace Brarevan.Tests
 		}
 
 		[Fact]
+		public void SchoenfeldResidualsOfTheFailuresAddUpToTheScore()
+		{
+			var plan = Seed(1, 2)[0].Plan;
+			var sample = new Sample<ObservationWithCovariate>();
+			foreach (var t in new[] { 1, 2, 3, 4, 5, 6 })
+				sample.AddObservation(new ObservationWithCovariate(t, plan, t % 2));
+			sample[1].Type = ObservationType.RightCensored;
+			sample[4].Type = ObservationType.RightCensored;
+			var model = (MSemiparametricCox)StatsFactory.CreateModel(Resources.NameSemiparamtricCox, sample, StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm), 1);
+			model.RegressParameters[0].Value = 0.5;
+			// The censored times stay in the risk sets, as they do in the partial likelihood.
+			var residuals = model.ResidualSchoenfeld(0).Where(o => o.Type == ObservationType.Complete).Sum(o => o.Value);
+			Assert.Equal(model.LikelihoodFunction.dFunction(new Vector(new[] { 0.5 }), 0), residuals, 10);
+		}
+
+		[Fact]
 		public void SimulatedEstimatesAndStatisticsComeFromTheRefittedModels()
 		{
 			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);

@@ -97,16 +97,15 @@ namespace Brarevan.Core.Models
 				sum2 = 0;
 				foreach (ObservationWithCovariate obs2 in Sample)
 				{
-					if (obs2.Value >= obs.Value && obs2.Type == ObservationType.Complete)
+					if (obs2.Value >= obs.Value)
 					{
 						covariate = this.CovariateFunction.F(obs2.Stresses[0].X, parameters);
 						sum1 += obs2.Stresses[0].X[k] * covariate;
 						sum2 += covariate;
 					}
 				}
-				// Covariate k minus its F-weighted mean over complete observations with time >=
-				// this one. sum2 is zero when no complete observation lies at or after obs, giving
-				// NaN.
+				// Covariate k minus its F-weighted mean over the risk set, the observations with
+				// time >= this one, censored or not, as in the partial likelihood.
 				result.AddObservation(new Observation(obs.Stresses[0].X[k] - sum1 / sum2, obs.Type));
 			}
 			return result;
