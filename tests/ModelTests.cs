@@ -283,6 +283,22 @@ namespace Brarevan.Tests
 			Assert.Equal(-(lnl(0.501) - 2 * lnl(0.5) + lnl(0.499)) / 1e-6, model.FisherMatrix()[1, 1], 4);
 		}
 
+		[Theory]
+		[InlineData(100)]
+		[InlineData(300)]
+		public void SemiparametricCoxSimulatesEachGroupWithItsOwnCovariate(int n)
+		{
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var truth = StatsFactory.CreateModel(Resources.NameCox, Seed(0.5, 2), cf, new RVExponential(0, 2), 1);
+			truth.RegressParameters[0].Value = 1;
+			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricCox, Simulate(truth, 100), cf, 1);
+			model.RegressParameters[0].Value = 1;
+			var simulated = model.CreateSample(new[] { n, n });
+			// The hazards differ by e^1.5, so do the medians.
+			var median = new Func<int, double>(g => simulated.Where(o => o.GroupNumber == g).OrderBy(o => o.Value).ElementAt(n / 2).Value);
+			Assert.InRange(median(0) / median(1), 2.5, 8);
+		}
+
 		[Fact]
 		public void SchoenfeldResidualsOfTheFailuresAddUpToTheScore()
 		{

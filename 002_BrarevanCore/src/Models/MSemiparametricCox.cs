@@ -166,17 +166,17 @@ namespace Brarevan.Core.Models
 			Sample<ObservationWithCovariate> result = new Sample<ObservationWithCovariate>();
 
 			for (int i = 0; i < countObs[0]; i++)
-				result.AddObservation(new ObservationWithCovariate(this.Sample[i].Value, this.Plan, 0));
+				result.AddObservation(new ObservationWithCovariate(0, this.Plan, 0));
 
 			// Other groups
 			int beginObs = 0;
 			for (int i = 0; i < this.Plan.GroupsNumber - 1; i++)
 			{
-				// Group i+1 takes indices countObs[i]..countObs[i]+countObs[i+1]-1 shifted by
-				// beginObs; countObs must have at least GroupsNumber entries and the sample must
-				// be large enough.
+				// Group i+1 takes the next countObs[i+1] places, after beginObs + countObs[i]
+				// earlier ones; countObs must have at least GroupsNumber entries. The values are
+				// drawn below, with the covariates of these places.
 				for (int j = countObs[i]; j < countObs[i + 1] + countObs[i]; j++)
-					result.AddObservation(new ObservationWithCovariate(this.Sample[beginObs + j].Value, this.Plan, i + 1));
+					result.AddObservation(new ObservationWithCovariate(0, this.Plan, i + 1));
 
                 beginObs += countObs[i];
 			}
@@ -199,9 +199,9 @@ namespace Brarevan.Core.Models
 				}
 			}
 
-			for (g = 0; g < this.Sample.Size; g++)
+			for (g = 0; g < result.Size; g++)
 			{
-				ObservationWithCovariate curObs = this.Sample[g];
+				ObservationWithCovariate curObs = result[g];
 				// Generate value from exponential distribution
 				double z = -System.Math.Log(Generator.Rnd()) / this.CovariateFunction.F(curObs.Stresses[0].X, parameters);
 
