@@ -40,5 +40,28 @@ namespace Brarevan.Tests
 			Assert.InRange(model.RegressParameters[0].Value, 0.3, 1.7);
 			Assert.Equal(0.0, model.H(0, sample[0].Stress), 10);
 		}
+
+		[Fact]
+		public void Gph2GradientIsTheSlopeOfTheObjective()
+		{
+			// With gamma·x = -1 for every x, F = e^(x·beta) whatever the baseline, so the objective is
+			// Cox's partial likelihood, over the objects at risk, censored ones too.
+			var plan = new PlanExperiment();
+			foreach (var x in new[] { 0.25, 1 })
+			{
+				var g = new GroupPlan();
+				g.AddStress(new Covariate(0, new Vector(new[] { x, 1 })));
+				plan.Groups.Add(g);
+			}
+			var sample = new Sample<ObservationWithCovariate>();
+			foreach (var t in new[] { 1, 2, 3, 4, 5, 6 })
+				sample.AddObservation(new ObservationWithCovariate(t, plan, t % 2));
+			sample[3].Type = ObservationType.RightCensored;
+			var cf = (CFLogWithoutFreeTermExtended)StatsFactory.CreateCovariateFunction(Resources.NameLogWithoutFreeTermExtended);
+			cf.Gamma = new Vector(new[] { 0, -1.0 });
+			var lnl = StatsFactory.CreateModel(Resources.NameGPH2, sample, cf, 2).LikelihoodFunction;
+			var slope = (lnl.Function(new Vector(new[] { 0.501, 0.2 })) - lnl.Function(new Vector(new[] { 0.499, 0.2 }))) / 0.002;
+			Assert.Equal(slope, lnl.dFunction(new Vector(new[] { 0.5, 0.2 }), 0), 5);
+		}
 	}
 }

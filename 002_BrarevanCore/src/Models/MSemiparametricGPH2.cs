@@ -63,20 +63,22 @@ namespace Brarevan.Core.Models
                         double omega;
                         foreach (ObservationWithCovariate obs_j in Model.Sample)
                         {
-                            if (obs_j.Type == ObservationType.Complete)
+                            // The objects at risk at obs_i's time, each weighed at the cumulative
+                            // risk at that time, as in Function.
+                            if (obs_j.Value >= obs_i.Value)
                             {
-                                double A = Model.RiskEstimateAtMometmT(beta, Model.covFunc.Gamma, obs_j.Value);
+                                double A = Model.RiskEstimateAtMometmT(beta, Model.covFunc.Gamma, obs_i.Value);
                                 double expOfXBeta = Math.Exp(beta * obs_j.Stresses[0].X);
                                 double gammaX = Model.covFunc.Gamma * obs_j.Stresses[0].X;
                                 // Indices below beta.Size differentiate by beta; higher ones by
                                 // gamma[number - beta.Size].
                                 if (number < beta.Size)
                                 {
-                                    omega = Model.OmegaBeta(beta, number, obs_j.Stresses[0].X, obs_j.Value);
+                                    omega = Model.OmegaBeta(beta, number, obs_j.Stresses[0].X, obs_i.Value);
                                 }
                                 else
                                 {
-                                    omega = Model.OmegaGamma(beta, number - beta.Size, obs_j.Stresses[0].X, obs_j.Value);
+                                    omega = Model.OmegaGamma(beta, number - beta.Size, obs_j.Stresses[0].X, obs_i.Value);
                                 }
                                 sum_1 += omega * expOfXBeta * Math.Pow(1.0 - gammaX * expOfXBeta * A, -1.0 - 1.0 / gammaX);
                                 sum_2 += expOfXBeta * Math.Pow(1.0 - gammaX * expOfXBeta * A, -1.0 - 1.0 / gammaX);
