@@ -32,6 +32,32 @@ namespace Brarevan.Tests
 		}
 
 		[Fact]
+		public void SemiparametricAftIsEstimatedUnderStepLoads()
+		{
+			// Each group's load steps up at time 2; the modified times grow inside each step, so the
+			// estimate finds β = 1 of the parametric model the sample comes from.
+			var plan = new PlanExperiment();
+			foreach (var x in new[] { 0.5, 1, 1.5 })
+			{
+				var g = new GroupPlan();
+				g.AddStress(new Covariate(0, new Vector(new[] { x })));
+				g.AddStress(new Covariate(2, new Vector(new[] { x + 0.5 })));
+				plan.Groups.Add(g);
+			}
+			var seed = new Sample<ObservationWithCovariate>();
+			for (var i = 0; i < 3; i++)
+				seed.AddObservation(new ObservationWithCovariate(1, plan, i));
+			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);
+			var truth = StatsFactory.CreateModel(Resources.NameAft, seed, cf, new RVGamma(0, 1, 2), 1);
+			truth.RegressParameters[0].Value = 1;
+			var sample = SampleOperations.CreateSample(truth, new[] { 30, 30, 30 });
+			sample.Name = "sim";
+			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricAft, sample, cf, 1);
+			Tasks.Estimation(sample, model, null, new ProgressInformer());
+			Assert.InRange(model.RegressParameters[0].Value, 0.6, 1.4);
+		}
+
+		[Fact]
 		public void WaldIntervalOfSemiparametricAftCoversTheTruth()
 		{
 			var cf = StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm);

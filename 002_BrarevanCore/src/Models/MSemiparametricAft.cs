@@ -63,10 +63,9 @@ namespace Brarevan.Core.Models
                             {
                                 d++;
                                 int j = 0;
-                                // Finds the load step active at time x; the bound check comes
-                                // second, so Stresses[j] is read before j is tested against
-                                // StressNumber.
-                                while (Model.Plan.Groups[obs_k.GroupNumber].Stresses[j].Value < x && j < Model.Plan.Groups[obs_k.GroupNumber].StressNumber)
+                                // Finds the load step active at time x; x lies past the last
+                                // step's start when it is reached in that step.
+                                while (j < Model.Plan.Groups[obs_k.GroupNumber].StressNumber && Model.Plan.Groups[obs_k.GroupNumber].Stresses[j].Value < x)
                                     j++;
                                 // Step back one place so j indexes the last step that began before
                                 // x, or stays 0 if x precedes every step.
@@ -241,7 +240,7 @@ namespace Brarevan.Core.Models
         }
 
         /// <summary>
-        /// Сумма обратных значений ковариатной функции по ступеням нагрузки группы, начавшимся к моменту t
+        /// Модифицированная наработка к моменту t: сумма по ступеням нагрузки группы, начавшимся к моменту t, времени в ступени, деленного на ковариатную функцию
         /// </summary>
         /// <param type="int" name="numgroup">Номер группы плана</param>
         /// <param type="double" name="t">Момент времени</param>
@@ -249,20 +248,22 @@ namespace Brarevan.Core.Models
         /// <returns>Сумма по ступеням нагрузки</returns>
         public double FSmallI(int numgroup, double t, Vector beta)
         {
-            // Counts 1/F for each step that began at or before t, but not each step's duration, so
-            // the result does not grow with time inside a step.
+            // Each step that began at or before t adds the time spent in it, up to t or to the next
+            // step's start, divided by its F: steps from 0 and 10 with F equal to 2 and 5 give 7 at
+            // t = 20.
             double FSmallI_result = 0;
 
             for (int i = 0; i < Plan.Groups[numgroup].StressNumber; i++)
             {
                 if (t >= Plan.Groups[numgroup].Stresses[i].Value)
-                    FSmallI_result += 1.0 / (CovariateFunction.F(Plan.Groups[numgroup].Stresses[i].X, beta));
+                    FSmallI_result += (Math.Min(t, i + 1 < Plan.Groups[numgroup].StressNumber ? Plan.Groups[numgroup].Stresses[i + 1].Value : t) -
+                                       Plan.Groups[numgroup].Stresses[i].Value) / (CovariateFunction.F(Plan.Groups[numgroup].Stresses[i].X, beta));
             }
             return FSmallI_result;
         }
 
         /// <summary>
-        /// Сумма обратных значений ковариатной функции по ступеням нагрузки, начавшимся к моменту наблюдения
+        /// Модифицированная наработка объекта: сумма по ступеням нагрузки, начавшимся к моменту наблюдения, времени в ступени, деленного на ковариатную функцию
         /// </summary>
         /// <param type="ObservationWithCovariate" name="obs">Объект выборки</param>
         /// <param type="Vector" name="beta">Вектор параметров</param>
@@ -276,7 +277,8 @@ namespace Brarevan.Core.Models
                 // Same sum as FSmallI, but step values come from obs.Plan while the covariates
                 // come from the model's Plan.
                 if (obs.Value >= obs.Plan.Groups[obs.GroupNumber].Stresses[i].Value)
-                    FSmall_result += 1.0 / (CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[i].X, beta));
+                    FSmall_result += (Math.Min(obs.Value, i + 1 < obs.Plan.Groups[obs.GroupNumber].StressNumber ? obs.Plan.Groups[obs.GroupNumber].Stresses[i + 1].Value : obs.Value) -
+                                      obs.Plan.Groups[obs.GroupNumber].Stresses[i].Value) / (CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[i].X, beta));
             }
             return FSmall_result;
         }
@@ -310,9 +312,10 @@ namespace Brarevan.Core.Models
                     return 0;
                 }
             }
-            // Beyond the last step the start of the final step is returned, not an extrapolated
-            // value.
-            return Plan.Groups[numgroup].Stresses[Plan.Groups[numgroup].StressNumber - 1].Value;
+            // Beyond the last step's start the time runs on in that step at the rate of its F.
+            return Plan.Groups[numgroup].Stresses[Plan.Groups[numgroup].StressNumber - 1].Value +
+                   (u - FSmallI(numgroup, Plan.Groups[numgroup].Stresses[Plan.Groups[numgroup].StressNumber - 1].Value, beta)) *
+                   CovariateFunction.F(Plan.Groups[numgroup].Stresses[Plan.Groups[numgroup].StressNumber - 1].X, beta);
 
         }
         public double Gof()
