@@ -157,29 +157,6 @@ namespace Brarevan.Tests
 			}
 		}
 
-		/// <summary>
-		/// A covariate that is 0 throughout leaves the Fisher matrix singular: the Wald test of each
-		/// parameter fails openly instead of dividing by the Fisher diagonal.
-		/// </summary>
-		[Fact]
-		public void WaldTestOfEachParameterFailsOnASingularFisherMatrix()
-		{
-			var xs = new[] { new[] { 0.5, 1, 0 }, new[] { 1.5, 0.5, 0 }, new[] { 1, 2.0, 0 } };
-			var plan = new PlanExperiment();
-			foreach (var x in xs)
-			{
-				var g = new GroupPlan();
-				g.AddStress(new Covariate(0, new Vector(x)));
-				plan.Groups.Add(g);
-			}
-			var sample = new Sample<ObservationWithCovariate> { Name = "x3 = 0" };
-			for (var i = 0; i < xs.Length; i++)
-				sample.AddObservation(new ObservationWithCovariate(i + 1, plan, i));
-			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricCox, sample, StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm), 3);
-
-			Assert.ThrowsAny<Exception>(() => Tasks.ParametersHypothesisTest(model, new List<string> { Constants.NameWaldEveryParameter }, 0.05, new ProgressInformer()));
-		}
-
 		[Fact]
 		public void PrognosisGivesSurvivalProbabilityAndTime()
 		{

@@ -225,6 +225,21 @@ namespace Brarevan.Tests
 			Assert.Contains("не отвергается", report.Single(l => l.Contains("β2 значению")));
 		}
 
+		/// <summary>
+		/// A covariate that is 0 throughout leaves the Fisher matrix singular: the Wald test of each
+		/// parameter fails openly instead of dividing by the Fisher diagonal.
+		/// </summary>
+		[Fact]
+		public void WaldTestOfEachParameterFailsOnASingularFisherMatrix()
+		{
+			var sample = Seed(new[] { new[] { 0.5, 1, 0 }, new[] { 1.5, 0.5, 0 }, new[] { 1, 2.0, 0 } });
+			for (var i = 0; i < sample.Size; i++)
+				sample[i].Value = i + 1;
+			var model = StatsFactory.CreateModel(Resources.NameSemiparamtricCox, sample, StatsFactory.CreateCovariateFunction(Resources.NameLogLinWithoutFreeTerm), 3);
+
+			Assert.ThrowsAny<Exception>(() => Tasks.ParametersHypothesisTest(model, new List<string> { Constants.NameWaldEveryParameter }, 0.05, new ProgressInformer()));
+		}
+
 		[Fact]
 		public void SimulatedAftStatisticsLeaveTheCompleteGroupedSampleAsItWas()
 		{
