@@ -285,17 +285,19 @@ namespace Brarevan.Core.Models
                     // falls to u lies past the censoring time.
                     u = Generator.Rnd() * S(obs);
                     temp = 0;
+                    double resource = Rvariate.SInv(u);
                     // The steps before the censoring one are passed, and so is each later step
-                    // that ends before the drawn resource SInv(u) is reached.
-                    for (k = 0; k < obs.StressNumber || k + 1 < Plan.Groups[obs.GroupNumber].StressNumber &&
-                         temp + (Plan.Groups[obs.GroupNumber].Stresses[k + 1].Value - Plan.Groups[obs.GroupNumber].Stresses[k].Value) /
-                         CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta) < Rvariate.SInv(u); ++k)
+                    // that ends before the drawn resource is reached.
+                    for (k = 0; k + 1 < Plan.Groups[obs.GroupNumber].StressNumber; ++k)
                     {
-                        temp += ((Plan.Groups[obs.GroupNumber].Stresses[k + 1].Value - Plan.Groups[obs.GroupNumber].Stresses[k].Value) /
-                                 CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta));
+                        double step = (Plan.Groups[obs.GroupNumber].Stresses[k + 1].Value - Plan.Groups[obs.GroupNumber].Stresses[k].Value) /
+                                      CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta);
+                        if (k >= obs.StressNumber && temp + step >= resource)
+                            break;
+                        temp += step;
                     }
                     //Учтем диапазон испытаний < t
-                    temp = Rvariate.SInv(u) - temp;
+                    temp = resource - temp;
                     // Step boundaries and covariates come from the plan group of the observation,
                     // not from the observation itself.
                     temp *= CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta);
