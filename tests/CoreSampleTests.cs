@@ -91,10 +91,13 @@ namespace Brarevan.Tests
 			var hypergeometric = new RVHypergeometric(10, 4, 2);
 			Assert.Equal(6.0 / 45, hypergeometric.f(2), 12);
 			// At alpha = 1 the walk ends at the last value of positive probability; with n > N - D
-			// it steps over the values of zero probability below the first positive one.
-			var quantiles = Task.Run(() => new[] { hypergeometric.FInv(1), new RVHypergeometric(10, 8, 5).FInv(0.5) });
+			// it steps over the values of zero probability below the first positive one. An endless
+			// geometric tail ends where its probabilities take nothing more off the remainder.
+			var geometric = new RVGeometric(0.3);
+			var quantiles = Task.Run(() => new[] { hypergeometric.FInv(1), new RVHypergeometric(10, 8, 5).FInv(0.5), geometric.FInv(1) });
 			Assert.Same(quantiles, await Task.WhenAny(quantiles, Task.Delay(10000)));
-			Assert.Equal(new[] { 2.0, 4.0 }, await quantiles);
+			Assert.Equal(new[] { 2.0, 4.0 }, (await quantiles).Take(2));
+			Assert.Equal(1, geometric.F((await quantiles)[2]));
 		}
 
 		[Fact]

@@ -18,8 +18,10 @@ namespace Brarevan.Core
         {
             // Walks upward from the lowest value of the domain, taking probabilities off alpha
             // until it turns negative, or until the probabilities run out past the first
-            // positive one (alpha at or near 1). Values of zero probability below the first
-            // positive one are stepped over with f, since the ratio cannot leave a zero.
+            // positive one (alpha at or near 1): they no longer take anything off the remainder,
+            // which a subnormal s times a ratio above one half would never reach by turning zero.
+            // Values of zero probability below the first positive one are stepped over with f,
+            // since the ratio cannot leave a zero.
             var x0 = (int)Domain.Min;
             var p = alpha;
             var s = f(x0);
@@ -31,7 +33,7 @@ namespace Brarevan.Core
                 x0++;
             }
 
-            while (p >= 0.0 && (s > 0 || p == alpha));
+            while (p >= 0.0 && (p - s < p || p == alpha));
 
             // x0 has already been incremented past the value whose probability sent p below zero
             // (or the last one taken), so one is subtracted.
