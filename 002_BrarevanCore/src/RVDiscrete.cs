@@ -18,8 +18,8 @@ namespace Brarevan.Core
         {
             // Walks upward from the lowest value of the domain, taking probabilities off alpha
             // until it turns negative, or until the probabilities run out past the first
-            // positive one (alpha at or near 1): they no longer take anything off the remainder,
-            // which a subnormal s times a ratio above one half would never reach by turning zero.
+            // positive one (alpha at or near 1), that is until a probability takes nothing more off
+            // the remainder; a subnormal one times a ratio above one half would never turn zero.
             // Values of zero probability below the first positive one are stepped over with f,
             // since the ratio cannot leave a zero.
             var x0 = (int)Domain.Min;
