@@ -195,7 +195,7 @@ namespace Brarevan.Optimization
 
         public override Boolean IsCorrect(Double value)
         {
-            bool b;
+            bool inside;
             // NaN and infinities are rejected for every kind, even the whole real axis.
             if (Double.IsNaN(value) || Double.IsInfinity(value))
             {
@@ -203,11 +203,11 @@ namespace Brarevan.Optimization
             }
             else
             {
-                b = false;
+                inside = false;
                 switch (Type)
                 {
                     case DomainType.RealAxis:
-                        b = true;
+                        inside = true;
                         break;
                     case DomainType.SemiAxis:
                         // Whether the right bound is positive infinity tells which side of the
@@ -216,46 +216,46 @@ namespace Brarevan.Optimization
                         {
                             if (_leftBoundType == BoundType.LeftIn)
                             {
-                                b = value >= _leftBound.Value;
+                                inside = value >= _leftBound.Value;
                             }
                             else
                             {
-                                b = value > _leftBound.Value;
+                                inside = value > _leftBound.Value;
                             }
                         }
                         else
                         {
                             if (_rightBoundType == BoundType.RightIn)
                             {
-                                b = value <= _rightBound.Value;
+                                inside = value <= _rightBound.Value;
                             }
                             else
                             {
-                                b = value < _rightBound.Value;
+                                inside = value < _rightBound.Value;
                             }
                         }
                         break;
                     case DomainType.Interval:
                         if ((_leftBoundType == BoundType.LeftOut) && (_rightBoundType == BoundType.RightOut))
                         {
-                            b = (_leftBound.Value < value) && (value < _rightBound.Value);
+                            inside = (_leftBound.Value < value) && (value < _rightBound.Value);
                         }
                         if ((_leftBoundType == BoundType.LeftIn) && (_rightBoundType == BoundType.RightOut))
                         {
-                            b = (_leftBound.Value <= value) && (value < _rightBound.Value);
+                            inside = (_leftBound.Value <= value) && (value < _rightBound.Value);
                         }
                         if ((_leftBoundType == BoundType.LeftOut) && (_rightBoundType == BoundType.RightIn))
                         {
-                            b = (_leftBound.Value < value) && (value <= _rightBound.Value);
+                            inside = (_leftBound.Value < value) && (value <= _rightBound.Value);
                         }
                         break;
                     case DomainType.Segment:
                         {
-                            b = (_leftBound.Value <= value) && (value <= _rightBound.Value);
+                            inside = (_leftBound.Value <= value) && (value <= _rightBound.Value);
                         }
                         break;
                 }
-                return b;
+                return inside;
             }
         }
 

@@ -41,14 +41,14 @@ namespace Brarevan.Optimization
 
             public override bool IsCorrect(double value)
             {
-                Vector temp = _x + _s*value;
+                Vector point = _x + _s*value;
 
                 // Fixed variables are skipped, so a point outside a fixed variable's domain still
                 // counts as correct.
                 for (int i = 0; i < _func.Dimension; i++)
                 {
                     if ((_func.Variables[i].Type != VariableType.Fixed) &&
-                        !_func.Variables[i].IsCorrect(temp[i]))
+                        !_func.Variables[i].IsCorrect(point[i]))
                     {
                         return false;
                     }

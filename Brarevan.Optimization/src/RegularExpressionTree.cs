@@ -41,9 +41,9 @@ namespace Brarevan.Optimization
         /// </summary>
         private void CreatePpn()
         {
-            string temp = "";
-            Expression tempValue;
-            Expression tempExp;
+            string token = "";
+            Expression variable;
+            Expression top;
             Expression oper;
 
             var stack = new Stack<Expression>();
@@ -62,7 +62,7 @@ namespace Brarevan.Optimization
                     case ' ':
                         break;
                     default:
-                        temp += _expression[i];
+                        token += _expression[i];
                         continue;
                 }
 
@@ -70,25 +70,25 @@ namespace Brarevan.Optimization
                 // becomes part of the token. For example, "(-2)" yields the constant -2.
                 if ((_expression[i] == '-') && ((i == 0) || (_expression[i - 1] == '(')))
                 {
-                    temp += _expression[i];
+                    token += _expression[i];
                     continue;
                 }
 
-                if (temp != "")
+                if (token != "")
                 {
                     // A token that matches a variable name is used as that variable. Any other
                     // token must parse as a number, with a dot or a comma before its fraction.
-                    if (_variables.TryGetValue(temp, out tempValue))
+                    if (_variables.TryGetValue(token, out variable))
                     {
-                        _ppn.Add(tempValue);
+                        _ppn.Add(variable);
                     }
                     else
                     {
-                        _ppn.Add(new Expression(System.Convert.ToDouble(temp.Replace(',', '.'), CultureInfo.InvariantCulture)));
+                        _ppn.Add(new Expression(System.Convert.ToDouble(token.Replace(',', '.'), CultureInfo.InvariantCulture)));
                     }
                 }
 
-                temp = "";
+                token = "";
 
                 switch (_expression[i])
                 {
@@ -98,13 +98,13 @@ namespace Brarevan.Optimization
                         stack.Push(new Expression(_expression[i]));
                         break;
                     case ')':
-                        tempExp = stack.Pop();
+                        top = stack.Pop();
                         // Everything above the matching "(" is moved to the output. The "(" itself
                         // is dropped.
-                        while (tempExp.Name != "(")
+                        while (top.Name != "(")
                         {
-                            _ppn.Add(tempExp);
-                            tempExp = stack.Pop();
+                            _ppn.Add(top);
+                            top = stack.Pop();
                         }
                         break;
                     default:
@@ -114,11 +114,11 @@ namespace Brarevan.Optimization
                         {
                             do
                             {
-                                tempExp = stack.Peek();
+                                top = stack.Peek();
                                 // Operators on the stack that have precedence equal or higher than
                                 // the new one are emitted first. This keeps same-level operators
                                 // left-associative, so 8-3-2 gives 3.
-                                if (oper.Value <= tempExp.Value) _ppn.Add(stack.Pop());
+                                if (oper.Value <= top.Value) _ppn.Add(stack.Pop());
                                 else break;
                             }
                             while (stack.Count != 0);
@@ -129,15 +129,15 @@ namespace Brarevan.Optimization
                 }
             }
 
-            if (temp != "")
+            if (token != "")
             {
-                if (_variables.TryGetValue(temp, out tempValue))
+                if (_variables.TryGetValue(token, out variable))
                 {
-                    _ppn.Add(tempValue);
+                    _ppn.Add(variable);
                 }
                 else
                 {
-                    _ppn.Add(new Expression(System.Convert.ToDouble(temp.Replace(',', '.'), CultureInfo.InvariantCulture)));
+                    _ppn.Add(new Expression(System.Convert.ToDouble(token.Replace(',', '.'), CultureInfo.InvariantCulture)));
                 }
             }
 
@@ -169,7 +169,7 @@ namespace Brarevan.Optimization
                     }
                 }
 
-                double temp = 0;
+                double result = 0;
                 var stack = new Stack<Expression>();
                 
                 foreach (var value in _ppn)
@@ -180,19 +180,19 @@ namespace Brarevan.Optimization
                         switch (value.Name)
                         {
                             case "+":
-                                temp = operand1.Value + operand2.Value;
+                                result = operand1.Value + operand2.Value;
                                 break;
                             case "-":
-                                temp = operand1.Value - operand2.Value;
+                                result = operand1.Value - operand2.Value;
                                 break;
                             case "*":
-                                temp = operand1.Value*operand2.Value;
+                                result = operand1.Value*operand2.Value;
                                 break;
                             case "/":
-                                temp = operand1.Value/operand2.Value;
+                                result = operand1.Value/operand2.Value;
                                 break;
                         }
-                        stack.Push(new Expression(temp));
+                        stack.Push(new Expression(result));
                     }
                     else
                     {

@@ -75,9 +75,9 @@ namespace Brarevan.Optimization
             double h = 0.1, a = Function.Variables[VariableIndex].Domain.Min,
                     b = Function.Variables[VariableIndex].Domain.Max, x0 = X0[VariableIndex];
             int k = 0;
-            bool flag = false;
+            bool directionFound = false;
             // Ищем минимум
-            double x, y, ax0, p, p1;
+            double x, y, fx0, fx, fy;
             var ai = h;
             do
             {
@@ -101,26 +101,26 @@ namespace Brarevan.Optimization
                     i++;
                 } while (y < a && i < 10);
                 if (i == 10) y = a;
-                ax0 = UnivariateFunction(x0);
-                p = UnivariateFunction(x);
-                p1 = UnivariateFunction(y);
+                fx0 = UnivariateFunction(x0);
+                fx = UnivariateFunction(x);
+                fy = UnivariateFunction(y);
                 // A decrease to the right is tried first; left is used only if right does not
                 // decrease.
-                if (ax0 > p)
+                if (fx0 > fx)
                 {
                     ai = alphaRight;
-                    flag = true;
+                    directionFound = true;
                 }
                 else
                 {
-                    if (ax0 > p1)
+                    if (fx0 > fy)
                     {
                         ai = alphaLeft;
-                        flag = true;
+                        directionFound = true;
                     }
                     else
                     {
-                        if (ax0 < p1 && ax0 < p)
+                        if (fx0 < fy && fx0 < fx)
                         {
                             Interval = new Interval(y, x);
                             return;
@@ -129,7 +129,7 @@ namespace Brarevan.Optimization
                         h *= 2;
                     }
                 }
-            } while (!flag && k < 10);
+            } while (!directionFound && k < 10);
 
             // After 10 doublings without a direction, the last pair of trial points is returned as
             // the interval.
@@ -142,7 +142,7 @@ namespace Brarevan.Optimization
             // Увеличиваем шаг в найденном направлении убывания
             var xprev = x0;
             var xcur = x0;
-            var vxcur = ax0;
+            var vxcur = fx0;
             double vxprev;
 
             // Phase two doubles the step in the decreasing direction until the value rises or a

@@ -47,7 +47,7 @@ namespace Brarevan.Optimization.Methods
                 }
 
                 // Keeps the value before this step so the relative change can be measured.
-                var e = y;
+                var yPrevious = y;
 
                 var optimization = UnivariateOptimizator.CreateOptimizator(UnivariateMethod, Function, i);
 
@@ -58,14 +58,14 @@ namespace Brarevan.Optimization.Methods
                 y = Function.F(x);
                 // A search that ends beside a jump of a step function may return a higher point;
                 // the descent keeps the lower one.
-                if (y > e)
+                if (y > yPrevious)
                 {
                     x = previous;
-                    y = e;
+                    y = yPrevious;
                 }
 
                 CurrentX = x;
-                CurrentEps = RelativeError(e, y);
+                CurrentEps = RelativeError(yPrevious, y);
 
                 if (CurrentEps <= Eps) count++;
 
