@@ -32,7 +32,7 @@ public class LinearAlgebraTests
         Assert.Equal(1, new Matrix(3, 3, new double[] { 1, 2, 3, 2, 4, 7, 1, 1, 1 }).Determinant(), 9);
         // A copy shares its pool until written; triangulating it keeps its values.
         var copy = new Matrix(new Matrix(2, 2, new double[] { 2, 1, 4, 5 }));
-        copy.Triangulated();
+        copy.Triangulate();
         Assert.True(copy == new Matrix(2, 2, new double[] { 2, 1, 0, 3 }));
     }
 

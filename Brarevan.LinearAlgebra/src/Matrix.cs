@@ -253,7 +253,7 @@ namespace Brarevan.LinearAlgebra
         /// <summary>
         /// Triangulates the specified matrix и subtract the результат in the same matrix.
         /// </summary>
-        public void Triangulated()
+        public void Triangulate()
         {
             // Elimination runs in place, so a shared pool is first copied to a private one.
             if (this.Pool == null || this.Pool.Links > 1)
@@ -471,13 +471,13 @@ namespace Brarevan.LinearAlgebra
                 return this.Pool.Data[0] * this.Pool.Data[3] - this.Pool.Data[2] * this.Pool.Data[1];
 
             double det = 1.0;
-            var tmp = new Matrix(this.Rows, this.Columns);
-            tmp.Copy(this);
+            var triangular = new Matrix(this.Rows, this.Columns);
+            triangular.Copy(this);
             // The copy is triangulated so this matrix is not changed; the determinant is the
             // product of the copy's diagonal.
-            tmp.Triangulated();
+            triangular.Triangulate();
             for (int i = 0; i < this.Rows; i++)
-                det *= tmp.Pool.Data[i * (this.Rows + 1)];
+                det *= triangular.Pool.Data[i * (this.Rows + 1)];
             return det;
         }
 
