@@ -616,13 +616,13 @@ namespace Brarevan.LinearAlgebra
                             this.Pool.Data[k4++] -= (this.Pool.Data[k3++] * k);
                     }
                 // scale this row to make unit a ведущий элемент
-                double _k = buf.Pool.Data[k1];
+                double pivot = buf.Pool.Data[k1];
                 int _k3 = k1;
                 for (int j3 = offset2; j3 < this.Columns; j3++)
-                    buf.Pool.Data[_k3++] /= _k;
+                    buf.Pool.Data[_k3++] /= pivot;
                 _k3 = k1 - offset2;
                 for (int j3 = 0; j3 < this.Columns; j3++)
-                    this.Pool.Data[_k3++] /= _k;
+                    this.Pool.Data[_k3++] /= pivot;
             }
         }
 
@@ -1035,15 +1035,15 @@ namespace Brarevan.LinearAlgebra
             if (obj == null || GetType() != obj.GetType())
                 return false;
 
-            Matrix _obj = obj as Matrix;
+            Matrix other = obj as Matrix;
 
-            if (this.Columns != _obj.Columns || Rows != _obj.Rows)
+            if (this.Columns != other.Columns || Rows != other.Rows)
                 return false;
 
             for (int i = 0; i < this.size; i++)
             {
                 // Values are compared exactly, with no tolerance.
-                if (this.Pool.Data[i] != _obj.Pool.Data[i])
+                if (this.Pool.Data[i] != other.Pool.Data[i])
                     return false;
             }
 

@@ -493,8 +493,7 @@ namespace Brarevan.LinearAlgebra
             {
                 foreach (var t in Pool.Data)
                 {
-                    var ret = (double)t;
-                    yield return ret;
+                    yield return t;
                 }
             }
         }
