@@ -368,7 +368,7 @@ namespace Brarevan.Graphs
 			double lx = -625;
 			double rx = 625;
 			double x, y = _function.Value(lx), error;
-			int ShellLaunches = 0;
+			int steps = 0;
 			do
 			{
 				x = y;
@@ -378,10 +378,10 @@ namespace Brarevan.Graphs
 				lx += 0.2 * Math.Abs(lx);
 				y = _function.Value(lx);
 				error = RelativeError(x, y);
-				ShellLaunches++;
-			} while ((error < 0.01) && (lx < rx && ShellLaunches < 50));
+				steps++;
+			} while ((error < 0.01) && (lx < rx && steps < 50));
 
-			Console.WriteLine("xmin {0} {1} {2} {3} {4}", x, y, error, lx, ShellLaunches);
+			Console.WriteLine("xmin {0} {1} {2} {3} {4}", x, y, error, lx, steps);
 
 			// lx never reaches rx, so a search that found no change on the left half is noted
 			// here; with none on the right half either, the function is flat and both bounds
@@ -394,7 +394,7 @@ namespace Brarevan.Graphs
 
 			// repeating for right X
 			y = _function.Value(rx);
-			ShellLaunches = 0;
+			steps = 0;
 			do
 			{
 				x = y;
@@ -403,10 +403,10 @@ namespace Brarevan.Graphs
 				rx -= 0.2 * Math.Abs(rx);
 				y = _function.Value(rx);
 				error = RelativeError(x, y);
-				ShellLaunches++;
-			} while ((error < 0.01) && (rx > lx && ShellLaunches < 50));
+				steps++;
+			} while ((error < 0.01) && (rx > lx && steps < 50));
 
-			Console.WriteLine("xmax {0} {1} {2} {3} {4}", x, y, error, rx, ShellLaunches);
+			Console.WriteLine("xmax {0} {1} {2} {3} {4}", x, y, error, rx, steps);
 
 			if (rx <= lx || (flatLeft && error < 0.01))
 			{
@@ -428,7 +428,7 @@ namespace Brarevan.Graphs
 			double min = double.MaxValue;
 			double max = double.MinValue;
 
-			double currentX = (xMax - xMin) / 20;
+			double step = (xMax - xMin) / 20;
 			double x = xMin;
 
 			while (x < xMax)
@@ -438,7 +438,7 @@ namespace Brarevan.Graphs
 					min = y;
 				if (y > max)
 					max = y;
-				x += currentX;
+				x += step;
 			}
 			return new Tuple<double, double>(min, max);
 		}
