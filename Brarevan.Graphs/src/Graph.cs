@@ -485,21 +485,21 @@ namespace Brarevan.Graphs
 			//graph type
 			menuitem = new MenuItem { Header = Resources.GraphType };
 			//Smooth
-			var smoothItem = new MenuItem {Header = Resources.Smooth};
+			var modeItem = new MenuItem {Header = Resources.Smooth};
 			// Mode is not bound here, so the check mark is refreshed each time the item loads.
-			smoothItem.Loaded += (sender, e) => ((MenuItem) sender).IsChecked = Mode == Mode.Smooth;
-			smoothItem.Click += (sender, e) => Mode = Mode.Smooth;
-			menuitem.Items.Add(smoothItem);
+			modeItem.Loaded += (sender, e) => ((MenuItem) sender).IsChecked = Mode == Mode.Smooth;
+			modeItem.Click += (sender, e) => Mode = Mode.Smooth;
+			menuitem.Items.Add(modeItem);
 			//Stepped
-			smoothItem = new MenuItem { Header = Resources.Stepped };
-			smoothItem.Loaded += (sender, e) => ((MenuItem)sender).IsChecked = Mode == Mode.Stepped;
-			smoothItem.Click += (sender, e) => Mode = Mode.Stepped;
-			menuitem.Items.Add(smoothItem);
+			modeItem = new MenuItem { Header = Resources.Stepped };
+			modeItem.Loaded += (sender, e) => ((MenuItem)sender).IsChecked = Mode == Mode.Stepped;
+			modeItem.Click += (sender, e) => Mode = Mode.Stepped;
+			menuitem.Items.Add(modeItem);
 			//Dotted
-			smoothItem = new MenuItem { Header = Resources.Dotted };
-			smoothItem.Loaded += (sender, e) => ((MenuItem)sender).IsChecked = Mode == Mode.Dotted;
-			smoothItem.Click += (sender, e) => Mode = Mode.Dotted;
-			menuitem.Items.Add(smoothItem);
+			modeItem = new MenuItem { Header = Resources.Dotted };
+			modeItem.Loaded += (sender, e) => ((MenuItem)sender).IsChecked = Mode == Mode.Dotted;
+			modeItem.Click += (sender, e) => Mode = Mode.Dotted;
+			menuitem.Items.Add(modeItem);
 
 			_contextMenu.Items.Add(menuitem);
 			//Color
