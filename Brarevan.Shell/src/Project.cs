@@ -35,37 +35,37 @@ namespace Brarevan.Shell {
     public IEnumerable<ProjectItem> AllItems { get { return _otherItems.Concat (_root.Items); } }
 
     public IEnumerable<ProjectItem> Models { get {
-      var L = new List<ProjectItem> ();
+      var models = new List<ProjectItem> ();
       // The cast expects every item in AllItems to be a SampleProjectItem; any other ProjectItem
       // throws InvalidCastException here.
       foreach (SampleProjectItem item in AllItems)
-        L.AddRange (item.Models.Items.Where (model => model.Control is ModelControl));
-      return L;
+        models.AddRange (item.Models.Items.Where (model => model.Control is ModelControl));
+      return models;
     } }
 
     public IEnumerable<ProjectItem> ParametricModels { get {
-      var L = new List<ProjectItem> ();
+      var parametricModels = new List<ProjectItem> ();
       foreach (SampleProjectItem item in AllItems)
         foreach (var model in item.Models.Items) {
           var modelControl = model.Control as ModelControl;
           if (modelControl != null && modelControl.Model is ParametricModel)
-            L.Add (model);
+            parametricModels.Add (model);
         }
-      return L;
+      return parametricModels;
     } }
 
     public IEnumerable<ProjectItem> RVariates { get {
-      var L = new List<ProjectItem> ();
+      var rvariates = new List<ProjectItem> ();
       foreach (SampleProjectItem item in AllItems)
-        L.AddRange (item.Models.Items.Where (model => model.Control is RVariateControl));
-      return L;
+        rvariates.AddRange (item.Models.Items.Where (model => model.Control is RVariateControl));
+      return rvariates;
     } }
 
     public IEnumerable<ProjectItem> Plans { get {
-      var L = new List<ProjectItem> ();
+      var plans = new List<ProjectItem> ();
       foreach (SampleProjectItem item in AllItems)
-        L.AddRange(item.Plans.Items);
-      return L;
+        plans.AddRange(item.Plans.Items);
+      return plans;
     } }
 
     #region Singleton
