@@ -283,7 +283,7 @@ namespace Brarevan.Shell.Controls
             // The new-row placeholder holds no values, so its cells are left out.
             IList<DataGridCellInfo> cells = dataGrid.SelectedCells.Where(cell => cell.Item is DataRowView).ToList();
 
-            var s = new StringBuilder();
+            var clipboardText = new StringBuilder();
 
             // CanExecute enables Cut only with at least one selected cell of a row, so cells[0]
             // exists. Values are addressed by the column's place in Columns, which follows the
@@ -291,7 +291,7 @@ namespace Brarevan.Shell.Controls
             DataGridColumn column = cells[0].Column;
             DataRowView dataRow = (DataRowView)cells[0].Item;
             object val = dataRow[dataGrid.Columns.IndexOf(column)];
-            s.Append(val);
+            clipboardText.Append(val);
             if (!(column is DataGridComboBoxColumn))
                 dataRow[dataGrid.Columns.IndexOf(column)] = 0;
 
@@ -304,21 +304,21 @@ namespace Brarevan.Shell.Controls
                 // the separator Paste splits on.
                 if (cells[0].Column.DisplayIndex == column.DisplayIndex)
                 {
-                    s.AppendLine();
+                    clipboardText.AppendLine();
                 }
                 else
                 {
-                    s.Append("\t");
+                    clipboardText.Append("\t");
                 }
 
                 dataRow = (DataRowView)cells[i].Item;
                 val = dataRow[dataGrid.Columns.IndexOf(column)];
-                s.Append(val);
+                clipboardText.Append(val);
                 if (!(column is DataGridComboBoxColumn))
                     dataRow[dataGrid.Columns.IndexOf(column)] = 0;
             }
 
-            Clipboard.SetText(s.ToString());
+            Clipboard.SetText(clipboardText.ToString());
             // The same BeginEdit/CommitEdit pair follows every direct write to rows in this
             // control.
             dataGrid.BeginEdit();
@@ -366,8 +366,8 @@ namespace Brarevan.Shell.Controls
                     int currentColumnDisplayIndex = dataGrid.CurrentColumn.DisplayIndex;
                     var rows = dataGrid.Items.OfType<DataRowView>().ToList();
 
-                    bool stopPaste = true;
-                    for (int i = 0; i < lines.Length && stopPaste != false; i++)
+                    bool continuePaste = true;
+                    for (int i = 0; i < lines.Length && continuePaste != false; i++)
                     {
                         string line = lines[i];
                         // Lines past the last row are dropped and no rows are added. Empty lines
@@ -375,21 +375,21 @@ namespace Brarevan.Shell.Controls
                         // gap.
                         if (currentRowIndex < rows.Count && line.Length > 0)
                         {
-                            var parseArray = line.Split('\t');
+                            var fields = line.Split('\t');
 
-                            for (int j = 0; j < parseArray.Length; j++)
+                            for (int j = 0; j < fields.Length; j++)
                             {
                                 // Fields past the last column are dropped. An empty field keeps
                                 // the cell's value but still moves one column, so "1\t\t3" pasted
                                 // at column 2 writes columns 2 and 4.
-                                if (currentColumnDisplayIndex + j < dataTable.Columns.Count && parseArray[j].Length > 0)
+                                if (currentColumnDisplayIndex + j < dataTable.Columns.Count && fields[j].Length > 0)
                                 {
                                     int columnIndex = dataGrid.Columns.IndexOf(dataGrid.ColumnFromDisplayIndex(currentColumnDisplayIndex + j));
                                     // Only status and double columns are written; fields for other
                                     // column types are skipped.
                                     if (dataTable.Columns[columnIndex].DataType == typeof(ObservationTypeSelector))
                                     {
-                                        rows[currentRowIndex].Row[columnIndex] = new ObservationTypeSelector(ToObservationType(parseArray[j]));
+                                        rows[currentRowIndex].Row[columnIndex] = new ObservationTypeSelector(ToObservationType(fields[j]));
                                         continue;
                                     }
 
@@ -397,7 +397,7 @@ namespace Brarevan.Shell.Controls
                                     {
                                         // A parse failure throws and ends the paste; cells already
                                         // written keep their new values.
-                                        rows[currentRowIndex].Row[columnIndex] = Brarevan.Core.Convert.ToDouble(parseArray[j]);
+                                        rows[currentRowIndex].Row[columnIndex] = Brarevan.Core.Convert.ToDouble(fields[j]);
                                     }
                                 }
                             }
