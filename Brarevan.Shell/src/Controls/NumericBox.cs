@@ -208,8 +208,8 @@ namespace Brarevan.Shell.Controls
                 double value;
                 // Parsing uses the current culture, so ChangeDecimalSeparator runs first and both
                 // a comma and a point are accepted.
-                var t = double.TryParse(text, out value);
-                if (t == false)
+                var parsed = double.TryParse(text, out value);
+                if (parsed == false)
                 {
                     // Invalid input is discarded by rewriting the text from the last accepted
                     // Value, with the cursor put back where the edit happened.

@@ -159,9 +159,9 @@ namespace Brarevan.Shell.Controls
         private static object MaximumCoerce(DependencyObject d, object value)
         {
             NumericUpDown userControl = (NumericUpDown)d;
-            int maximom = (int)value;
+            int maximum = (int)value;
 
-            if (maximom < userControl.Minimum)
+            if (maximum < userControl.Minimum)
                 return userControl.Minimum;
             else return value;
         }
@@ -228,10 +228,10 @@ namespace Brarevan.Shell.Controls
                 int index = e.Changes.First().Offset;
                 if (index != 0)
                     _caretIndex = index;
-                int text;
+                int number;
                 // Text that is out of int range or not numeric is replaced by the current Value;
                 // valid text reaches Value through the binding and is clamped there.
-                if (!Int32.TryParse(textBox.Text, out text))
+                if (!Int32.TryParse(textBox.Text, out number))
                 {
                     textBox.Text = Value.ToString();
                     textBox.CaretIndex = _caretIndex;

@@ -244,17 +244,17 @@ namespace Brarevan.Shell.Controls
 				var informer = new ProgressInformer();
 				var window = new ResultControl(ProjectItem, informer);
 
-				var dia = new LongOperationDialog(Properties.Resources.IdentificationTitle, informer);
+				var operation = new LongOperationDialog(Properties.Resources.IdentificationTitle, informer);
 
-				// The value returned here becomes dia.Result, which is cast to RVContinuous below.
-				dia.StartOperation(()=> Tasks.DistributionIdentification(Sample, dialog.Distributions, informer));
+				// The value returned here becomes operation.Result, which is cast to RVContinuous below.
+				operation.StartOperation(()=> Tasks.DistributionIdentification(Sample, dialog.Distributions, informer));
 
 				if (informer.CancelOperation == false)
 				{
 					// The result window is shown even when no distribution was found.
 					App.AddWindow(window, Properties.Resources.DistributionIdentification, WindowType.Dockable);
 
-					rv = (RVContinuous) dia.Result;
+					rv = (RVContinuous) operation.Result;
 					if (rv != null)
 					{
 						var rvControl = new RVariateControl((RVContinuous) rv.Clone(), ProjectItem);
