@@ -118,7 +118,7 @@ namespace Brarevan.Shell
             Func<string, WindowControl> openDelegate = file =>
             {
                 // Falls back to ParametricModel.Open when SemiparametricModel.Open returns null.
-                SemiparametricModel model = SemiparametricModel.Open(file) ?? (SemiparametricModel)ParametricModel.Open(file);
+                SemiparametricModel model = SemiparametricModel.Open(file) ?? ParametricModel.Open(file);
                 // Without a parent, a covariate sample window is built from the model's own sample
                 // and becomes the parent; that window stays open even if later steps fail.
                 if (parentProjectItem == null)

@@ -1771,8 +1771,7 @@ namespace Brarevan.Shell.ViewModel
         {
             GraphControl graphControl =
                 CommonData.CurrentControl<GraphControl>();
-            bool result = graphControl != null;
-            return result;
+            return graphControl != null;
         }
 
         /// <summary>
