@@ -162,7 +162,7 @@ namespace Brarevan.Shell
             OpenFileDialog ofd = new OpenFileDialog()
             {
                 Filter = Properties.Resources.SampleFileFilter,
-                DefaultExt = ".lts",
+                DefaultExt = Constants.SampleExtension,
                 FilterIndex = 3
             };
             bool? result = ofd.ShowDialog();
@@ -175,7 +175,7 @@ namespace Brarevan.Shell
             OpenFileDialog ofd = new OpenFileDialog()
             {
                 Filter = Properties.Resources.DistributionFileFilter,
-                DefaultExt = ".ltd"
+                DefaultExt = Constants.DistributionExtension
             };
             bool? result = ofd.ShowDialog();
             return (result == null) || !result.Value ? false : OpenDistribution(ofd.FileName, parentProjectItem, windowType);
@@ -186,7 +186,7 @@ namespace Brarevan.Shell
             OpenFileDialog ofd = new OpenFileDialog()
             {
                 Filter = Properties.Resources.ModelFileFilter,
-                DefaultExt = ".ltm"
+                DefaultExt = Constants.ModelExtension
             };
             bool? result = ofd.ShowDialog();
             return (result == null) || !result.Value ? false : OpenModel(ofd.FileName, parentProjectItem, windowType);
@@ -197,7 +197,7 @@ namespace Brarevan.Shell
             OpenFileDialog ofd = new OpenFileDialog()
             {
                 Filter = Properties.Resources.AllFilesFilter,
-                DefaultExt = ".lts",
+                DefaultExt = Constants.SampleExtension,
                 FilterIndex = 5
             };
             bool? result = ofd.ShowDialog();
@@ -208,14 +208,14 @@ namespace Brarevan.Shell
                 // through to the unknown-type branch.
                 switch (Path.GetExtension(fileName))
                 {
-                    case ".lts":
+                    case Constants.SampleExtension:
                     // Both sample extensions share OpenSample; the root element, not the
                     // extension, decides the sample kind.
-                    case ".ltc":
+                    case Constants.SampleWithCovariateExtension:
                         return OpenSample(fileName);
-                    case ".ltd":
+                    case Constants.DistributionExtension:
                         return OpenDistribution(fileName, Project.Instance.OtherItems);
-                    case ".ltm":
+                    case Constants.ModelExtension:
                         return OpenModel(fileName);
                     default:
                         Log.Instance.Add(LogLevel.Shell, string.Format(Properties.Resources.Log_UnknownFileType, fileName), LogNotification.Critical);

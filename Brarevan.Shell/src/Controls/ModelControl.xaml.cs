@@ -48,7 +48,7 @@ namespace Brarevan.Shell.Controls
 		/// the one a new model is estimated on. The window is not added to the project here.
 		/// </summary>
 		public ModelControl(SemiparametricModel m, SampleProjectItem parent, string fileName)
-			: base(Properties.Resources.ModelFileFilter, ".ltm", FileType.Model, fileName)
+			: base(Properties.Resources.ModelFileFilter, Constants.ModelExtension, FileType.Model, fileName)
 		{
 			InitializeComponent();
 			ParentProjectItem = parent;

@@ -46,7 +46,7 @@ namespace Brarevan.Shell.Controls
 		/// Shows the law under the parent's project item; it is not added to the project here.
 		/// </summary>
 		public RVariateControl(RVContinuous d, SampleProjectItem parent, string fileName = null)
-			: base(Properties.Resources.DistributionFileFilter, ".ltd", FileType.Distribution, fileName)
+			: base(Properties.Resources.DistributionFileFilter, Constants.DistributionExtension, FileType.Distribution, fileName)
 		{
 			InitializeComponent();
 			ParentProjectItem = parent;

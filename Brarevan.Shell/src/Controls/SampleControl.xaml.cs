@@ -62,7 +62,7 @@ namespace Brarevan.Shell.Controls
 		/// <param name="sample">Reference to a sample model</param>
 		/// <param name="fileName">Path of the loaded file</param>
 		public SampleControl(Sample<Observation> sample, string fileName = null)
-			: base(Properties.Resources.SampleFileFilter, ".lts", FileType.Sample, fileName)
+			: base(Properties.Resources.SampleFileFilter, Constants.SampleExtension, FileType.Sample, fileName)
 		{
 			InitializeComponent();
 

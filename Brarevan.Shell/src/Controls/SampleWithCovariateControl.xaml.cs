@@ -36,7 +36,7 @@ namespace Brarevan.Shell.Controls
 		}
 
 		public SampleWithCovariateControl(Sample<ObservationWithCovariate> s, string fileName)
-			: base(Properties.Resources.SampleFileFilter, ".ltc", FileType.Sample, fileName)
+			: base(Properties.Resources.SampleFileFilter, Constants.SampleWithCovariateExtension, FileType.Sample, fileName)
 		{
 			InitializeComponent();
 			Sample = s;
