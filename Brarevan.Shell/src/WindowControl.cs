@@ -111,9 +111,9 @@ namespace Brarevan.Shell
             // Takes the filter entry by entry ("description|pattern"), the last one included, and
             // picks the entry whose pattern is "*" + defaultExt. For "Text|*.txt|All|*.*" and
             // ".txt" that is the first entry.
-            MatchCollection mc = Regex.Matches(filter, @"(?:^|\|)[^|]*\|([^|]*)");
-            for (int i = 0; i < mc.Count; i++)
-                if (mc[i].Groups[1].Value == "*" + defaultExt)
+            MatchCollection entries = Regex.Matches(filter, @"(?:^|\|)[^|]*\|([^|]*)");
+            for (int i = 0; i < entries.Count; i++)
+                if (entries[i].Groups[1].Value == "*" + defaultExt)
                 {
                     // FilterIndex is 1-based, so the first match gives 1.
                     index = i + 1;

@@ -47,7 +47,7 @@ namespace Brarevan.Shell.Controls
 		/// Shows the model under the parent's project item; without a model, the parent's sample is
 		/// the one a new model is estimated on. The window is not added to the project here.
 		/// </summary>
-		public ModelControl(SemiparametricModel m, SampleProjectItem parent, string fileName)
+		public ModelControl(SemiparametricModel model, SampleProjectItem parent, string fileName)
 			: base(Properties.Resources.ModelFileFilter, Constants.ModelExtension, FileType.Model, fileName)
 		{
 			InitializeComponent();
@@ -61,7 +61,7 @@ namespace Brarevan.Shell.Controls
 			cbDistributions.ItemsSource = StatsFactory.GetDistributions();
 			cbModels.SelectedIndex = 0;
 			cbDistributions.SelectedIndex = 0;
-			SetModel(m);
+			SetModel(model);
 		}
 
 		private void SetModel(SemiparametricModel model)

@@ -45,14 +45,14 @@ namespace Brarevan.Shell.Controls
 		/// <summary>
 		/// Shows the law under the parent's project item; it is not added to the project here.
 		/// </summary>
-		public RVariateControl(RVContinuous d, SampleProjectItem parent, string fileName = null)
+		public RVariateControl(RVContinuous rvariate, SampleProjectItem parent, string fileName = null)
 			: base(Properties.Resources.DistributionFileFilter, Constants.DistributionExtension, FileType.Distribution, fileName)
 		{
 			InitializeComponent();
 			ParentProjectItem = parent;
 			cbDistributions.Visibility = Visibility.Collapsed;
 			Title = Properties.Resources.Distribution;
-			SetRVariate(d);
+			SetRVariate(rvariate);
 		}
 
 		private void SetRVariate(RVContinuous rv)

@@ -35,11 +35,11 @@ namespace Brarevan.Shell.Controls
 			get { return true; }
 		}
 
-		public SampleWithCovariateControl(Sample<ObservationWithCovariate> s, string fileName)
+		public SampleWithCovariateControl(Sample<ObservationWithCovariate> sample, string fileName)
 			: base(Properties.Resources.SampleFileFilter, Constants.SampleWithCovariateExtension, FileType.Sample, fileName)
 		{
 			InitializeComponent();
-			Sample = s;
+			Sample = sample;
 			Title = Sample.Name;
 			Table.ItemsSource = Sample.Select(o => new
 			{
