@@ -54,11 +54,11 @@ namespace Brarevan.Shell
                 return;
             var rv = dialog.RVariate;
             int n = dialog.SampleSize.Value, runs = dialog.Runs.Value;
-            var c = dialog.CensoringControl;
-            ModellingCensoringType type = c.CensoringType;
-            double point = c.CensoringPoint.Value;
-            int count = CompleteCount(c, n);
-            var failure = c.FailureDistribution;
+            var censoring = dialog.CensoringControl;
+            ModellingCensoringType type = censoring.CensoringType;
+            double point = censoring.CensoringPoint.Value;
+            int count = CompleteCount(censoring, n);
+            var failure = censoring.FailureDistribution;
             Simulate(title, informer => Tasks.SimulateEstimateDistribution(rv, n, runs, type, point, count, failure, informer));
         }
 
@@ -74,15 +74,15 @@ namespace Brarevan.Shell
             var model = (ParametricModel)dialog.Model;
             var modelCens = dialog.CensoringModel as ParametricModel;
             int runs = dialog.Runs.Value;
-            var c = dialog.CensoringControl;
-            ModellingCensoringType type = c.CensoringType;
-            double point = c.CensoringPoint.Value;
+            var censoring = dialog.CensoringControl;
+            ModellingCensoringType type = censoring.CensoringType;
+            double point = censoring.CensoringPoint.Value;
             // A plan with groups takes the point and the exact complete count of each group, the same share
             // censored in every group.
             var groups = Enumerable.Range(0, model.Plan.GroupsNumber).ToArray();
             var points = groups.Select(g => point).ToArray();
-            var counts = groups.Select(g => CompleteCount(c, model.Sample.Count(o => o.GroupNumber == g)) + 1).ToArray();
-            int count = CompleteCount(c, model.Sample.Size);
+            var counts = groups.Select(g => CompleteCount(censoring, model.Sample.Count(o => o.GroupNumber == g)) + 1).ToArray();
+            int count = CompleteCount(censoring, model.Sample.Size);
             Simulate(title, informer => Tasks.SimulateEstimateDistributionWithCovariate(model, runs, type, point, points, count, counts, modelCens, informer));
         }
 
@@ -98,11 +98,11 @@ namespace Brarevan.Shell
             var rv = dialog.RVariate;
             var names = dialog.Statistics;
             int n = dialog.SampleSize.Value, runs = dialog.Runs.Value;
-            var c = dialog.CensoringControl;
-            ModellingCensoringType type = c.CensoringType;
-            double point = c.CensoringPoint.Value;
-            int count = CompleteCount(c, n);
-            var failure = c.FailureDistribution;
+            var censoring = dialog.CensoringControl;
+            ModellingCensoringType type = censoring.CensoringType;
+            double point = censoring.CensoringPoint.Value;
+            int count = CompleteCount(censoring, n);
+            var failure = censoring.FailureDistribution;
             Simulate(title, informer => Tasks.SimulateStatisticDistribution(rv, names, n, runs, type, point, count, failure, informer));
         }
 
