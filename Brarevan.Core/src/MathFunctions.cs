@@ -83,15 +83,14 @@ namespace Brarevan.Core
         /// <param name="n">number of intervals</param>
         public static double TrapeziumIntegration(Func<double, double> f, double a, double b, int n)
         {
-            // Despite its name, this is the width of one subinterval.
-            double doubleStep = (b - a) / n;
+            double step = (b - a) / n;
             double integral = 0;
             for (int i = 1; i < n; i++)
             {
-                integral += f(a + doubleStep * i);
+                integral += f(a + step * i);
             }
             // Endpoints get weight one half; n must be positive.
-            return doubleStep * (0.5 * (f(a) + f(b)) + integral);
+            return step * (0.5 * (f(a) + f(b)) + integral);
         }
 
         /// <summary>
