@@ -15,8 +15,8 @@ namespace Brarevan.Core
         /// </summary>
         protected Sample<T> Sample;
 
-        private int[] ca;
-        private double[] cb;
+        private int[] _numberOfFailures;
+        private double[] _failureTime;
         protected int[] NumberOfCensored;
 
         /// <summary>
@@ -24,14 +24,14 @@ namespace Brarevan.Core
         /// </summary>
         public int[] NumberOfFailures
         {
-            get { return ca; }
-            protected set { ca = value; }
+            get { return _numberOfFailures; }
+            protected set { _numberOfFailures = value; }
         }
 
         public double[] FailureTime
         {
-            get { return cb; }
-            protected set { cb = value; }
+            get { return _failureTime; }
+            protected set { _failureTime = value; }
         }
 
         #endregion
