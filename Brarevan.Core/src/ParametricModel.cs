@@ -169,11 +169,11 @@ namespace Brarevan.Core
             if (sample == null) throw new ArgumentNullException("sample");
             // When the optimizer has no starting point yet, X0 is rebuilt below. This check must
             // run before the distribution sets its own X0.
-            var comeback = optimizator.X0 == null;
+            var needUpdate = optimizator.X0 == null;
             Rvariate.ParametersToOptimizableVariables(optimizator, sample);
 
             Vector rvec = null;
-            if (comeback) 
+            if (needUpdate) 
             {
                  // The distribution's starting values are kept and copied into a longer vector
                  // that also holds one slot per regression coefficient.
@@ -192,7 +192,7 @@ namespace Brarevan.Core
                 if (RegressParameters[i].IsEstimated == false)
                 {
                     optimizator.Function.Variables.Add(new Variable(VariableType.Constant)); //beta (константа)
-                    if (comeback)
+                    if (needUpdate)
                     {
                         optimizator.X0[Rvariate.Dimension + i] = RegressParameters[i].Value;
                     }
@@ -202,7 +202,7 @@ namespace Brarevan.Core
                     var d = new ContinuousDomain(new Expression(RegressParameters[i].LeftBound),
                         BoundType.Closed, new Expression(RegressParameters[i].RightBound), BoundType.UnClosed);
                     optimizator.Function.Variables.Add(new Variable(VariableType.Continuous, d)); //beta
-                    if (comeback)
+                    if (needUpdate)
                     {
                         optimizator.X0[Rvariate.Dimension + i] = RegressParameters[i].InitialEstimate();
                     }

@@ -86,8 +86,8 @@ namespace Brarevan.Core
             if (optimizator == null) throw new ArgumentNullException("optimizator");
             if (sample == null) throw new ArgumentNullException("sample");
 
-            var comeback = optimizator.X0 == null;
-            if (comeback) optimizator.X0 = new Vector(RegressParameters.Length);
+            var needUpdate = optimizator.X0 == null;
+            if (needUpdate) optimizator.X0 = new Vector(RegressParameters.Length);
 
             for (var i = 0; i < RegressParameters.Length; i++)
             {
@@ -96,14 +96,14 @@ namespace Brarevan.Core
                 if (RegressParameters[i].IsEstimated == false)
                 {
                     optimizator.Function.Variables.Add(new Variable(VariableType.Constant));
-                    if (comeback) optimizator.X0[i] = RegressParameters[i].Value;
+                    if (needUpdate) optimizator.X0[i] = RegressParameters[i].Value;
                 }
                 else
                 {
                     var d = new ContinuousDomain(new Expression(RegressParameters[i].LeftBound),
                         BoundType.Closed, new Expression(RegressParameters[i].RightBound), BoundType.UnClosed);
                     optimizator.Function.Variables.Add(new Variable(VariableType.Continuous, d));
-                    if (comeback) optimizator.X0[i] = RegressParameters[i].InitialEstimate();
+                    if (needUpdate) optimizator.X0[i] = RegressParameters[i].InitialEstimate();
                 }
             }
         }
