@@ -285,21 +285,21 @@ namespace Brarevan.Core
         {
             // The model file lists the sample and distribution files as names relative to its own
             // folder, so all three files must stay together.
-            XElement surfaceElement = XElement.Load(fileName);
+            XElement modelElement = XElement.Load(fileName);
 
-            Type type = Type.GetType(surfaceElement.Attribute("Type").Value);
+            Type type = Type.GetType(modelElement.Attribute("Type").Value);
             string dir = Path.GetDirectoryName(fileName);
-            string sampleFileName = surfaceElement.Elements("Sample").First().Value;
-            string rvFileName = surfaceElement.Elements("RVariate").First().Value;
+            string sampleFileName = modelElement.Elements("Sample").First().Value;
+            string rvFileName = modelElement.Elements("RVariate").First().Value;
 
             Sample<ObservationWithCovariate> sample = Sample<ObservationWithCovariate>.Open(Path.Combine(dir, sampleFileName));
             RVariate rv = RVariate.Open(Path.Combine(dir, rvFileName));
-            Type covariateType = Type.GetType(surfaceElement.Elements("CovariateFunction").First().Value);
+            Type covariateType = Type.GetType(modelElement.Elements("CovariateFunction").First().Value);
             // The covariate function type needs a public parameterless constructor. Otherwise
             // GetConstructor returns null and the Invoke call throws.
             object covariateFunction = covariateType.GetConstructor(Type.EmptyTypes).Invoke(new object[0]);
 
-            var pElements = surfaceElement.Elements("Parameters").Elements();
+            var pElements = modelElement.Elements("Parameters").Elements();
             // The coefficient count comes from the number of saved Parameter elements.
             var pc = pElements.Count();
 
@@ -332,8 +332,8 @@ namespace Brarevan.Core
             string fname = Path.GetFileNameWithoutExtension(fileName);
             // For example, "m.xml" also writes "m.Sample.ltc" and "m.RVariate.ltd" next to it,
             // overwriting any existing files with those names.
-            string sampleFileName = string.Format("{0}.Sample{1}", fname, ".ltc");
-            string rvFileName = string.Format("{0}.RVariate{1}", fname, ".ltd");
+            string sampleFileName = string.Format("{0}.Sample{1}", fname, Constants.SampleWithCovariateExtension);
+            string rvFileName = string.Format("{0}.RVariate{1}", fname, Constants.DistributionExtension);
 
             Sample.Save(Path.Combine(dir, sampleFileName));
             Rvariate.Save(Path.Combine(dir, rvFileName)); //всегда сохраняем рандомизатор вместе с моделью
