@@ -700,11 +700,11 @@ namespace Brarevan.Core
                 MarkEstimatedParameters(model);
                 identEst.Estimate(model, sample);
 
-                Vector msv = model.ParametersToVector();
+                Vector estimates = model.ParametersToVector();
                 // The estimates are mapped back to the original plan scale and applied, so the lnL
                 // below and the table are in original units.
-                model.Plan.ReNormPlan(plan, msv);
-                model.ApplyParameters(msv);
+                model.Plan.ReNormPlan(plan, estimates);
+                model.ApplyParameters(estimates);
                 // lnL is evaluated on the re-normed parameters through the same function that was
                 // optimised, so the comparison between distributions stays consistent.
                 double lnL = func.Function(model.ParametersToVector());
@@ -831,9 +831,9 @@ namespace Brarevan.Core
                 MarkEstimatedParameters(newModel);
 
                 estimation.Estimate(newModel, sample);
-                Vector msv = newModel.ParametersToVector();
-                newModel.Plan.ReNormPlan(plan, msv);
-                newModel.ApplyParameters(msv);
+                Vector estimates = newModel.ParametersToVector();
+                newModel.Plan.ReNormPlan(plan, estimates);
+                newModel.ApplyParameters(estimates);
 
                 int paramCount = 0;
 
@@ -954,9 +954,9 @@ namespace Brarevan.Core
                 var plan = model.Plan.NormPlan();
                 Estimation estimation = new Estimation(newModel.LikelihoodFunction) { MaxIterationNumber = 5000, X0 = newModel.ParametersToVector(), OptimumType = OptimumType.Maximum };
                 estimation.Estimate(newModel, newSample);
-                Vector msv = newModel.ParametersToVector();
-                newModel.Plan.ReNormPlan(plan, msv);
-                newModel.ApplyParameters(msv);
+                Vector estimates = newModel.ParametersToVector();
+                newModel.Plan.ReNormPlan(plan, estimates);
+                newModel.ApplyParameters(estimates);
             }
 
             // The residuals come from newModel, which is the refitted model after randomization or
@@ -1077,9 +1077,9 @@ namespace Brarevan.Core
                 var plan = model.Plan.NormPlan();
                 Estimation estimation = new Estimation(newModel.LikelihoodFunction) { MaxIterationNumber = 5000, X0 = newModel.ParametersToVector(), OptimumType = OptimumType.Maximum };
                 estimation.Estimate(newModel, newSample);
-                Vector msv = newModel.ParametersToVector();
-                newModel.Plan.ReNormPlan(plan, msv);
-                newModel.ApplyParameters(msv);
+                Vector estimates = newModel.ParametersToVector();
+                newModel.Plan.ReNormPlan(plan, estimates);
+                newModel.ApplyParameters(estimates);
             }
 
             Sample<Observation> residuals = newModel.ResidualSample();
@@ -1321,9 +1321,9 @@ namespace Brarevan.Core
                 }
 
                 semiEstimation.Estimate(semiModel, inversed);
-                Vector msv = semiModel.ParametersToVector();
-                semiModel.Plan.ReNormPlan(plan, msv);
-                semiModel.ApplyParameters(msv);
+                Vector estimates = semiModel.ParametersToVector();
+                semiModel.Plan.ReNormPlan(plan, estimates);
+                semiModel.ApplyParameters(estimates);
                 // The average censoring degree is reported only in the multiply censored case.
                 censoredPercent = new int[size];
             }
@@ -1373,9 +1373,9 @@ namespace Brarevan.Core
                     MarkEstimatedParameters(newModel);
 
                     estimation.Estimate(newModel, sampleMod);
-                    Vector msv = newModel.ParametersToVector();
-                    newModel.Plan.ReNormPlan(plan, msv);
-                    newModel.ApplyParameters(msv);
+                    Vector estimates = newModel.ParametersToVector();
+                    newModel.Plan.ReNormPlan(plan, estimates);
+                    newModel.ApplyParameters(estimates);
                     var residual = newModel.ResidualSample();
 
                     // Cox residuals are tested against Exp(0, 1). The other models are tested
@@ -1426,9 +1426,9 @@ namespace Brarevan.Core
                     }
 
                     estimation.Estimate(semiNewModel, sampleMod);
-                    Vector msv = semiNewModel.ParametersToVector();
-                    semiNewModel.Plan.ReNormPlan(plan, msv);
-                    semiNewModel.ApplyParameters(msv);
+                    Vector estimates = semiNewModel.ParametersToVector();
+                    semiNewModel.Plan.ReNormPlan(plan, estimates);
+                    semiNewModel.ApplyParameters(estimates);
                     var residual = semiNewModel.ResidualSample();
 
                     if (semiNewModel is MSemiparametricCox)
@@ -1674,9 +1674,9 @@ namespace Brarevan.Core
             var lnl = model.LikelihoodFunction;
             Estimation estimation = new Estimation(lnl) { OptimumType = OptimumType.Maximum, Informer = informer, X0 = x0 };
             estimation.Estimate(model, sample);
-            Vector msv = model.ParametersToVector();
-            model.Plan.ReNormPlan(plan, msv);
-            model.ApplyParameters(msv);
+            Vector estimates = model.ParametersToVector();
+            model.Plan.ReNormPlan(plan, estimates);
+            model.ApplyParameters(estimates);
 
             informer.AddResult(string.Format(Resources.IterationNumber, estimation.IterationNumber));
             informer.AddResult(string.Format(Resources.LogLikelihoodFunctionValue, Convert.ToString(lnl.Function(model.ParametersToVector()))));
