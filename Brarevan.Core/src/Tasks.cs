@@ -1595,11 +1595,11 @@ namespace Brarevan.Core
             // parameters are tested against 1.
             var beta = new Vector(model.Parameters.Length);
 
-            ParametricModel parameticModel = model as ParametricModel;
+            ParametricModel parametricModel = model as ParametricModel;
 
-            if (parameticModel != null)
+            if (parametricModel != null)
             {
-                for (int i = 0; i < parameticModel.Rvariate.Dimension; i++)
+                for (int i = 0; i < parametricModel.Rvariate.Dimension; i++)
                 {
                     beta[i] = 1;
                 }
