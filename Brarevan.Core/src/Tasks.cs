@@ -1884,19 +1884,19 @@ namespace Brarevan.Core
                 informer.ChangeIteration(i);
                 string statName = statisticNames[i];
 
-                // These are matched against literal Russian names. Any other name is silently
-                // skipped.
+                // These are matched against the Russian test names in Constants. Any other name
+                // is silently skipped.
                 switch (statName)
                 {
-                    case "Отношения правдоподобия":
+                    case Constants.NameLikelihoodRatio:
                         var lnlr = new PTLikelihoodRatio(sample, rvariate);
                         LikelihoodRatioTest(lnlr, beta, parametersCount, alpha, informer);
                         break;
-                    case "Вальда о всех параметрах":
+                    case Constants.NameWald:
                         var waldAll = new PTWald(sample, rvariate);
                         WaldTest(waldAll, beta, parametersCount, alpha, informer);
                         break;
-                    case "Вальда о каждом параметре":
+                    case Constants.NameWaldEveryParameter:
                         var waldEvery = new PTWald(sample, rvariate);
                         WaldEveryParameterTest(waldEvery, beta, alpha, informer, rvariate);
                         break;
@@ -1952,15 +1952,15 @@ namespace Brarevan.Core
 
                 switch (statName)
                 {
-                    case "Отношения правдоподобия":
+                    case Constants.NameLikelihoodRatio:
                         var lnlr = new PTLikelihoodRatio(model);
                         LikelihoodRatioTest(lnlr, beta, parametersCount, alpha, informer);
                         break;
-                    case "Вальда о всех параметрах":
+                    case Constants.NameWald:
                         var waldAll = new PTWald(model);
                         WaldTest(waldAll, beta, parametersCount, alpha, informer);
                         break;
-                    case "Вальда о каждом параметре":
+                    case Constants.NameWaldEveryParameter:
                         var waldEvery = new PTWald(model);
                         WaldEveryParameterTest(waldEvery, beta, alpha, informer, model, startIndex);
                         break;
