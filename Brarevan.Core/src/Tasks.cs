@@ -1484,7 +1484,7 @@ namespace Brarevan.Core
         {
             // The parameters are saved here because computing the intervals can move them, and
             // they are restored at the end.
-            Vector prevRv = rv.ParametersToVector();
+            Vector savedParameters = rv.ParametersToVector();
             ConfidenceInterval ci;
 
             // The intervals take the confidence level, 1 - alpha.
@@ -1518,7 +1518,7 @@ namespace Brarevan.Core
                 informer.AddTableRow(rv.ParameterName(i), Convert.ToString(parameter.Value), Convert.ToString(parameter.ConfidenceInterval));
             }
 
-            rv.ApplyParameters(prevRv);
+            rv.ApplyParameters(savedParameters);
         }
 
         /// <summary>
@@ -1530,7 +1530,7 @@ namespace Brarevan.Core
         /// <exception cref="ArgumentException">Неизвестный метод вычисления доверительных интервалов.</exception>
         public static void CalculateConfidenceIntervals(SemiparametricModel model, double alpha, ProgressInformer informer)
         {
-            Vector prevRv = model.ParametersToVector();
+            Vector savedParameters = model.ParametersToVector();
             ConfidenceInterval ci;
 
             // The intervals take the confidence level, 1 - alpha.
@@ -1551,24 +1551,24 @@ namespace Brarevan.Core
             informer.AddTableHeader(Resources.Parameter, Resources.Value, Resources.ConfidenceInterval);
             informer.MaxIteration = model.Parameters.Count(p => p.IsEstimated);
 
-            int sIndex;
+            int startIndex;
 
             // The starting index skips the leading parameters of the underlying law: two for AFT,
             // one for Cox. Semiparametric models start at 0.
             if (model is MAft)
             {
-                sIndex = 2;
+                startIndex = 2;
             }
             else if (model is MCox)
             {
-                sIndex = 1;
+                startIndex = 1;
             }
             else
             {
-                sIndex = 0;
+                startIndex = 0;
             }
 
-            for (int i = sIndex; i < model.Parameters.Length && !informer.CancelOperation; i++)
+            for (int i = startIndex; i < model.Parameters.Length && !informer.CancelOperation; i++)
             {
                 informer.ChangeIteration(i);
                 Parameter parameter = model.Parameters[i];
@@ -1578,7 +1578,7 @@ namespace Brarevan.Core
 
             // The parameters are restored, so the model keeps its fitted values after the interval
             // search.
-            model.ApplyParameters(prevRv);
+            model.ApplyParameters(savedParameters);
         }
         #endregion
 
