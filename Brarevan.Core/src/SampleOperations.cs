@@ -107,7 +107,6 @@ namespace Brarevan.Core
 			{
 				T observation = sample[j];
 				observation.Value = sample[last].Value;
-				observation = sample[j];
 				observation.Type = ObservationType.RightCensored;
 			}
 		}
@@ -250,11 +249,11 @@ namespace Brarevan.Core
 
 			// A fresh sample from the model is paired index by index with this one and used as
 			// censoring times, so it needs at least sample.Size observations.
-			Sample<ObservationWithCovariate> determenised = model.CreateSample();
+			Sample<ObservationWithCovariate> censoringSample = model.CreateSample();
 			for (int i = 0; i < sample.Size; i++)
 			{
-				if (determenised[i].Value > sample[i].Value) continue;
-				sample[i].Value = determenised[i].Value;
+				if (censoringSample[i].Value > sample[i].Value) continue;
+				sample[i].Value = censoringSample[i].Value;
 				sample[i].Type = ObservationType.RightCensored;
 			}
 		}
@@ -637,10 +636,10 @@ namespace Brarevan.Core
 			IEnumerable<Observation> res = from obs in sample
 					   where IsContains(obs.Stress.X, x)
 					   select new Observation(obs.Value, obs.Type);
-			int c = 0;
-			foreach (Observation re in res)
-				c++;
-			return c;
+			int count = 0;
+			foreach (Observation observation in res)
+				count++;
+			return count;
 		}
 
 		/// <summary>
