@@ -233,7 +233,7 @@ namespace Brarevan.Core
         {
             // Values outside the domain return a large negative number, which keeps the search
             // looking outward.
-            if (!_parameters[k].Domain.IsCorrect(x)) return -10000000000;
+            if (!_parameters[k].Domain.IsCorrect(x)) return -Constants.BigValue;
 
 
             Vector vector = _parametersToVector();

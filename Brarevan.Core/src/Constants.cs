@@ -5,7 +5,7 @@ namespace Brarevan.Core
     public abstract class Constants
     {
         /// <summary>
-        /// Cap used by MathFunctions.Exp and Log in place of infinite results.
+        /// Cap used in place of infinite results by MathFunctions.Exp and Log and by ConfidenceInterval.
         /// </summary>
         internal const double BigValue = 1e+10;
         /// <summary>
