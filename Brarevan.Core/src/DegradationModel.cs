@@ -388,15 +388,15 @@ namespace Brarevan.Core
         {
             // Uses reflection, so every subclass needs a public constructor taking (sample, trend
             // function, rvariate, count). The sample and the trend function are shared, not copied.
-            DegradationModel example = (DegradationModel)Activator.CreateInstance(GetType(), new object[] { this.Sample, TFunction, (RVContinuous)Rvariate.Clone(), TrendParameters.Length });
+            DegradationModel clone = (DegradationModel)Activator.CreateInstance(GetType(), new object[] { this.Sample, TFunction, (RVContinuous)Rvariate.Clone(), TrendParameters.Length });
 
             for (int i = 0; i < TrendParameters.Length; ++i)
             {
-                example.TrendParameters[i].Value = TrendParameters[i].Value;
-                example.TrendParameters[i].IsEstimated = TrendParameters[i].IsEstimated;
+                clone.TrendParameters[i].Value = TrendParameters[i].Value;
+                clone.TrendParameters[i].IsEstimated = TrendParameters[i].IsEstimated;
             }
 
-            return example;
+            return clone;
         }
     }
 }
