@@ -157,11 +157,11 @@ namespace Brarevan.Core
         public static double NewtonSolution(Func<double, double> f, double x0, out int iterations)
         {
             double x;
-            double x0P = x0;
+            double xNext = x0;
             iterations = 0;
             do
             {
-                x = x0P;
+                x = xNext;
                 // A zero numeric derivative makes dx infinite or NaN.
                 double dx = -f(x) / NumericDerivative(f, x, 1E-4);
                 // Starts at 2 so the first halving tries the full Newton step.
@@ -173,13 +173,13 @@ namespace Brarevan.Core
                 while ((Math.Abs(f1) >= Math.Abs(f0)) && (alpha > 1E-8))
                 {
                     alpha *= 0.5;
-                    x0P = x + alpha * dx;
-                    f1 = f(x0P);
+                    xNext = x + alpha * dx;
+                    f1 = f(xNext);
                 }
                 iterations++;
-            } while ((Math.Abs(x0P - x) > 1.0E-4) && (iterations < 5000));
+            } while ((Math.Abs(xNext - x) > 1.0E-4) && (iterations < 5000));
 
-            return x0P;
+            return xNext;
         }
 
         #endregion
