@@ -301,10 +301,10 @@ namespace Brarevan.Core
 
             var pElements = modelElement.Elements("Parameters").Elements();
             // The coefficient count comes from the number of saved Parameter elements.
-            var pc = pElements.Count();
+            var coefficientCount = pElements.Count();
 
             var argTypes = new[] { typeof(Sample<ObservationWithCovariate>), typeof(ICovariateFunction), typeof(RVContinuous), typeof(int) };
-            var args = new object[] { sample, covariateFunction, rv, pc };
+            var args = new object[] { sample, covariateFunction, rv, coefficientCount };
 
             var constructor = type.GetConstructor(argTypes);
             // Returns null when the model type has no constructor of the form (sample, covariate
@@ -312,7 +312,7 @@ namespace Brarevan.Core
             if (constructor == null) return null;
 
             var model = (ParametricModel)constructor.Invoke(args);
-            for (var i = 0; i < pc; i++)
+            for (var i = 0; i < coefficientCount; i++)
             {
                 // Values are parsed with the invariant culture, so files open the same way
                 // regardless of locale. IsEstimated flags are not stored and are not restored
