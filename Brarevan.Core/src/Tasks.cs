@@ -658,7 +658,7 @@ namespace Brarevan.Core
             RVContinuous bestRV = null;
             // Starting from double.MinValue lets any finite log-likelihood replace the start
             // value.
-            double bestEst = double.MinValue;
+            double bestLnL = double.MinValue;
             int rvCount = rvNames.Count;
 
             informer.MaxIteration = rvCount;
@@ -709,9 +709,9 @@ namespace Brarevan.Core
                 // optimised, so the comparison between distributions stays consistent.
                 double lnL = func.Function(model.ParametersToVector());
 
-                if (!Double.IsNaN(lnL) && !Double.IsInfinity(lnL) && lnL > bestEst)
+                if (!Double.IsNaN(lnL) && !Double.IsInfinity(lnL) && lnL > bestLnL)
                 {
-                    bestEst = lnL;
+                    bestLnL = lnL;
                     bestModel = model;
                     bestRV = rv;
                 }
