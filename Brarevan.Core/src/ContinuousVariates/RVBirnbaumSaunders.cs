@@ -20,8 +20,8 @@ namespace Brarevan.Core.ContinuousVariates
         {
             Name = Resources.NameBirnbaumSaunders;
             // Form is kept in (1e-5, 100000].
-            var p = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(1e-5),
-                Brarevan.Optimization.BoundType.Open, new Brarevan.Optimization.Expression(100000), Brarevan.Optimization.BoundType.Closed);
+            var p = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(Constants.SmallParameterValue),
+                Brarevan.Optimization.BoundType.Open, new Brarevan.Optimization.Expression(Constants.BigParameterValue), Brarevan.Optimization.BoundType.Closed);
             this.Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, p, form));
             RVParameter pShift = this.Parameters[ParameterType.Shift];
             // The domain begins at the shift value and is open there, because y = 0 would make 1/y

@@ -28,7 +28,7 @@ namespace Brarevan.Core.ContinuousVariates
             // The form parameter is only bounded below, by an open bound at 0.00001, so it stays
             // strictly positive; every formula in this class divides by it or scales by it.
             Name = Resources.NameGompertz;
-            ContinuousDomain dForm = new ContinuousDomain(new Expression(0.00001), BoundType.Open);
+            ContinuousDomain dForm = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.Open);
             Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, dForm, form, ""));
             RVParameter pShift = Parameters[ParameterType.Shift];
             // The support starts at the current shift value and includes it; at x equal to the

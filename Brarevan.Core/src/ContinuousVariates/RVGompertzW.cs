@@ -23,8 +23,8 @@ namespace Brarevan.Core.ContinuousVariates
 
 			// The form parameter must lie in (0.00001, 100000]: the lower bound is open, the upper
 			// one closed.
-			Brarevan.Optimization.ContinuousDomain parametersDomain = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(0.00001),
-				Brarevan.Optimization.BoundType.Open, new Brarevan.Optimization.Expression(100000.0), Brarevan.Optimization.BoundType.Closed);
+			Brarevan.Optimization.ContinuousDomain parametersDomain = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(Constants.SmallParameterValue),
+				Brarevan.Optimization.BoundType.Open, new Brarevan.Optimization.Expression(Constants.BigParameterValue), Brarevan.Optimization.BoundType.Closed);
 			// The base constructor supplies only shift and scale, so form is added here; every
 			// method below reads it from Parameters.
 			Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, parametersDomain, form, ""));

@@ -31,9 +31,9 @@ namespace Brarevan.Core.ContinuousVariates
             Name = Resources.NameInvGauss;
             // Both form parameters use a closed lower bound of 0.00001; the code divides by each
             // and takes square roots of alpha.
-            ContinuousDomain dForm = new ContinuousDomain(new Expression(0.00001), BoundType.Close, new Expression(100000), BoundType.Infinite);
+            ContinuousDomain dForm = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.Close, new Expression(Constants.BigParameterValue), BoundType.Infinite);
             Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, dForm, form1, ""));
-            ContinuousDomain dForm2 = new ContinuousDomain(new Expression(0.00001), BoundType.Close, new Expression(100000), BoundType.Infinite);
+            ContinuousDomain dForm2 = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.Close, new Expression(Constants.BigParameterValue), BoundType.Infinite);
             Parameters.Add(ParameterType.Form2, new RVParameter(ParameterType.Form2, dForm2, form2, ""));
             RVParameter pShift = Parameters[ParameterType.Shift];
             // The support is open at the shift, because the density divides by (x - theta) raised

@@ -30,7 +30,7 @@ namespace Brarevan.Core.ContinuousVariates
             Name = Resources.NameLogLogist;
             // The form parameter's lower bound at 0.00001 is open, so it stays strictly positive,
             // which the 1/form exponent in the quantiles requires.
-            ContinuousDomain dForm = new ContinuousDomain(new Expression(0.00001), BoundType.Open, new Expression(100000), BoundType.Infinite);
+            ContinuousDomain dForm = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.Open, new Expression(Constants.BigParameterValue), BoundType.Infinite);
             Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, dForm, form, ""));
             RVParameter pShift = Parameters[ParameterType.Shift];
             // Open support at the shift: at x equal to theta, u^(form - 1) and log u are infinite

@@ -22,8 +22,8 @@ namespace Brarevan.Core.ContinuousVariates
             Name = Resources.NameNakagami;
 
             var parameterDomain = new ContinuousDomain(
-                        new Expression(1e-5), BoundType.LeftClosed,
-                        new Expression(100000d), BoundType.RightClosed);
+                        new Expression(Constants.SmallParameterValue), BoundType.LeftClosed,
+                        new Expression(Constants.BigParameterValue), BoundType.RightClosed);
 
             Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, parameterDomain, form));
 

@@ -23,16 +23,16 @@ namespace Brarevan.Core.ContinuousVariates
             // Add parameters
             Parameters.Add(ParameterType.Form,
                 new RVParameter(ParameterType.Form,
-                    new ContinuousDomain(new Expression(1e-5),
+                    new ContinuousDomain(new Expression(Constants.SmallParameterValue),
                                          BoundType.CLOSED,
-                                         new Expression(100000),
+                                         new Expression(Constants.BigParameterValue),
                                          BoundType.OPEN),
                                          form1));
 
             // Form2 is bounded to [1e-5, 100), far narrower than form's upper bound of 100000.
             Parameters.Add(ParameterType.Form2,
                 new RVParameter(ParameterType.Form2,
-                    new ContinuousDomain(new Expression(1e-5),
+                    new ContinuousDomain(new Expression(Constants.SmallParameterValue),
                                          BoundType.CLOSED,
                                          new Expression(100),
                                          BoundType.OPEN),

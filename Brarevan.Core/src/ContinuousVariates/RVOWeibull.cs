@@ -14,13 +14,13 @@ namespace Brarevan.Core.ContinuousVariates
             Name = Resources.NameOWeibull;
             // Form is kept inside the open interval (1e-5, 1e+5). A zero or negative value would
             // break 1/form1 in FInv and the division by form1 in the density.
-            var formMaxCountForts = new ContinuousDomain(new Expression(1e-5), BoundType.OpenMinus, new Expression(1e+5), BoundType.OpenPlus);
+            var formMaxCountForts = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.OpenMinus, new Expression(Constants.BigParameterValue), BoundType.OpenPlus);
             Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, formMaxCountForts, form1, ""));
 
             // Form2 has a much tighter upper bound (1e+2) than Form. It appears as an exponent
             // 1/form2 and as (...)^form2 in FInv, so large values make those powers overflow or
             // flatten.
-            var formMaxCountForts2 = new ContinuousDomain(new Expression(1e-5), BoundType.OpenMinus, new Expression(1e+2), BoundType.OpenPlus);
+            var formMaxCountForts2 = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.OpenMinus, new Expression(1e+2), BoundType.OpenPlus);
             Parameters.Add(ParameterType.Form2, new RVParameter(ParameterType.Form2, formMaxCountForts2, form2, ""));
 
             // The support starts at the Shift parameter's expression and is open at that end.

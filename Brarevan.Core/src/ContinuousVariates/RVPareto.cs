@@ -28,7 +28,7 @@ namespace Brarevan.Core.ContinuousVariates
             // Form is kept in (1, 100000]; the open lower bound keeps it above 1, since form = 1
             // gives a zero density and a division by zero in the inverse functions.
             var p = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(1),
-                Brarevan.Optimization.BoundType.Open, new Brarevan.Optimization.Expression(100000), Brarevan.Optimization.BoundType.Closed);
+                Brarevan.Optimization.BoundType.Open, new Brarevan.Optimization.Expression(Constants.BigParameterValue), Brarevan.Optimization.BoundType.Closed);
             this.Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, p, form));
             RVParameter pShift = this.Parameters[ParameterType.Shift];
             // The domain starts at the current shift value and is open there, so it moves with the

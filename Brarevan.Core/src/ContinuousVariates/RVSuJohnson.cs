@@ -23,12 +23,12 @@ namespace Brarevan.Core.ContinuousVariates
         {
             Name = Properties.Resources.NameSuJohnson;
             var dForm = new ContinuousDomain(
-                new Expression(0.00001), BoundType.LeftInclosed,
-                new Expression(100000), BoundType.RightInclosed);
+                new Expression(Constants.SmallParameterValue), BoundType.LeftInclosed,
+                new Expression(Constants.BigParameterValue), BoundType.RightInclosed);
             Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, dForm, form1, ""));
             var dForm2 = new ContinuousDomain(
-                new Expression(0.00001), BoundType.LeftInclosed,
-                new Expression(100000), BoundType.RightInclosed);
+                new Expression(Constants.SmallParameterValue), BoundType.LeftInclosed,
+                new Expression(Constants.BigParameterValue), BoundType.RightInclosed);
             Parameters.Add(ParameterType.Form2, new RVParameter(ParameterType.Form2, dForm2, form2, ""));
         }
 
