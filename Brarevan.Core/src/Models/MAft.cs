@@ -81,7 +81,7 @@ namespace Brarevan.Core.Models
                 if (relativeX > 0)
                     cumInt += (diff) / relativeX;
                 else
-                    cumInt += Math.Sign(diff) * 1e10;
+                    cumInt += Math.Sign(diff) * Constants.BigValue;
             }
             //Если отказ произошел за пределами испытаний, прибавим последний диапазон
             relativeX = CovariateFunction.F(obs.Stress.X, beta);
@@ -89,7 +89,7 @@ namespace Brarevan.Core.Models
             if (relativeX > 0)
                 cumInt += (diff) / relativeX;
             else
-                cumInt += Math.Sign(diff) * 1e10;
+                cumInt += Math.Sign(diff) * Constants.BigValue;
             return 1 - Rvariate.F(cumInt);
         }
 
@@ -360,7 +360,7 @@ namespace Brarevan.Core.Models
                 if (relativeX > 0)
                     t += (diff) / relativeX;
                 else
-                    t += Math.Sign(diff) * 1e10;
+                    t += Math.Sign(diff) * Constants.BigValue;
             }
             // The shift makes (x - shift)/aft equal (x - T_cur)/aft + t, the same resource S uses.
             // With T_cur = 10, aft = 5 and t = 5, the shift is -15 and x = 20 maps to 35/5 = 7.
@@ -394,7 +394,7 @@ namespace Brarevan.Core.Models
             // Cumulative hazard is -ln S; for S ≤ 0 a large finite 1e10 stands in for infinity.
             if (s > 0)
                 return -Math.Log(s);
-            return 1e10;
+            return Constants.BigValue;
         }
 
         public override double SInv(double alpha, Covariate covariate)
@@ -423,7 +423,7 @@ namespace Brarevan.Core.Models
                 if (relativeX > 0)
                     t += (diff) / relativeX;
                 else
-                    t += Math.Sign(diff) * 1e10;
+                    t += Math.Sign(diff) * Constants.BigValue;
             }
             double shift = obs.Stress.Value - aft * t;
             Rvariate.Parameters[ParameterType.Shift].Value = shift;
@@ -476,7 +476,7 @@ namespace Brarevan.Core.Models
                 if (relativeX > 0)
                     t += (diff) / relativeX;
                 else
-                    t += Math.Sign(diff) * 1e10;
+                    t += Math.Sign(diff) * Constants.BigValue;
             }
             // Вычислим surv-функции
             double shift = obs.Stress.Value - aft * t;
@@ -827,14 +827,14 @@ namespace Brarevan.Core.Models
                         double val = Model.f(o);
                         if (val > 0)
                             res += Math.Log(val);
-                        else res -= 1e10;
+                        else res -= Constants.BigValue;
                     }
                     else
                     {
                         double val = Model.S(o);
                         if (val > 0)
                             res += Math.Log(val);
-                        else res -= 1e10;
+                        else res -= Constants.BigValue;
                     }
                 }
                 return res;
@@ -855,14 +855,14 @@ namespace Brarevan.Core.Models
                         double val = Model.f(o);
                         if (val > 0)
                             res += Model.df(number, o) / val;
-                        else res -= 1e10;
+                        else res -= Constants.BigValue;
                     }
                     else
                     {
                         double val = Model.S(o);
                         if (val > 0)
                             res += Model.dS(number, o) / val;
-                        else res -= 1e10;
+                        else res -= Constants.BigValue;
                     }
                 }
                 return res;

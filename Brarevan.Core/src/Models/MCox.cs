@@ -216,7 +216,7 @@ namespace Brarevan.Core.Models
                                                              Rvariate.dh(par1, obs.Value)*Rvariate.dh(par2, obs.Value)/
                                                              (h*h));
                                             }
-                                            else inf[i, j] += -1e10;
+                                            else inf[i, j] += -Constants.BigValue;
                                         }
                                     }
                                 }
@@ -278,7 +278,7 @@ namespace Brarevan.Core.Models
                                                      (index * index);
                                     }
                                     else
-                                        inf[i, j] += -1e10;
+                                        inf[i, j] += -Constants.BigValue;
                                 }
                             }
                         }
@@ -413,7 +413,7 @@ namespace Brarevan.Core.Models
                         if (index > 0 && h > 0)
                             f += Math.Log(index * h);
                         else
-                            f -= 1e10;
+                            f -= Constants.BigValue;
                     }
                     double Hf = Model.Rvariate.H(tmp.Value);
                     f -= index * Hf;
@@ -442,7 +442,7 @@ namespace Brarevan.Core.Models
                             if (h > 0)
                                 f += Model.Rvariate.dh(par, tmp.Value) / h;
                             else
-                                f += -1e10;
+                                f += -Constants.BigValue;
                         }
                         f += -Model.CovariateFunction.F(tmp.Stresses[0].X, x) * Model.Rvariate.dH(par, tmp.Value);
                     }
@@ -460,7 +460,7 @@ namespace Brarevan.Core.Models
                             if (h > 0)
                                 f += index / h;
                             else
-                                f += -1e10;
+                                f += -Constants.BigValue;
                         }
                         f += -index * Model.Rvariate.H(tmp.Value);
                     }

@@ -41,12 +41,12 @@ namespace Brarevan.Core.Models
                         if (culc > 0 && sum1 > 0)
                             result += System.Math.Log(culc / sum1);
                         else
-                            result -= 1e+10;
+                            result -= Constants.BigValue;
                     }
                 }
                 // Any non-negative total is also replaced by the penalty, so only strictly
                 // negative values count as valid.
-                return (result < 0) ? result : (-1e+10);
+                return (result < 0) ? result : (-Constants.BigValue);
             }
 
             public override double dFunction(Vector beta, int number)
@@ -75,7 +75,7 @@ namespace Brarevan.Core.Models
                             if (culc > 0 && sum2 > 0)
                                 result += culc_der / culc - sum1_der / sum2;
                             else
-                                result -= 1e+10;
+                                result -= Constants.BigValue;
                 }
                 return result;
             }

@@ -58,11 +58,11 @@ namespace Brarevan.Core.TestStatistics
                 // poor fit still gives an extreme value.
                 if (x1[i] == 0)
                 {
-                    z += 1E10;
+                    z += Constants.BigValue;
                 }
                 else if (x1[i] == 1)
                 {
-                    z += 1E10;
+                    z += Constants.BigValue;
                 }
                 else
                 {
