@@ -26,9 +26,9 @@ namespace Brarevan.Core.SpecialVariates
         /// </summary>
         protected override double FInDomain(double x)
         {
-            double c = 2.506628274631 / (x);
+            double c = Math.Sqrt(2 * Math.PI) / (x);
             double fi = 0.5;
-            double r = 9.86960440108936 / (8 * x);
+            double r = Math.PI * Math.PI / (8 * x);
             double r2 = r;
             double f = c * SpecialFunctions.I_A2(x / 8, r2);
             double f2 = f;
@@ -42,10 +42,10 @@ namespace Brarevan.Core.SpecialVariates
                 // - 1/2.
                 c = c * fi / n;
                 fi = fi + 1;
-                double tmp2 = (1 + 4 * n);
+                double t = (1 + 4 * n);
                 // r2 grows as (4n+1)^2 times r, which matches the n-th term of the series.
-                r2 = (tmp2 * tmp2) * r;
-                f2 = (sign) * c * (tmp2);
+                r2 = (t * t) * r;
+                f2 = (sign) * c * (t);
                 f2 = f2 * SpecialFunctions.I_A2(x / 8, r2);
                 f += f2;
             }

@@ -20,21 +20,21 @@ namespace Brarevan.Core.SpecialVariates
         {
             // Series terminates once a term falls below 1e-12; the domain excludes x = 0, where
             // 1/√(2x) diverges.
-            var temp = 1 / Math.Sqrt(2 * x);
+            var c = 1 / Math.Sqrt(2 * x);
             var index = 0.5;
             var a = 16 * x;
             var b = 1 / a;
-            var res = temp * I_Bessel(b);
+            var res = c * I_Bessel(b);
             var q = res;
             var k = 0;
             while (Math.Abs(q) > 1e-12)
             {
                 k++;
-                temp *= index / k;
+                c *= index / k;
                 index += 1;
                 double t = 1 + 4 * k;
                 b = t * t / a;
-                q = temp * Math.Sqrt(t);
+                q = c * Math.Sqrt(t);
                 q *= I_Bessel(b);
                 res += q;
             }
