@@ -40,10 +40,10 @@ namespace Brarevan.Core.ContinuousVariates
 
         protected override double fInDomain(double x)
         {
-            double a = x - Parameters[ParameterType.Shift].Value;
+            double s = x - Parameters[ParameterType.Shift].Value;
             double b = Parameters[ParameterType.Scale].Value;
             // Density b / (π(b² + (x-a)²)); its peak at x = a is 1/(πb), e.g. 0.3183 for b = 1.
-            return b / (Math.PI * (b * b + a * a));
+            return b / (Math.PI * (b * b + s * s));
         }
 
         public override double FInv(double alpha)

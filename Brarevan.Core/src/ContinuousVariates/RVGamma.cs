@@ -172,8 +172,7 @@ namespace Brarevan.Core.ContinuousVariates
             var w = 1 + (f3 - 1) * t;
             // Derivative of g with respect to x, including the 1/Scale from the standardisation;
             // with Form3 = 1 it reduces to 1/Scale.
-            var d = f3 / (w * w) / sc;
-            return d;
+            return f3 / (w * w) / sc;
         }
 
         protected override bool EstimateNonregularParameter<T>(ParameterType parameterType, Sample<T> sample)

@@ -233,11 +233,9 @@ namespace Brarevan.Core.ContinuousVariates
         /// <returns></returns>
         protected override double dfInDomain(ParameterType pt, double x)
         {
-            // Form is read twice, into alpha and beta; both hold the same value.
             double alpha = Parameters[ParameterType.Form].Value;
             double theta = Parameters[ParameterType.Shift].Value;
             double sigma = Parameters[ParameterType.Scale].Value;
-            double beta = Parameters[ParameterType.Form].Value;
 
             double xTheta = (x - theta) / sigma;
             double exp = Math.Exp(xTheta);
@@ -245,15 +243,15 @@ namespace Brarevan.Core.ContinuousVariates
             switch (pt)
             {
                 case ParameterType.Shift: //Theta
-                    // df/dtheta is minus df/dx, which is f*(1/sigma - beta*e^z) from ddFInDomain,
+                    // df/dtheta is minus df/dx, which is f*(1/sigma - alpha*e^z) from ddFInDomain,
                     // hence the reversed sign.
-                    return fInDomain(x) * (beta * exp - 1.0 / sigma);
+                    return fInDomain(x) * (alpha * exp - 1.0 / sigma);
                 case ParameterType.Scale: //Sigma
-                    return fInDomain(x) * (-xTheta / sigma + beta * (1.0-exp + xTheta * exp));
+                    return fInDomain(x) * (-xTheta / sigma + alpha * (1.0-exp + xTheta * exp));
                 case ParameterType.Form: //Alpha
                     // d(ln f)/dalpha = 1/alpha - sigma*(e^z - 1), written here as sigma*(1 - e^z)
-                    // + 1/beta.
-                    return fInDomain(x) * (sigma * (1.0 - exp) + 1.0 / beta);
+                    // + 1/alpha.
+                    return fInDomain(x) * (sigma * (1.0 - exp) + 1.0 / alpha);
                 default:
                     return 0.0;
             }

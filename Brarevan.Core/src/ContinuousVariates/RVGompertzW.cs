@@ -34,7 +34,7 @@ namespace Brarevan.Core.ContinuousVariates
 			// The support starts at the shift parameter and has no upper bound. It is built from
 			// the parameter object rather than its current number. At x = shift, E = 1 and F = 0;
 			// as x grows, E falls to 0 and F rises to 1.
-			Domain = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression((Brarevan.Optimization.IValue)shiftParameter), Brarevan.Optimization.BoundType.None);
+			Domain = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(shiftParameter), Brarevan.Optimization.BoundType.None);
 
 			// Shift is flagged this way because it also serves as the lower bound of the domain.
 			Parameters[ParameterType.Shift].IsRegular = false;
@@ -154,17 +154,13 @@ namespace Brarevan.Core.ContinuousVariates
 			return 0.0;
 		}
 
-		/// <summary>
-		/// Here a is form, b is shift and c is scale, which is not the letter mapping used by the
-		/// other methods.
-		/// </summary>
 		protected override double dfInDomain(ParameterType pt, double x)
 		{
-			double a = Parameters[ParameterType.Form].Value;
-			double b = Parameters[ParameterType.Shift].Value;
-			double c = Parameters[ParameterType.Scale].Value;
+			double f = Parameters[ParameterType.Form].Value;
+			double a = Parameters[ParameterType.Shift].Value;
+			double s = Parameters[ParameterType.Scale].Value;
 
-			double v = (x - b) / c;
+			double v = (x - a) / s;
 			double E = Math.Exp(-v);
 
 			switch (pt)
@@ -172,11 +168,11 @@ namespace Brarevan.Core.ContinuousVariates
 				case ParameterType.Shift:
 					// This and the cases below divide by 1 + f * (1 - E). With f > 0 and E <= 1
 					// inside the domain, the divisor is at least 1.
-					return fInDomain(x) * (1.0 - E * a - E * a / (1.0 + a * (1.0 - E))) / c;
+					return fInDomain(x) * (1.0 - E * f - E * f / (1.0 + f * (1.0 - E))) / s;
 				case ParameterType.Scale:
-					return fInDomain(x) * (v * (1.0 - E * a - E * a / (1.0 + a * (1.0 - E))) - 1.0) / c;
+					return fInDomain(x) * (v * (1.0 - E * f - E * f / (1.0 + f * (1.0 - E))) - 1.0) / s;
 				case ParameterType.Form:
-					return fInDomain(x) * ((1.0 - E) / (1.0 + a * (1.0 - E)) - E);
+					return fInDomain(x) * ((1.0 - E) / (1.0 + f * (1.0 - E)) - E);
 				default:
 					return 0.0;
 			}

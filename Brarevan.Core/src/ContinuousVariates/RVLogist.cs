@@ -128,11 +128,9 @@ namespace Brarevan.Core.ContinuousVariates
             double scale = Parameters[ParameterType.Scale].Value;
 
             double z = (x - shift) / scale;
-            // Here e means 1 - F, not exp(-z); its name differs from the e used in the other
-            // methods.
-            double e = Math.Exp(-z) / (1+ Math.Exp(-z));
+            double survival = Math.Exp(-z) / (1+ Math.Exp(-z));
 
-            return fInDomain(x) * (1 - 6*e + 6*e*e) / (scale*scale);
+            return fInDomain(x) * (1 - 6*survival + 6*survival*survival) / (scale*scale);
         }
 
         protected override double ddfInDomain(ParameterType pt1, ParameterType pt2, double x)

@@ -167,7 +167,7 @@ namespace Brarevan.Core.ContinuousVariates
             else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Scale) ||
                 (pt1 == ParameterType.Scale && pt2 == ParameterType.Shift))
             {
-                // The pairs (x, scale) and (scale, shift) share one branch and return the same
+                // The pairs (shift, scale) and (scale, shift) share one branch and return the same
                 // value.
                 return fInDomain(x) * (1 - (y - 1) * form / y) / scale;
             }
