@@ -14,14 +14,14 @@ namespace Brarevan.Core.ContinuousVariates
             Name = Resources.NameOWeibull;
             // Form is kept inside the open interval (1e-5, 1e+5). A zero or negative value would
             // break 1/form1 in FInv and the division by form1 in the density.
-            var formMaxCountForts = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.OpenMinus, new Expression(Constants.BigParameterValue), BoundType.OpenPlus);
-            Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, formMaxCountForts, form1, ""));
+            var formDomain = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.OpenMinus, new Expression(Constants.BigParameterValue), BoundType.OpenPlus);
+            Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, formDomain, form1, ""));
 
             // Form2 has a much tighter upper bound (1e+2) than Form. It appears as an exponent
             // 1/form2 and as (...)^form2 in FInv, so large values make those powers overflow or
             // flatten.
-            var formMaxCountForts2 = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.OpenMinus, new Expression(1e+2), BoundType.OpenPlus);
-            Parameters.Add(ParameterType.Form2, new RVParameter(ParameterType.Form2, formMaxCountForts2, form2, ""));
+            var form2Domain = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.OpenMinus, new Expression(1e+2), BoundType.OpenPlus);
+            Parameters.Add(ParameterType.Form2, new RVParameter(ParameterType.Form2, form2Domain, form2, ""));
 
             // The support starts at the Shift parameter's expression and is open at that end.
             // Every InDomain method divides by x - shift or takes its logarithm, so x = shift
@@ -131,22 +131,22 @@ namespace Brarevan.Core.ContinuousVariates
         protected override double ddFInDomain(double x)
         {
             var scale = Parameters[ParameterType.Scale].Value;
-            var tmp = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var form1 = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var t1 = Math.Pow(tmp / scale, form1);
+            var t1 = Math.Pow(xShift / scale, form1);
             var t2 = t1 * t1;
-            return fInDomain(x) / tmp * (form1 * ((t1 + t2) * (1 - Math.Pow(1 + t1, 1 / form2)) + form2 + t1 * form2) / (form2 * (1 + 2 * t1 + t2)) - 1);
+            return fInDomain(x) / xShift * (form1 * ((t1 + t2) * (1 - Math.Pow(1 + t1, 1 / form2)) + form2 + t1 * form2) / (form2 * (1 + 2 * t1 + t2)) - 1);
         }
 
         protected override double ddFInDomain(ParameterType pt1, ParameterType pt2, double x)
         {
             var scale = Parameters[ParameterType.Scale].Value;
-            var tmp = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var form1 = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var t1 = Math.Pow(tmp / scale, form1);
-            var lnK = Math.Log(tmp / scale);
+            var t1 = Math.Pow(xShift / scale, form1);
+            var lnK = Math.Log(xShift / scale);
 
             if (pt1 == ParameterType.Shift && pt2 == ParameterType.Shift)
             {
@@ -168,29 +168,29 @@ namespace Brarevan.Core.ContinuousVariates
             }
             if (pt1 == ParameterType.Scale && pt2 == ParameterType.Scale)
             {
-                return fInDomain(x) * tmp * (1 + form1 + form1 * t1 * (1 / form2 - 1 - Math.Pow(1 + t1, 1 / form2) / form2) / (1 + t1)) / (scale * scale);
+                return fInDomain(x) * xShift * (1 + form1 + form1 * t1 * (1 / form2 - 1 - Math.Pow(1 + t1, 1 / form2) / form2) / (1 + t1)) / (scale * scale);
             }
             if (pt1 == ParameterType.Scale && pt2 == ParameterType.Form || pt1 == ParameterType.Form && pt2 == ParameterType.Scale)
             {
-                return fInDomain(x) * tmp * (-1 / form1 + lnK * (-t1 / (form2 * (1 + t1)) - 1 + t1 / (t1 + 1) + t1 * Math.Pow(1 + t1, 1 / form2) / (form2 * (1 + t1)))) / scale;
+                return fInDomain(x) * xShift * (-1 / form1 + lnK * (-t1 / (form2 * (1 + t1)) - 1 + t1 / (t1 + 1) + t1 * Math.Pow(1 + t1, 1 / form2) / (form2 * (1 + t1)))) / scale;
             }
             if (pt1 == ParameterType.Scale && pt2 == ParameterType.Form2 || pt1 == ParameterType.Form2 && pt2 == ParameterType.Scale)
             {
-                return fInDomain(x) * tmp * (1 + Math.Log(1 + t1) * (1 - Math.Pow(1 + t1, 1 / form2)) / form2) / (form2 * scale);
+                return fInDomain(x) * xShift * (1 + Math.Log(1 + t1) * (1 - Math.Pow(1 + t1, 1 / form2)) / form2) / (form2 * scale);
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form)
             {
-                var tmp2 = fInDomain(x) * tmp * Math.Log(tmp / scale) * Math.Log(tmp / scale);
+                var tmp2 = fInDomain(x) * xShift * Math.Log(xShift / scale) * Math.Log(xShift / scale);
                 return tmp2 * (1 + t1 * (1 / (form2 * (1 + t1)) - 1 / (t1 + 1) - Math.Pow(1 + t1, 1 / form2 - 1) / form2)) / form1;
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form2 || pt1 == ParameterType.Form2 && pt2 == ParameterType.Form)
             {
-                return fInDomain(x) * tmp * Math.Log(tmp / scale) * (-1 + Math.Log(1 + t1) * (-1 + Math.Pow(1 + t1, 1 / form2)) / form2) / (form1 * form2);
+                return fInDomain(x) * xShift * Math.Log(xShift / scale) * (-1 + Math.Log(1 + t1) * (-1 + Math.Pow(1 + t1, 1 / form2)) / form2) / (form1 * form2);
             }
             if (pt1 == ParameterType.Form2 && pt2 == ParameterType.Form2)
             {
                 var ln = Math.Log(1 + t1);
-                return fInDomain(x) * tmp * ln * (ln * (1 + t1) / form2 + 2 * (1 + t1) - ln * Math.Pow(1 + t1, 1 / form2) * (1 + t1) / form2) / (t1 * form1 * form2 * form2);
+                return fInDomain(x) * xShift * ln * (ln * (1 + t1) / form2 + 2 * (1 + t1) - ln * Math.Pow(1 + t1, 1 / form2) * (1 + t1) / form2) / (t1 * form1 * form2 * form2);
             }
 
             // Any pair involving a parameter type that is not one of the four returns zero.
@@ -200,22 +200,22 @@ namespace Brarevan.Core.ContinuousVariates
         protected override double hInDomain(double x)
         {
             var scale = Parameters[ParameterType.Scale].Value;
-            var tmp = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var form1 = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var t1 = Math.Pow(tmp / scale, form1);
+            var t1 = Math.Pow(xShift / scale, form1);
             // This equals fInDomain(x) / (1 - F(x)), written without the exponential so it does
             // not underflow in the far tail. With defaults and x = 1: 1 * 1 * 2^0 / (1 * 1) = 1.
-            return form1 * t1 * Math.Pow(1 + t1, 1 / form2 - 1) / (form2 * tmp);
+            return form1 * t1 * Math.Pow(1 + t1, 1 / form2 - 1) / (form2 * xShift);
         }
 
         protected override double HInDomain(double x)
         {
             var scale = Parameters[ParameterType.Scale].Value;
-            var tmp = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var form1 = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var k = Math.Pow(tmp / scale, form1);
+            var k = Math.Pow(xShift / scale, form1);
             // H(x) = (1 + k)^(1/form2) - 1 is zero at x = shift, because k is then 0. It grows
             // without bound as x increases, so F tends to 1.
             return -1 + Math.Pow(1 + k, 1 / form2);
@@ -224,10 +224,10 @@ namespace Brarevan.Core.ContinuousVariates
         protected override double dhInDomain(ParameterType pt, double x)
         {
             var scale = Parameters[ParameterType.Scale].Value;
-            var tmp = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var form1 = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var t1 = 1 + Math.Pow(tmp / scale, form1);
+            var t1 = 1 + Math.Pow(xShift / scale, form1);
             // Here t1 - 1 is the power term k, and t2 = (1/form2 - 1) * k/(1 + k) is the
             // logarithmic derivative share that comes from the (1 + k)^(1/form2 - 1) factor of the
             // hazard.
@@ -236,7 +236,7 @@ namespace Brarevan.Core.ContinuousVariates
             switch (pt)
             {
                 case ParameterType.Shift:
-                    return hInDomain(x) * (1 - form1 - form1 * t2) / tmp;
+                    return hInDomain(x) * (1 - form1 - form1 * t2) / xShift;
 
                 case ParameterType.Scale:
                     return -hInDomain(x) * form1 * (1 + t2) / scale;
@@ -256,27 +256,27 @@ namespace Brarevan.Core.ContinuousVariates
         protected override double ddhInDomain(ParameterType pt1, ParameterType pt2, double x)
         {
             var scale = Parameters[ParameterType.Scale].Value;
-            var tmp = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var form1 = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var t1 = 1 + Math.Pow(tmp / scale, form1);
+            var t1 = 1 + Math.Pow(xShift / scale, form1);
             var t2 = (1 / form2 - 1) * (t1 - 1) / t1;
 
             if (pt1 == ParameterType.Shift && pt2 == ParameterType.Shift)
             {
-                return hInDomain(x) * (form1 * form1 - 3 * form1 + t2 * (3 * form1 * form1 + form1 * form1 * t2 - 3 * form1 - form1 * form1 * (t1 - 1) / t1) + 2) / (tmp * tmp);
+                return hInDomain(x) * (form1 * form1 - 3 * form1 + t2 * (3 * form1 * form1 + form1 * form1 * t2 - 3 * form1 - form1 * form1 * (t1 - 1) / t1) + 2) / (xShift * xShift);
             }
             if (pt1 == ParameterType.Scale && pt2 == ParameterType.Shift || pt1 == ParameterType.Shift && pt2 == ParameterType.Scale)
             {
-                return  hInDomain(x) * form1 * (-1 + form1 + t2 * (3 * form1 + form1 * t2 - form1 * (t1 - 1) / t1 - 1)) / (scale * tmp);
+                return  hInDomain(x) * form1 * (-1 + form1 + t2 * (3 * form1 + form1 * t2 - form1 * (t1 - 1) / t1 - 1)) / (scale * xShift);
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Shift || pt1 == ParameterType.Shift && pt2 == ParameterType.Form)
             {
-                return hInDomain(x) * (-2 - 2 * t2 + 1 / form1 + Math.Log(t1 - 1) * (-1 - 3 * t2 - t2 * t2 + t2 * (t1 - 1) / t1) + Math.Log(tmp / scale) * (1 + t2)) / (tmp);
+                return hInDomain(x) * (-2 - 2 * t2 + 1 / form1 + Math.Log(t1 - 1) * (-1 - 3 * t2 - t2 * t2 + t2 * (t1 - 1) / t1) + Math.Log(xShift / scale) * (1 + t2)) / (xShift);
             }
             if (pt1 == ParameterType.Form2 && pt2 == ParameterType.Shift || pt1 == ParameterType.Shift && pt2 == ParameterType.Form2)
             {
-                return hInDomain(x) * (-1 + form1 + form1 * t2 + form1 * (t1 - 1) / t1 / form2 + Math.Log(t1) * (form1 + form1 * t2 - 1) / form2) / (form2 * tmp);
+                return hInDomain(x) * (-1 + form1 + form1 * t2 + form1 * (t1 - 1) / t1 / form2 + Math.Log(t1) * (form1 + form1 * t2 - 1) / form2) / (form2 * xShift);
             }
             if (pt1 == ParameterType.Scale && pt2 == ParameterType.Scale)
             {
@@ -292,12 +292,12 @@ namespace Brarevan.Core.ContinuousVariates
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form)
             {
-                var tmp2 = Math.Log(tmp / scale) * (1 + 3 * t2 + t2 * t2 - t2 * (t1 - 1) / t1) + 2 / form1 + 2 * t2 / form1;
-                return hInDomain(x) * Math.Log(tmp / scale) * tmp2;
+                var tmp2 = Math.Log(xShift / scale) * (1 + 3 * t2 + t2 * t2 - t2 * (t1 - 1) / t1) + 2 / form1 + 2 * t2 / form1;
+                return hInDomain(x) * Math.Log(xShift / scale) * tmp2;
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form2 || pt1 == ParameterType.Form2 && pt2 == ParameterType.Form)
             {
-                var ln1 = Math.Log(tmp / scale);
+                var ln1 = Math.Log(xShift / scale);
                 var ln2 = Math.Log(t1);
                 return hInDomain(x) * (-ln2 / form2 / form1 - ln1 * ln2 / form2 - t2 * ln1 * ln2 / form2 - ln1 * (t1 - 1) / t1 / form2 - 1 / form1 - ln1 - t2 * ln1) / form2;
             }
@@ -313,10 +313,10 @@ namespace Brarevan.Core.ContinuousVariates
         protected override double dHInDomain(ParameterType pt, double x)
         {
             var scale = Parameters[ParameterType.Scale].Value;
-            var tmp = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var form1 = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var k = 1 + Math.Pow(tmp / scale, form1);
+            var k = 1 + Math.Pow(xShift / scale, form1);
 
             switch (pt)
             {
@@ -325,10 +325,10 @@ namespace Brarevan.Core.ContinuousVariates
                     return -hInDomain(x);
 
                 case ParameterType.Scale:
-                    return -hInDomain(x) * tmp / scale;
+                    return -hInDomain(x) * xShift / scale;
 
                 case ParameterType.Form:
-                    return hInDomain(x) * tmp * Math.Log(k - 1) / (form1 * form1);
+                    return hInDomain(x) * xShift * Math.Log(k - 1) / (form1 * form1);
 
                 case ParameterType.Form2:
                     // This derivative is taken directly from (1 + k)^(1/form2) rather than through
@@ -343,14 +343,14 @@ namespace Brarevan.Core.ContinuousVariates
         protected override double ddHInDomain(ParameterType pt1, ParameterType pt2, double x)
         {
             var scale = Parameters[ParameterType.Scale].Value;
-            var tmp = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var form1 = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var k = 1 + Math.Pow(tmp / scale, form1);
+            var k = 1 + Math.Pow(xShift / scale, form1);
 
             if (pt1 == ParameterType.Shift && pt2 == ParameterType.Shift)
             {
-                return hInDomain(x) * (-1 + form1 + form1 * (k - 1) * (-1 + 1 / form2) / k) / tmp;
+                return hInDomain(x) * (-1 + form1 + form1 * (k - 1) * (-1 + 1 / form2) / k) / xShift;
             }
             if (pt1 == ParameterType.Scale && pt2 == ParameterType.Shift || pt1 == ParameterType.Shift && pt2 == ParameterType.Scale)
             {
@@ -358,7 +358,7 @@ namespace Brarevan.Core.ContinuousVariates
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Shift || pt1 == ParameterType.Shift && pt2 == ParameterType.Form)
             {
-                return hInDomain(x) * (-1 / form1 + Math.Log(tmp / scale) * (-1 + (k - 1) * (1 - 1 / form2) / k));
+                return hInDomain(x) * (-1 / form1 + Math.Log(xShift / scale) * (-1 + (k - 1) * (1 - 1 / form2) / k));
             }
             if (pt1 == ParameterType.Form2 && pt2 == ParameterType.Shift || pt1 == ParameterType.Shift && pt2 == ParameterType.Form2)
             {
@@ -366,30 +366,30 @@ namespace Brarevan.Core.ContinuousVariates
             }
             if (pt1 == ParameterType.Scale && pt2 == ParameterType.Scale)
             {
-                return hInDomain(x) * tmp * (1 + form1 + (k - 1) * form1 * (-1 + 1 / form2) / k) / (scale * scale);
+                return hInDomain(x) * xShift * (1 + form1 + (k - 1) * form1 * (-1 + 1 / form2) / k) / (scale * scale);
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Scale || pt1 == ParameterType.Scale && pt2 == ParameterType.Form)
             {
-                return hInDomain(x) * tmp * (-1 / form1 + Math.Log(tmp / scale) * (-1 + (k - 1) * (1 - 1 / form2) / k)) / scale;
+                return hInDomain(x) * xShift * (-1 / form1 + Math.Log(xShift / scale) * (-1 + (k - 1) * (1 - 1 / form2) / k)) / scale;
             }
             if (pt1 == ParameterType.Form2 && pt2 == ParameterType.Scale || pt1 == ParameterType.Scale && pt2 == ParameterType.Form2)
             {
-                return hInDomain(x) * tmp * (1 + Math.Log(k) / form2) / (form2 * scale);
+                return hInDomain(x) * xShift * (1 + Math.Log(k) / form2) / (form2 * scale);
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form)
             {
-                var tmp2 = Math.Log(tmp / scale) * Math.Log(tmp / scale) * tmp;
+                var tmp2 = Math.Log(xShift / scale) * Math.Log(xShift / scale) * xShift;
                 return hInDomain(x) * tmp2 * (1 + (k - 1) * (1 / form2 - 1) / k) / form1;
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form2 || pt1 == ParameterType.Form2 && pt2 == ParameterType.Form)
             {
-                return hInDomain(x) * tmp * Math.Log(tmp / scale) * (-1 - Math.Log(k) / form2) / (form2 * form1);
+                return hInDomain(x) * xShift * Math.Log(xShift / scale) * (-1 - Math.Log(k) / form2) / (form2 * form1);
             }
             if (pt1 == ParameterType.Form2 && pt2 == ParameterType.Form2)
             {
                 // This divides by k - 1, i.e. ((x - shift)/scale)^form1, which is zero only at x =
                 // shift. That point is excluded by the open domain.
-                return hInDomain(x) * tmp * k * Math.Log(k) * (2 + Math.Log(k) / form2) / (form2 * form2 * form1 * (k - 1));
+                return hInDomain(x) * xShift * k * Math.Log(k) * (2 + Math.Log(k) / form2) / (form2 * form2 * form1 * (k - 1));
             }
 
             // Pairs not listed above return zero.

@@ -84,14 +84,13 @@ namespace Brarevan.Core.ContinuousVariates
         {
             var form = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            // Here shift holds x minus the shift parameter, not the parameter itself.
-            var shift = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var scale = Parameters[ParameterType.Scale].Value;
-            var z = shift / scale;
+            var z = xShift / scale;
             var H = z + Math.Sqrt(1 + z * z);
             var u = form + form2 * Math.Log(H);
-            var Rz2 = shift * shift + scale * scale;
-            var tmpZ = 1 + z / Math.Sqrt(1 + z * z);
+            var Rz2 = xShift * xShift + scale * scale;
+            var dHdz = 1 + z / Math.Sqrt(1 + z * z);
             switch (pt)
             {
                 case (ParameterType.Shift):
@@ -99,7 +98,7 @@ namespace Brarevan.Core.ContinuousVariates
                     // the derivative by x.
                     return -ddFInDomain(x);
                 case (ParameterType.Scale):
-                    return fInDomain(x) * ((form2 * u * z * tmpZ) / (scale * H) - scale / (Rz2));
+                    return fInDomain(x) * ((form2 * u * z * dHdz) / (scale * H) - scale / (Rz2));
                 case (ParameterType.Form):
                     return -fInDomain(x) * (u);
                 case (ParameterType.Form2):
@@ -113,32 +112,32 @@ namespace Brarevan.Core.ContinuousVariates
         {
             var form = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var shift = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var scale = Parameters[ParameterType.Scale].Value;
-            var z = shift / scale;
+            var z = xShift / scale;
             var H = z + Math.Sqrt(1 + z * z);
             var u = form + form2 * Math.Log(H);
-            var Rz2 = shift * shift + scale * scale;
-            var tmpZ = 1 + z / Math.Sqrt(1 + z * z);
+            var Rz2 = xShift * xShift + scale * scale;
+            var dHdz = 1 + z / Math.Sqrt(1 + z * z);
             return fInDomain(x) *
-                   (-(form2 * form2 * tmpZ * tmpZ) / (scale * scale * H * H) -
+                   (-(form2 * form2 * dHdz * dHdz) / (scale * scale * H * H) -
                     (form2 * u * (1 - z * z / (1 + z * z))) / (H * Math.Sqrt(1 + z * z) * scale * scale) +
-                    (form2 * u * tmpZ * tmpZ * (1 + form2 * u)) / (scale * scale * H * H) +
-                    ((2 * form2 * u * tmpZ * shift) / (scale * H) + (3 * shift * shift) / Rz2 - 1) / Rz2);
+                    (form2 * u * dHdz * dHdz * (1 + form2 * u)) / (scale * scale * H * H) +
+                    ((2 * form2 * u * dHdz * xShift) / (scale * H) + (3 * xShift * xShift) / Rz2 - 1) / Rz2);
         }
         
         protected override double ddfInDomain(ParameterType pt1, ParameterType pt2, double x)
         {
             var form = Parameters[ParameterType.Form].Value;
             var form2 = Parameters[ParameterType.Form2].Value;
-            var shift = x - Parameters[ParameterType.Shift].Value;
+            var xShift = x - Parameters[ParameterType.Shift].Value;
             var scale = Parameters[ParameterType.Scale].Value;
-            var z = shift / scale;
+            var z = xShift / scale;
             var H = z + Math.Sqrt(1 + z * z);
             var u = form + form2 * Math.Log(H);
-            var Rz2 = shift * shift + scale * scale;
+            var Rz2 = xShift * xShift + scale * scale;
             var Rz2Pow1Span5 = Math.Pow(1 + z * z, 1.5);
-            var tmpZ = 1 + z / Math.Sqrt(1 + z * z);
+            var dHdz = 1 + z / Math.Sqrt(1 + z * z);
             if ((pt1 == ParameterType.Shift) && (pt2 == ParameterType.Shift))
             {
                 return ddfInDomain(x);
@@ -147,32 +146,32 @@ namespace Brarevan.Core.ContinuousVariates
                 ((pt1 == ParameterType.Shift) && (pt2 == ParameterType.Scale)))
             {
                 return fInDomain(x) *
-                       (-(z * form2 * form2*tmpZ*tmpZ)/(scale*scale*H*H) -
+                       (-(z * form2 * form2*dHdz*dHdz)/(scale*scale*H*H) -
                         (form2*u*(1 - z*z*z/Rz2Pow1Span5 + 2*z/Math.Sqrt(1 + z*z)))/
-                        (H*scale*scale) + form2*u*z*tmpZ*tmpZ/(scale*scale*H*H) +
-                        form2*form2*u*u*z*tmpZ*tmpZ/(scale*scale*H*H) +
-                        (form2*u*z*tmpZ*shift)/(scale*H*Rz2) -
-                        form2*u*tmpZ/(H*Rz2) - (3*scale*shift)/(Rz2*Rz2));
+                        (H*scale*scale) + form2*u*z*dHdz*dHdz/(scale*scale*H*H) +
+                        form2*form2*u*u*z*dHdz*dHdz/(scale*scale*H*H) +
+                        (form2*u*z*dHdz*xShift)/(scale*H*Rz2) -
+                        form2*u*dHdz/(H*Rz2) - (3*scale*xShift)/(Rz2*Rz2));
             }
             if (((pt1 == ParameterType.Shift) && (pt2 == ParameterType.Form)) ||
                 ((pt1 == ParameterType.Form) && (pt2 == ParameterType.Shift)))
             {
-                return fInDomain(x) * (form2 * tmpZ * (1 - u*u)/(H * scale) - u * shift / Rz2);
+                return fInDomain(x) * (form2 * dHdz * (1 - u*u)/(H * scale) - u * xShift / Rz2);
             }
             if (((pt1 == ParameterType.Shift) && (pt2 == ParameterType.Form2)) ||
                 ((pt1 == ParameterType.Form2) && (pt2 == ParameterType.Shift)))
             {
-                return fInDomain(x) * ((2 * u * tmpZ + form2 * tmpZ * Math.Log(H) * (1 - u * u)) / (H * scale) + shift * (1.0 / form2 - u * (Math.Log(H))) / Rz2);
+                return fInDomain(x) * ((2 * u * dHdz + form2 * dHdz * Math.Log(H) * (1 - u * u)) / (H * scale) + xShift * (1.0 / form2 - u * (Math.Log(H))) / Rz2);
             }
             //Scale-Scale
             if ((pt1 == ParameterType.Scale) && (pt2 == ParameterType.Scale))
             {
                 return fInDomain(x) *
-                    (-(form2 * form2 * z * z * tmpZ * tmpZ) / (H * H * scale * scale) +
-                    (form2 * u * z * z * tmpZ * tmpZ) / (H * H * scale * scale) +
-                    (form2 * form2 * u * u * z * z * tmpZ * tmpZ) / (H * H * scale * scale) -
+                    (-(form2 * form2 * z * z * dHdz * dHdz) / (H * H * scale * scale) +
+                    (form2 * u * z * z * dHdz * dHdz) / (H * H * scale * scale) +
+                    (form2 * form2 * u * u * z * z * dHdz * dHdz) / (H * H * scale * scale) -
                     (form2 * u * z * (2- z * z * z /Rz2Pow1Span5 + 3* z/Math.Sqrt(1 + z * z))) / (H * scale * scale) -
-                    (2 * form2 * u * z * tmpZ) / (H * Rz2) + (3 * scale * scale) / (Rz2 * Rz2) - 1 / Rz2);
+                    (2 * form2 * u * z * dHdz) / (H * Rz2) + (3 * scale * scale) / (Rz2 * Rz2) - 1 / Rz2);
             }
             //Scale - Form
             if ((
@@ -181,7 +180,7 @@ namespace Brarevan.Core.ContinuousVariates
                 ((pt1 == ParameterType.Form) && 
                 (pt2 == ParameterType.Scale)))
             {
-                return fInDomain(x) * (form2 * z * tmpZ * (1 - u * u) / (H * scale) + u * scale / Rz2);
+                return fInDomain(x) * (form2 * z * dHdz * (1 - u * u) / (H * scale) + u * scale / Rz2);
             }
             //Scale - Form2
             if ((
@@ -191,8 +190,8 @@ namespace Brarevan.Core.ContinuousVariates
                 (pt2 == ParameterType.Scale)))
             {
                 return fInDomain(x) *
-                       ((2 * u * z * tmpZ + form2 * z * tmpZ * Math.Log(H) -
-                         form2 * u * u * z * tmpZ * Math.Log(H)) / (scale * H) +
+                       ((2 * u * z * dHdz + form2 * z * dHdz * Math.Log(H) -
+                         form2 * u * u * z * dHdz * Math.Log(H)) / (scale * H) +
                         scale * (-1 / form2 + u * (Math.Log(H))) / Rz2);
             }
             if ((pt1 == ParameterType.Form) && (pt2 == ParameterType.Form))
