@@ -27,17 +27,17 @@ namespace Brarevan.Core.DiscreteVariates
         {
             // Fractional arguments are truncated to the integer below them.
             var X = (int) x;
-            var shift = Parameters[ParameterType.Shift].Value;
-            return Math.Exp(-shift)* Math.Pow(shift,X)/ MathFunctions.Factorial(X);
+            var lambda = Parameters[ParameterType.Shift].Value;
+            return Math.Exp(-lambda)* Math.Pow(lambda,X)/ MathFunctions.Factorial(X);
         }
 
         protected override double FInDomain(double x)
         {
             var X = (int)x;
-            var shift = Parameters[ParameterType.Shift].Value;
+            var lambda = Parameters[ParameterType.Shift].Value;
             // P(X ≤ k) = Γ(k+1, λ)/k! = 1 − γ(k+1, λ)/k!, IncGamma being the lower incomplete gamma in its
             // (λ, k+1) order.
-            return 1 - SpecialFunctions.IncGamma(shift,X+1) / MathFunctions.Factorial(X);
+            return 1 - SpecialFunctions.IncGamma(lambda,X+1) / MathFunctions.Factorial(X);
         }
 
         /// <summary>
@@ -45,8 +45,8 @@ namespace Brarevan.Core.DiscreteVariates
         /// </summary>
         internal override double r(int k)
         {
-            var shift = Parameters[ParameterType.Shift].Value;
-            return shift / (k + 1);
+            var lambda = Parameters[ParameterType.Shift].Value;
+            return lambda / (k + 1);
         }
     }
 }
