@@ -53,14 +53,14 @@ namespace Brarevan.Core.HomogeneityTests
             {
                throw new Exception("Неправильное количество групп!");
             }
-            int i2 = 0;
-            int i1 = 0;
+            int below = 0;
+            int above = 0;
             int m = n / k;
             double temp;
 
             double[] maximums = new double[k];
             double[] minimums = new double[k];
-            double[] array = new double[m];
+            double[] group = new double[m];
             double[][] Sample = new double[][] { new double[n], new double[n] };
             for (int i = 0; i < n; i++)
             {
@@ -88,14 +88,14 @@ namespace Brarevan.Core.HomogeneityTests
 
             // Cuts the reordered sample 2 into k consecutive groups of m values. For n = 12 and k
             // = 3, the groups are indices 0..3, 4..7 and 8..11.
-            for (int B = 0; B < k; ++B)
+            for (int g = 0; g < k; ++g)
             {
                for (int i = 0; i < m; ++i)
                {
-                  array[i] = Sample[1][B * m + i];
+                  group[i] = Sample[1][g * m + i];
                }
-               minimums[B] = array.Min();
-               maximums[B] = array.Max();
+               minimums[g] = group.Min();
+               maximums[g] = group.Max();
             }
 
             // maxmin is the largest group minimum and minmax is the smallest group maximum.
@@ -106,19 +106,19 @@ namespace Brarevan.Core.HomogeneityTests
             // add 2 to the result.
             for (int i = 0; i < n; ++i)
             {
-               temp = Sample[1][i];
-               if (temp < maxmin)
+               double value = Sample[1][i];
+               if (value < maxmin)
                {
-                  i2++;
+                  below++;
                }
-               if (temp > minmax)
+               if (value > minmax)
                {
-                  i1++;
+                  above++;
                }
 
             }
 
-            return i2 + i1;
+            return below + above;
          }
             // Reached only when the sample sizes differ.
             throw new Exception("Sample sizes are expected to be equal.");

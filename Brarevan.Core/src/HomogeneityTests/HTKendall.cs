@@ -56,15 +56,13 @@ namespace Brarevan.Core.HomogeneityTests
             }
             // несогласуемые пары наблюдений = K 
 
-            double z = Math.Abs(1 - 4 * k/((double) n*(n - 1)))/
+            return Math.Abs(1 - 4 * k/((double) n*(n - 1)))/
                        (Math.Sqrt(2*(2*n + 5)/(9*((double) n*(n - 1)))));
-            return z;
         }
 
         public override RVariateBase Distribution()
         {
-            var distr = new RVNormal(0, 1);
-            return distr;
+            return new RVNormal(0, 1);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace Brarevan.Core.HomogeneityTests
             for(int i=0;i<n;i++)
                 y[samples[i][0]] = i+1;
 
-            int num, shift=0;
+            int j, shift=0;
 
             // Ties get the average of their ranks, e.g. a tie at sorted positions 3 and 4 gets 3.5
             // each.
@@ -59,28 +59,28 @@ namespace Brarevan.Core.HomogeneityTests
                 if (shift > 1)
                 {
                     int s = 0;
-                    for (num = 0; num < shift; num++)
-                        s += i + num + 1;
+                    for (j = 0; j < shift; j++)
+                        s += i + j + 1;
                     double mean = (double)s / shift;
-                    for (num = i; num < i + shift; num++)
-                        y[samples[num][0]] = mean;
+                    for (j = i; j < i + shift; j++)
+                        y[samples[j][0]] = mean;
                 }
             }
             double res1 = 0, res2 = 0;
-            int num1 = 0, num2 = 0;
+            int rank1 = 0, rank2 = 0;
             // Runs over sorted positions, counting how many elements of each sample have been seen
             // so far, which is the rank within that sample; y holds the pooled ranks by original index.
             for (int i = 0; i < n; i++)
             {
                 if (samples[i][1] == 0)
                 {
-                    num1++;
-                    res1 += Math.Pow(y[samples[i][0]] - num1, 2);
+                    rank1++;
+                    res1 += Math.Pow(y[samples[i][0]] - rank1, 2);
                 }
                 else
                 {
-                    num2++;
-                    res2 += Math.Pow(y[samples[i][0]] - num2, 2);
+                    rank2++;
+                    res2 += Math.Pow(y[samples[i][0]] - rank2, 2);
                 }
             }
 
@@ -93,8 +93,7 @@ namespace Brarevan.Core.HomogeneityTests
         public override RVariateBase Distribution()
         {
             // The limiting distribution of the statistic under homogeneity is the one used here.
-            RVariateBase rv = new RVa1();
-            return rv;
+            return new RVa1();
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Brarevan.Core.HomogeneityTests
         /// </summary>
         public override double Statistic()
         {
-            double n1n2mn = 0;
+            double observedMinusExpected = 0;
             double v = 0;
 
             // Each complete observation adds one risk-set term, with n1 and n2 counting
@@ -43,7 +43,7 @@ namespace Brarevan.Core.HomogeneityTests
                     // d1 - n1*d/n is the observed minus the expected events of sample 1 at this
                     // time; each of the d tied complete observations adds 1/d of it, so the time
                     // counts once.
-                    n1n2mn = n1n2mn + (d1 - (double)n1 * (double)d / (double)n) / d
+                    observedMinusExpected = observedMinusExpected + (d1 - (double)n1 * d / n) / d
                             ;
                     // The hypergeometric variance term n1*n2*d*(n-d)/(n^2*(n-1)), 0 when n = 1.
                     v = v + ((double)n1 * n2 * d * (n - d)) / ((double)n * n * Math.Max(n - 1, 1)) / d;
@@ -58,19 +58,18 @@ namespace Brarevan.Core.HomogeneityTests
                     int n = n1 + n2;
                     int d1 = Sample1.Count(obs => obs.Value == o2.Value && obs.Type == ObservationType.Complete);
                     int d = d1 + Sample2.Count(obs => obs.Value == o2.Value && obs.Type == ObservationType.Complete);
-                    n1n2mn = n1n2mn + (d1 - (double)n1 * (double)d / (double)n) / d;
+                    observedMinusExpected = observedMinusExpected + (d1 - (double)n1 * d / n) / d;
                     v = v + ((double)n1 * n2 * d * (n - d)) / ((double)n * n * Math.Max(n - 1, 1)) / d;
                 }
             // The standardised difference is standard normal; its absolute value makes the test
             // two-sided. v is 0 when there are no complete observations or when every risk set is
             // a single time with d = n, and then the ratio is not a finite number.
-            return Math.Abs(n1n2mn / Math.Sqrt(v));
+            return Math.Abs(observedMinusExpected / Math.Sqrt(v));
         }
 
         public override RVariateBase Distribution()
         {
-            var law = new RVSemiNormal(0, 1);
-            return law;
+            return new RVSemiNormal(0, 1);
         }
     }
 }

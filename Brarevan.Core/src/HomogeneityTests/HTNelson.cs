@@ -29,8 +29,8 @@ namespace Brarevan.Core.HomogeneityTests
             if (Sample1.Size == Sample2.Size)
             {
                 int n = Sample2.Size;
-                int nr = 0;
-                int ns = 0;
+                int concordant = 0;
+                int discordant = 0;
                 double z1;
                 double z2;
                 // Reading element 0 throws on an empty sample, so at least one observation is
@@ -47,14 +47,14 @@ namespace Brarevan.Core.HomogeneityTests
                     // from the previous index; a step where either value is unchanged goes into
                     // neither count.
                     if(((z1 > z10)&&(z2 > z20)) || ((z1 < z10)&&(z2 < z20)))
-                        nr++;
+                        concordant++;
                     if(((z1 >  z10)&&(z2 < z20)) || ((z1 < z10)&&(z2 > z20)))
-                        ns++;
+                        discordant++;
                     z10 = z1;
                     z20 = z2;
                     }
                 // The larger of the concordant and discordant step counts is returned.
-                return  Math.Max(ns, nr);
+                return  Math.Max(discordant, concordant);
             }
             else
             {
@@ -71,9 +71,9 @@ namespace Brarevan.Core.HomogeneityTests
             if (Sample1.Size == Sample2.Size)
             {
                 int n = Sample2.Size;
-                int nr = 0;
-                int ns = 0;
-                int nsR = 0;
+                int moved = 0;
+                int concordant = 0;
+                int discordant = 0;
                 double z1;
                 double z2;
                 double z10 = Sample1[0].Value;
@@ -86,22 +86,21 @@ namespace Brarevan.Core.HomogeneityTests
 
                     if (((z1 > z10) && (z2 > z20)) || ((z1 < z10) && (z2 < z20)))
                     {
-                        // Here nr counts every step that moved both samples, concordant or not,
-                        // and is passed to Critical as the number of informative steps; ns holds
-                        // the concordant count and nsR the discordant one.
-                        nr++;
-                        ns++;
+                        // Every step that moves both samples, concordant or not, counts in moved,
+                        // which Critical takes as the number of informative steps.
+                        moved++;
+                        concordant++;
                     }
                     if (((z1 > z10) && (z2 < z20)) || ((z1 < z10) && (z2 > z20)))
                     {
-                        nr++;
-                        nsR++;
+                        moved++;
+                        discordant++;
                     }
                     z10 = z1;
                     z20 = z2;
                 }
                 // Rejects (returns 0) only when the larger count exceeds the threshold strictly.
-                if (Math.Max(nsR, ns) > Critical(alf, nr))
+                if (Math.Max(discordant, concordant) > Critical(alf, moved))
                     return 0;
 
                 return 1;

@@ -28,7 +28,7 @@ namespace Brarevan.Core.HomogeneityTests
                 int n = Sample2.Size;
                 
                 int r = 1;
-                double Med;
+                double swap;
 
                 double[][] data = new double[2][] { new double[n], new double[n] };
 
@@ -61,15 +61,15 @@ namespace Brarevan.Core.HomogeneityTests
                     {
                         if (data[0][i2] > data[0][i2 + 1])
                         {                            
-                            Med = data[0][i2];
+                            swap = data[0][i2];
                             data[0][i2] = data[0][i2 + 1];
-                            data[0][i2 + 1] = Med;
+                            data[0][i2 + 1] = swap;
 
                             // Sample 2 values are swapped together with sample 1, so the sequence
                             // ends up ordered by sample 1 while pairs stay intact.
-                            Med = data[1][i2];
+                            swap = data[1][i2];
                             data[1][i2] = data[1][i2 + 1];
-                            data[1][i2 + 1] = Med;
+                            data[1][i2 + 1] = swap;
                         }
                     }
                 }
@@ -79,19 +79,19 @@ namespace Brarevan.Core.HomogeneityTests
                     sample.AddObservation(new Observation(data[1][j]));
                 }
                 // The median is taken over only the first n (now even) sample 2 values.
-                Med = sample.Median;
+                double median = sample.Median;
                 /// вычислим условие по таблице условий
-                int is2_1 = (data[1][0] < Med) ? 0 : 1;
-                int is2_2;
+                int previousAbove = (data[1][0] < median) ? 0 : 1;
+                int above;
                 // Only the first n values take part; the stale last element of the odd-n shift
                 // is left out.
                 for (int j = 0; j < n; j++)
                 {
-                    is2_2 = (data[1][j] < Med) ? 0 : 1;
-                    if (is2_1 != is2_2)
+                    above = (data[1][j] < median) ? 0 : 1;
+                    if (previousAbove != above)
                     {
                         r++;
-                        is2_1 = is2_2;
+                        previousAbove = above;
                     }
                 }
                 // r starts at 1 and grows with each switch across the median, so it is the number
@@ -140,8 +140,7 @@ namespace Brarevan.Core.HomogeneityTests
                 r = (n + 1) / 2d - 0.82 * Math.Sqrt(n - 1);
             }
 
-            int r1 = (int)r;
-            return r1;
+            return (int)r;
         }
 
         /// <summary>
