@@ -22,24 +22,24 @@ namespace Brarevan.Core.Models
 
             public override double Function(Vector beta)
             {
-                double result = 0, sum1, culc;
+                double result = 0, riskSum, covariate;
                 foreach (ObservationWithCovariate obs in Model.Sample)
                 {
                     if (obs.Type == ObservationType.Complete)
                     {
-                        sum1 = 0;
+                        riskSum = 0;
                         foreach (ObservationWithCovariate obs2 in Model.Sample)
                         {
                             // Risk set uses >=, so tied times all count as at risk together
                             // (Breslow handling of ties).
                             if (obs2.Value >= obs.Value)
-                                sum1 += Model.CovariateFunction.F(obs2.Stresses[0].X, beta);
+                                riskSum += Model.CovariateFunction.F(obs2.Stresses[0].X, beta);
                         }
-                        culc = Model.CovariateFunction.F(obs.Stresses[0].X, beta);
+                        covariate = Model.CovariateFunction.F(obs.Stresses[0].X, beta);
                         // Non-positive F or risk sum makes the log undefined; a large penalty
                         // steers the optimiser away instead of returning NaN.
-                        if (culc > 0 && sum1 > 0)
-                            result += System.Math.Log(culc / sum1);
+                        if (covariate > 0 && riskSum > 0)
+                            result += System.Math.Log(covariate / riskSum);
                         else
                             result -= Constants.BigValue;
                     }
@@ -52,28 +52,28 @@ namespace Brarevan.Core.Models
             public override double dFunction(Vector beta, int number)
             {
                 double result = 0;
-                double sum1_der,  sum2, culc_der, culc;
+                double dRiskSum,  riskSum, dCovariate, covariate;
 
                 foreach (ObservationWithCovariate obs1 in Model.Sample)
                 {
-                        sum1_der = 0;
-                        sum2 = 0;
+                        dRiskSum = 0;
+                        riskSum = 0;
                         foreach (ObservationWithCovariate obs2 in Model.Sample)
                         {
                             if (obs2.Value >= obs1.Value)
                             {
-                                sum1_der += Model.CovariateFunction.dF(number, obs2.Stresses[0].X, beta);
-                                sum2 += Model.CovariateFunction.F(obs2.Stresses[0].X, beta);
+                                dRiskSum += Model.CovariateFunction.dF(number, obs2.Stresses[0].X, beta);
+                                riskSum += Model.CovariateFunction.F(obs2.Stresses[0].X, beta);
                             }
                         }
-                        culc_der = Model.CovariateFunction.dF(number, obs1.Stresses[0].X, beta);
-                        culc = Model.CovariateFunction.F(obs1.Stresses[0].X, beta);
+                        dCovariate = Model.CovariateFunction.dF(number, obs1.Stresses[0].X, beta);
+                        covariate = Model.CovariateFunction.F(obs1.Stresses[0].X, beta);
                         // Only complete observations contribute; the sums above are computed for
                         // censored ones too but then unused. The penalty mirrors Function so both
                         // agree on invalid regions.
                         if (obs1.Type == ObservationType.Complete)
-                            if (culc > 0 && sum2 > 0)
-                                result += culc_der / culc - sum1_der / sum2;
+                            if (covariate > 0 && riskSum > 0)
+                                result += dCovariate / covariate - dRiskSum / riskSum;
                             else
                                 result -= Constants.BigValue;
                 }

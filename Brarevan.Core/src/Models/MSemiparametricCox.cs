@@ -32,26 +32,26 @@ namespace Brarevan.Core.Models
 			Vector parameters = ParametersToVector();
             Sample<Observation> result = new Sample<Observation>();
 
-            double oneObs, sum0;
+            double hazard, riskSum;
             foreach(ObservationWithCovariate obs in Sample)
             {
-                oneObs = 0;
+                hazard = 0;
                 foreach(ObservationWithCovariate obs2 in Sample)
                 {
-                    sum0 = 0;
+                    riskSum = 0;
                     if(obs2.Value <= obs.Value && (obs2.Type == ObservationType.Complete))
                     {
                         foreach (ObservationWithCovariate obs1 in Sample)
                         {
                             if (obs1.Value >= obs2.Value)
-                                sum0 += this.CovariateFunction.F(obs1.Stresses[0].X, parameters);
+                                riskSum += this.CovariateFunction.F(obs1.Stresses[0].X, parameters);
                         }
-                        // The risk set always contains obs2 itself, so sum0 > 0 whenever F is
+                        // The risk set always contains obs2 itself, so riskSum > 0 whenever F is
                         // positive.
-                        oneObs += 1 / sum0;
+                        hazard += 1 / riskSum;
                     }
                 }
-                result.AddObservation(new Observation(oneObs, obs.Type));
+                result.AddObservation(new Observation(hazard, obs.Type));
             }
             return result;
         }

@@ -184,16 +184,14 @@ namespace Brarevan.Core.Models
         {
             double expOfXBeta = Math.Exp(beta * x);
             double A = RiskEstimateAtMometmT(beta, covFunc.Gamma, t);
-            double result = x[number] * (1.0 + expOfXBeta * A) / (1.0 - covFunc.Gamma * x * expOfXBeta * A);
-            return result;
+            return x[number] * (1.0 + expOfXBeta * A) / (1.0 - covFunc.Gamma * x * expOfXBeta * A);
         }
         public double OmegaGamma(Vector beta, int number, Vector x, double t)
         {
             double expOfXBeta = Math.Exp(beta * x);
             double A = RiskEstimateAtMometmT(beta, covFunc.Gamma, t);
             double gammaX = covFunc.Gamma * x;
-            double result = x[number] * Math.Log(1.0 - gammaX * expOfXBeta * A) / (gammaX * gammaX) + (1.0 + 1.0 / gammaX) * (x[number] * expOfXBeta * A) / (1.0 - expOfXBeta * A * gammaX);
-            return result;
+            return x[number] * Math.Log(1.0 - gammaX * expOfXBeta * A) / (gammaX * gammaX) + (1.0 + 1.0 / gammaX) * (x[number] * expOfXBeta * A) / (1.0 - expOfXBeta * A * gammaX);
         }
 
         /// <summary>
@@ -238,12 +236,10 @@ namespace Brarevan.Core.Models
                 // Each increment uses the running estimate as A, so the terms must be built in
                 // time order.
                 cff.A = result;
-                double tmpF;
                 foreach (ObservationWithCovariate obs in Sample)
                 {
                     if (obs.Value >= Sample[i].Value)
                     {
-                        tmpF = cff.F(obs.Stresses[0].X, beta);
                         sum += cff.F(obs.Stresses[0].X, beta);
                     }
                 }
