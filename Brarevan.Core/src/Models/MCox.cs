@@ -57,16 +57,16 @@ namespace Brarevan.Core.Models
             var x = RegressParametersToVector();
 
             var retSample = new Sample<ObservationWithCovariate>();
-            foreach (var tmp in Sample)
+            foreach (var obs in Sample)
             {
                 double value = CalculateObservationValue(() =>
                                                              {
                                                                  double alpha = Math.Pow(Generator.Rnd(),
                                                                                          1 /
-                                                                                         CovariateFunction.F(tmp.Stresses[0].X, x));
+                                                                                         CovariateFunction.F(obs.Stresses[0].X, x));
                                                                  return Rvariate.SInv(alpha);
                                                              });
-                retSample.AddObservation(new ObservationWithCovariate(value, Plan, tmp.GroupNumber));
+                retSample.AddObservation(new ObservationWithCovariate(value, Plan, obs.GroupNumber));
             }
 
             return retSample;
@@ -129,24 +129,24 @@ namespace Brarevan.Core.Models
             var x = RegressParametersToVector();
 
             var retSample = new Sample<ObservationWithCovariate>();
-            foreach (var tmp in Sample)
+            foreach (var obs in Sample)
             {
-                double value = tmp.Value;
-                if (tmp.Type == ObservationType.RightCensored)
+                double value = obs.Value;
+                if (obs.Type == ObservationType.RightCensored)
                 {
                     value = CalculateObservationValue(() =>
                                                           {
                                                               // S(c|x)·U is uniform on (0, S(c|x)), so the solved
                                                               // time is at least the censoring time c. Example:
                                                               // S(c|x) = 0.6 and U = 0.5 target a survival of 0.3.
-                                                              double temp = S(tmp) * Generator.Rnd();
-                                                              double alpha = Math.Pow(temp,
+                                                              double target = S(obs) * Generator.Rnd();
+                                                              double alpha = Math.Pow(target,
                                                                                       1 /
-                                                                                      CovariateFunction.F(tmp.Stresses[0].X, x));
+                                                                                      CovariateFunction.F(obs.Stresses[0].X, x));
                                                               return Rvariate.SInv(alpha);
                                                           });
                 }
-                retSample.AddObservation(new ObservationWithCovariate(value, Plan, tmp.GroupNumber));
+                retSample.AddObservation(new ObservationWithCovariate(value, Plan, obs.GroupNumber));
             }
 
             return retSample;
@@ -154,9 +154,8 @@ namespace Brarevan.Core.Models
 
         public override SemiparametricModel ParametricToSemiparametric(Sample<ObservationWithCovariate> sample)
         {
-            SemiparametricModel semiparametric = new MSemiparametricCox(sample, CovariateFunction,
+            return new MSemiparametricCox(sample, CovariateFunction,
                                                                         RegressParametersToVector().Size);
-            return semiparametric;
         }
 
         // Observed information, the negative Hessian of the log-likelihood in
@@ -319,16 +318,14 @@ namespace Brarevan.Core.Models
         public override double SInv(double alpha, Covariate covariate)
         {
             var beta = RegressParametersToVector();
-            double value = CalculateObservationValue(() =>
+            return CalculateObservationValue(() =>
                                                          {
-                                                             double temp = Math.Pow(alpha,
+                                                             double baselineSurvival = Math.Pow(alpha,
                                                                                     1 /
                                                                                     CovariateFunction.F(
                                                                                         covariate.X, beta));
-                                                             return Rvariate.SInv(temp);
+                                                             return Rvariate.SInv(baselineSurvival);
                                                          });
-
-            return value;
         }
 
         // Calls the function again while it yields NaN or infinity, at most 100 times. Retrying
@@ -400,13 +397,13 @@ namespace Brarevan.Core.Models
                 var x = Model.RegressParametersToVector();
 
                 double f = 0;
-                foreach (var tmp in Model.Sample)
+                foreach (var obs in Model.Sample)
                 {
-                    double index = Model.CovariateFunction.F(tmp.Stresses[0].X, x);
+                    double index = Model.CovariateFunction.F(obs.Stresses[0].X, x);
 
-                    if (tmp.Type == ObservationType.Complete)
+                    if (obs.Type == ObservationType.Complete)
                     {
-                        double h = Model.Rvariate.h(tmp.Value);
+                        double h = Model.Rvariate.h(obs.Value);
 
                         // A non-positive F or h0 subtracts 1e10 instead of taking the log of a
                         // non-positive number.
@@ -415,7 +412,7 @@ namespace Brarevan.Core.Models
                         else
                             f -= Constants.BigValue;
                     }
-                    double Hf = Model.Rvariate.H(tmp.Value);
+                    double Hf = Model.Rvariate.H(obs.Value);
                     f -= index * Hf;
                 }
                 return f;
@@ -434,35 +431,34 @@ namespace Brarevan.Core.Models
                 if (number < Model.Rvariate.Dimension)
                 {
                     var par = (ParameterType)number;
-                    foreach (var tmp in Model.Sample)
+                    foreach (var obs in Model.Sample)
                     {
-                        if (tmp.Type == ObservationType.Complete)
+                        if (obs.Type == ObservationType.Complete)
                         {
-                            double h = Model.Rvariate.h(tmp.Value);
+                            double h = Model.Rvariate.h(obs.Value);
                             if (h > 0)
-                                f += Model.Rvariate.dh(par, tmp.Value) / h;
+                                f += Model.Rvariate.dh(par, obs.Value) / h;
                             else
                                 f += -Constants.BigValue;
                         }
-                        f += -Model.CovariateFunction.F(tmp.Stresses[0].X, x) * Model.Rvariate.dH(par, tmp.Value);
+                        f += -Model.CovariateFunction.F(obs.Stresses[0].X, x) * Model.Rvariate.dH(par, obs.Value);
                     }
                 }
                 else
                 {
-                    foreach (var tmp in Model.Sample)
+                    foreach (var obs in Model.Sample)
                     {
-                        // In this branch index holds dF for the coefficient and h holds F itself,
-                        // so the complete-observation term is (log F)'.
-                        double index = Model.CovariateFunction.dF(number - Model.Rvariate.Dimension, tmp.Stresses[0].X, x);
-                        if (tmp.Type == ObservationType.Complete)
+                        // The complete-observation term is (log F)' = dF/F for the coefficient.
+                        double dCovariate = Model.CovariateFunction.dF(number - Model.Rvariate.Dimension, obs.Stresses[0].X, x);
+                        if (obs.Type == ObservationType.Complete)
                         {
-                            double h = Model.CovariateFunction.F(tmp.Stresses[0].X, x);
-                            if (h > 0)
-                                f += index / h;
+                            double covariate = Model.CovariateFunction.F(obs.Stresses[0].X, x);
+                            if (covariate > 0)
+                                f += dCovariate / covariate;
                             else
                                 f += -Constants.BigValue;
                         }
-                        f += -index * Model.Rvariate.H(tmp.Value);
+                        f += -dCovariate * Model.Rvariate.H(obs.Value);
                     }
                 }
                 return f;
