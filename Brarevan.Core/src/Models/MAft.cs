@@ -131,11 +131,11 @@ namespace Brarevan.Core.Models
                 for (j = 1; j < cumTimes.Length - 1; j++)
                 {
                     double sum = 0;
-                    double temp;
+                    double length;
                     for (int l = 0; l < j; l++)
                     {
-                        temp = Plan.Groups[i].Stresses[l + 1].Value - Plan.Groups[i].Stresses[l].Value;
-                        sum += ((temp) / (CovariateFunction.F(Plan.Groups[i].Stresses[l].X, beta)));
+                        length = Plan.Groups[i].Stresses[l + 1].Value - Plan.Groups[i].Stresses[l].Value;
+                        sum += ((length) / (CovariateFunction.F(Plan.Groups[i].Stresses[l].X, beta)));
                     }
                     cumTimes[j] = Rvariate.F(sum);
                 }
@@ -152,18 +152,18 @@ namespace Brarevan.Core.Models
                     // the step whose starting probability is below u.
                     baseInt--;
                     //Вычисление случайного числа
-                    double temp = 0;
+                    double time = 0;
                     for (int l = 0; l < baseInt; l++)
-                        temp += ((Plan.Groups[i].Stresses[l + 1].Value - Plan.Groups[i].Stresses[l].Value) /
+                        time += ((Plan.Groups[i].Stresses[l + 1].Value - Plan.Groups[i].Stresses[l].Value) /
                                  (CovariateFunction.F(Plan.Groups[i].Stresses[l].X, beta)));
                     // Inverts S inside that step: time = step start + F(X_step)·(F0^{-1}(u) -
                     // resource before the step). With the numbers used in S (resource 5 before the
                     // step, F0^{-1}(u) = 7, F = 5, start 10) this gives 10 + 5·2 = 20.
-                    temp = Rvariate.FInv(u) - temp;
-                    temp *= CovariateFunction.F(Plan.Groups[i].Stresses[baseInt].X, beta);
-                    temp += Plan.Groups[i].Stresses[baseInt].Value;
+                    time = Rvariate.FInv(u) - time;
+                    time *= CovariateFunction.F(Plan.Groups[i].Stresses[baseInt].X, beta);
+                    time += Plan.Groups[i].Stresses[baseInt].Value;
                     completeSample.AddObservation(
-                        new ObservationWithCovariate(temp, Plan, i)
+                        new ObservationWithCovariate(time, Plan, i)
                         );
                 }
                 k += groupCounts[i];
@@ -208,11 +208,11 @@ namespace Brarevan.Core.Models
                 for (j = 1; j < cumTimes.Length - 1; j++)
                 {
                     double sum = 0;
-                    double temp;
+                    double length;
                     for (int l = 0; l < j; l++)
                     {
-                        temp = Plan.Groups[i].Stresses[l + 1].Value - Plan.Groups[i].Stresses[l].Value;
-                        sum += ((temp) / (CovariateFunction.F(Plan.Groups[i].Stresses[l].X, beta)));
+                        length = Plan.Groups[i].Stresses[l + 1].Value - Plan.Groups[i].Stresses[l].Value;
+                        sum += ((length) / (CovariateFunction.F(Plan.Groups[i].Stresses[l].X, beta)));
                     }
                     cumTimes[j] = Rvariate.F(sum);
                 }
@@ -226,14 +226,14 @@ namespace Brarevan.Core.Models
                     while (baseInt < cumTimes.Length && (u > cumTimes[baseInt])) baseInt++;
                     baseInt--;
                     //Вычисление случайного числа
-                    double temp = 0;
+                    double time = 0;
                     for (int l = 0; l < baseInt; l++)
-                        temp += ((Plan.Groups[i].Stresses[l + 1].Value - Plan.Groups[i].Stresses[l].Value) /
+                        time += ((Plan.Groups[i].Stresses[l + 1].Value - Plan.Groups[i].Stresses[l].Value) /
                                  (CovariateFunction.F(Plan.Groups[i].Stresses[l].X, beta)));
-                    temp = Rvariate.FInv(u) - temp;
-                    temp *= CovariateFunction.F(Plan.Groups[i].Stresses[baseInt].X, beta);
-                    temp += Plan.Groups[i].Stresses[baseInt].Value;
-                    completeSample.AddObservation(new ObservationWithCovariate(temp, Plan, i));
+                    time = Rvariate.FInv(u) - time;
+                    time *= CovariateFunction.F(Plan.Groups[i].Stresses[baseInt].X, beta);
+                    time += Plan.Groups[i].Stresses[baseInt].Value;
+                    completeSample.AddObservation(new ObservationWithCovariate(time, Plan, i));
                 }
                 k += countObs[i];
             }
@@ -255,11 +255,11 @@ namespace Brarevan.Core.Models
             foreach (ObservationWithCovariate obs in Sample)
             {
                 sum = 0;
-                double temp;
+                double length;
                 for (int i = 0; i < obs.StressNumber; ++i)
                 {
-                    temp = obs.Stresses[i + 1].Value - obs.Stresses[i].Value;
-                    sum += (temp) / (CovariateFunction.F(obs.Stresses[i].X, beta));
+                    length = obs.Stresses[i + 1].Value - obs.Stresses[i].Value;
+                    sum += (length) / (CovariateFunction.F(obs.Stresses[i].X, beta));
                 }
                 sum += ((obs.Value - obs.Stress.Value) / (CovariateFunction.F(obs.Stress.X, beta)));
                 residualSample.AddObservation(new Observation(sum, obs.Type));
@@ -275,7 +275,7 @@ namespace Brarevan.Core.Models
             // Right-censored observations are replaced by draws; the others are copied unchanged.
             Sample<ObservationWithCovariate> completeSample = new Sample<ObservationWithCovariate>();
             Vector beta = RegressParametersToVector();
-            double u, temp;
+            double u, time;
             int k;
             foreach (ObservationWithCovariate obs in Sample)
             {
@@ -284,7 +284,7 @@ namespace Brarevan.Core.Models
                     // Scaling by S(obs) keeps u in [0, S(obs)), so the time where the survival
                     // falls to u lies past the censoring time.
                     u = Generator.Rnd() * S(obs);
-                    temp = 0;
+                    time = 0;
                     double resource = Rvariate.SInv(u);
                     // The steps before the censoring one are passed, and so is each later step
                     // that ends before the drawn resource is reached.
@@ -292,18 +292,18 @@ namespace Brarevan.Core.Models
                     {
                         double step = (Plan.Groups[obs.GroupNumber].Stresses[k + 1].Value - Plan.Groups[obs.GroupNumber].Stresses[k].Value) /
                                       CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta);
-                        if (k >= obs.StressNumber && temp + step >= resource)
+                        if (k >= obs.StressNumber && time + step >= resource)
                             break;
-                        temp += step;
+                        time += step;
                     }
                     //Учтем диапазон испытаний < t
-                    temp = resource - temp;
+                    time = resource - time;
                     // Step boundaries and covariates come from the plan group of the observation,
                     // not from the observation itself.
-                    temp *= CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta);
+                    time *= CovariateFunction.F(Plan.Groups[obs.GroupNumber].Stresses[k].X, beta);
                     //Прибавим ошибку испытаний
-                    temp += Plan.Groups[obs.GroupNumber].Stresses[k].Value;
-                    completeSample.AddObservation(new ObservationWithCovariate(temp, Plan, obs.GroupNumber));
+                    time += Plan.Groups[obs.GroupNumber].Stresses[k].Value;
+                    completeSample.AddObservation(new ObservationWithCovariate(time, Plan, obs.GroupNumber));
                 }
                 else
                     completeSample.AddObservation(new ObservationWithCovariate(obs.Value, Plan, obs.GroupNumber));
@@ -314,8 +314,7 @@ namespace Brarevan.Core.Models
         public override SemiparametricModel ParametricToSemiparametric(Sample<ObservationWithCovariate> sample)
         {
             // The semiparametric model receives only the number of regression coefficients.
-            SemiparametricModel sM = new MSemiparametricAft(sample, CovariateFunction, RegressParametersToVector().Size);
-            return sM;
+            return new MSemiparametricAft(sample, CovariateFunction, RegressParametersToVector().Size);
         }
 
         public override Matrix FisherMatrix()
@@ -579,7 +578,7 @@ namespace Brarevan.Core.Models
             // Boundaries split the total cumulative hazard into k equal shares: with Hr = 12 and k
             // = 4 the targets are 3, 6, 9 and 12.
             for (int i = 0; i < k; i++)
-                risk[i] = ((double)(i + 1)) * Hr / k;
+                risk[i] = (i + 1) * Hr / k;
 
             double[] trisk = new double[n];
             for (int i = 0; i < n; ++i)
@@ -646,42 +645,42 @@ namespace Brarevan.Core.Models
             }
 
             //Вычисляем Vn
-            double[] trueRisk = new double[k];
+            double[] expected = new double[k];
             // The expected count per interval is Hr/k, while the observed counts below include
             // only complete failures.
             for (int i = 0; i < k; i++)
-                trueRisk[i] = Hr / k;
-            double[] theorRisk = new double[k];
+                expected[i] = Hr / k;
+            double[] observed = new double[k];
             int counter = 0;
             for (int i = 0; i < k; ++i)
             {
-                theorRisk[i] = 0;
+                observed[i] = 0;
                 // The sample is sorted, so the counter only moves forward and each observation is
                 // counted in at most one interval.
                 while (counter < n && Sample[counter].Value > t[i] && Sample[counter].Value <= t[i + 1])
                 {
                     if (Sample[counter].Type == ObservationType.Complete)
                     {
-                        theorRisk[i] = theorRisk[i] + 1.0;
+                        observed[i] = observed[i] + 1.0;
                     }
                     counter++;
                 }
             }
             double diff = 0;
             for (int i = 0; i < k; ++i)
-                diff += ((theorRisk[i] - trueRisk[i]) * (theorRisk[i] - trueRisk[i]) / theorRisk[i]);
+                diff += ((observed[i] - expected[i]) * (observed[i] - expected[i]) / observed[i]);
 
             //Вычисляем вектор y
             Matrix Y = new Matrix(k, 1);
             // Y holds the differences scaled by 1/sqrt(n); lambda is the inverted diagonal of
             // observed counts over n.
             for (int i = 0; i < k; ++i)
-                Y[i, 0] = (theorRisk[i] - trueRisk[i]) / Math.Sqrt(n);
+                Y[i, 0] = (observed[i] - expected[i]) / Math.Sqrt(n);
 
             //Вычисляем матрицу lambda
             Matrix lambda = new Matrix(k, k);
             for (int i = 0; i < k; ++i)
-                lambda[i, i] = theorRisk[i] / n;
+                lambda[i, i] = observed[i] / n;
             lambda = lambda.Inverted();
 
             //Вычисляем матрицу A
@@ -692,7 +691,7 @@ namespace Brarevan.Core.Models
             {
                 for (int j = 0; j < k; ++j)
                 {
-                    double temp = 0;
+                    double sum = 0;
                     for (int l = 0; l < n; ++l)
                     {
                         ObservationWithCovariate var = Sample[l];
@@ -702,11 +701,11 @@ namespace Brarevan.Core.Models
                             int state = 0;
                             if (var.Type == ObservationType.Complete)
                                 state = 1;
-                            temp += ((state * dh(z + i, var.Value, covariate)) /
+                            sum += ((state * dh(z + i, var.Value, covariate)) /
                                      h(var.Value, covariate));
                         }
                     }
-                    A[i, j] = temp / n;
+                    A[i, j] = sum / n;
                 }
             }
             //Вычисляем вектор a
@@ -718,7 +717,7 @@ namespace Brarevan.Core.Models
             {
                 for (int j = 0; j < minSize; ++j)
                 {
-                    double temp = 0;
+                    double sum = 0;
                     for (int l = 0; l < n; ++l)
                     {
                         ObservationWithCovariate var = Sample[l];
@@ -726,10 +725,10 @@ namespace Brarevan.Core.Models
                         int state = 0;
                         if (var.Type == ObservationType.Complete)
                             state = 1;
-                        temp += ((state * dh(z + i, var.Value, covariate) * dh(z + j, var.Value, covariate)) /
+                        sum += ((state * dh(z + i, var.Value, covariate) * dh(z + j, var.Value, covariate)) /
                                  (h(var.Value, covariate) * h(var.Value, covariate)));
                     }
-                    C[i, j] = temp / n;
+                    C[i, j] = sum / n;
                 }
             }
 
