@@ -109,7 +109,7 @@ namespace Brarevan.Core.NonparametricMethods
                     double r = 0;
                     for (int k = 0; k < x.Size; k++)
                         r += (x[k]/(stress[k]) - obs.Plan.Groups[obs.GroupNumber].Stresses[0].X[k]/(stress[k]))*(x[k]/(stress[k]) - obs.Plan.Groups[obs.GroupNumber].Stresses[0].X[k]/(stress[k]));
-                    r = (double)System.Math.Sqrt(r);
+                    r = System.Math.Sqrt(r);
                     cj[i] = _kernel.K(r / _bn);
                     sum += cj[i];
                 }

@@ -13,7 +13,7 @@ namespace Brarevan.Core.NonparametricMethods
     /// </summary>
     public abstract class HazardEstimation : NonParametricMethod<Observation>
     {
-        private const double Cnst = 0.05; // Коэффициент надежности
+        private const double ReliabilityCoefficient = 0.05; // Коэффициент надежности
 
         protected readonly IKernelFunction Kernel;
 
@@ -319,7 +319,7 @@ namespace Brarevan.Core.NonparametricMethods
             var ch = Sample.Sum(observation => Kernel.K((t - observation.Value) / h));
             ch = ch/ (h * Sample.Size);
             // Root where the kernel density at t exceeds the standard normal density by Cnst.
-            return ch - _distribution.f(t) - Cnst;
+            return ch - _distribution.f(t) - ReliabilityCoefficient;
         }
 
         private double M2Func(double x) { return x * Kernel.K(x); }
