@@ -164,7 +164,7 @@ namespace Brarevan.Core.TestStatistics
                 {
                     if (Sample[ind].Type == ObservationType.Complete)
                     {
-                        int buf = 0;
+                        int estimated = 0;
                         for (int j = 0; j < x.Size; j++)
                         {
                             double t = Sample[ind].Value;
@@ -173,8 +173,8 @@ namespace Brarevan.Core.TestStatistics
                             {
                                 // The bracket is the score term f'/f plus F'/(1-F) for parameter
                                 // j, weighted by 1/(n - ind), the inverse of the risk set size.
-                                DG[i][buf] += (1 / rvariate.f(t) * rvariate.df((ParameterType)j, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)j, t)) * 1 / (n - ind);
-                                buf++;
+                                DG[i][estimated] += (1 / rvariate.f(t) * rvariate.df((ParameterType)j, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)j, t)) * 1 / (n - ind);
+                                estimated++;
                             }
                         }
                     }
@@ -192,7 +192,7 @@ namespace Brarevan.Core.TestStatistics
                 {
                     if (Sample[ind].Type == ObservationType.Complete)
                     {
-                        int buf1 = 0;
+                        int row = 0;
                         for (int j = 0; j < x.Size; j++)
                         {
                             if (!rvariate.Parameters[(ParameterType)j].IsEstimated)
@@ -202,17 +202,17 @@ namespace Brarevan.Core.TestStatistics
 
                             double t = Sample[ind].Value;
 
-                            double temp = (1 / rvariate.f(t) * rvariate.df((ParameterType)j, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)j, t));
-                            int buf2 = 0;
+                            double score = (1 / rvariate.f(t) * rvariate.df((ParameterType)j, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)j, t));
+                            int column = 0;
                             for (int l = 0; l < x.Size; l++)
                             {
                                 if (rvariate.Parameters[(ParameterType)l].IsEstimated)
                                 {
-                                    B[buf1, buf2] += (1 / rvariate.f(t) * rvariate.df((ParameterType)l, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)l, t)) * temp / n;
-                                    buf2++;
+                                    B[row, column] += (1 / rvariate.f(t) * rvariate.df((ParameterType)l, t) + 1 / (1 - rvariate.F(t)) * rvariate.dF((ParameterType)l, t)) * score / n;
+                                    column++;
                                 }
                             }
-                            buf1 ++;
+                            row ++;
                         }
                     }
                     ind++;
@@ -234,37 +234,36 @@ namespace Brarevan.Core.TestStatistics
             BigDW.Inverse(BigDW);
 
             double sum1 = 0;
-            Vector buf3 = new Vector(numberEstParam);
-            Vector buf4 = new Vector(numberEstParam);
+            Vector weightedGradient = new Vector(numberEstParam);
+            Vector product = new Vector(numberEstParam);
 
 
             for (int i = 0; i < K; i++)
             {
                 if (D[i] == 0) continue;
                 sum1 += (Math.Pow(Zi[i], 2) / D[i]);
-                buf3 += Zi[i] / D[i] * DG[i];
+                weightedGradient += Zi[i] / D[i] * DG[i];
             }
 
-            Matrix buf5 = new Matrix(numberEstParam, numberEstParam);
-            buf5.Initial(0);
+            Matrix rowMatrix = new Matrix(numberEstParam, numberEstParam);
+            rowMatrix.Initial(0);
 
             for (int i = 0; i < numberEstParam; i++)
             {
-                // Only row 0 of buf5 is set, so the product below yields the row vector buf3^T
-                // times the inverse.
-                buf5[0, i] = buf3[i];
+                // Only row 0 of rowMatrix is set, so the product below yields the row vector
+                // weightedGradient^T times the inverse.
+                rowMatrix[0, i] = weightedGradient[i];
             }
 
-            buf5 *= BigDW;
+            rowMatrix *= BigDW;
             
             for (int i = 0; i < numberEstParam; i++)
             {
-                buf4[i] = buf5[0, i];
+                product[i] = rowMatrix[0, i];
             }
 
-            // T is the sum of Z_i^2/D_i plus the quadratic form buf3^T W^{-1} buf3.
-            double T = sum1 + buf4 * buf3;
-            return T;
+            // T is the sum of Z_i^2/D_i plus the quadratic form g^T W^{-1} g, g = weightedGradient.
+            return sum1 + product * weightedGradient;
         }
     }
 }

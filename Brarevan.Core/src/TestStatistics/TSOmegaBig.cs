@@ -30,25 +30,25 @@ namespace Brarevan.Core.TestStatistics
             Rvariate.ApplyParameters(x);
             var kme = new KaplanMeier(Sample);
 
-            double[] kmeTime;
-            double[] x1;
+            double[] empirical;
+            double[] fitted;
             int i;
 
-            kmeTime = new double[kme.FailureTime.Length + 1];
-            x1 = new double[kme.FailureTime.Length + 2];
-            kmeTime[0] = 0;
-            // kmeTime[i] holds the Kaplan–Meier CDF just after failure time i-1, so the array runs
+            empirical = new double[kme.FailureTime.Length + 1];
+            fitted = new double[kme.FailureTime.Length + 2];
+            empirical[0] = 0;
+            // empirical[i] holds the Kaplan–Meier CDF just after failure time i-1, so the array runs
             // 0, F(t1)..F(t(n-1)), 1 with n+1 entries; the last failure time is never queried
             // because its slot is forced to 1.
             for (i = 1; i < kme.FailureTime.Length; i++)
-                kmeTime[i] = 1 - kme.NonParametricEstimation(kme.FailureTime[i - 1]);
-            kmeTime[kme.FailureTime.Length] = 1;
-            x1[0] = 0;
-            // x1 holds the fitted CDF at each failure time, padded with 0 and 1 at both ends,
+                empirical[i] = 1 - kme.NonParametricEstimation(kme.FailureTime[i - 1]);
+            empirical[kme.FailureTime.Length] = 1;
+            fitted[0] = 0;
+            // fitted holds the model CDF at each failure time, padded with 0 and 1 at both ends,
             // which gives n+2 entries; only indices 1..n are read by the sum.
             for (i = 1; i < kme.FailureTime.Length + 1; i++)
-                x1[i] = Rvariate.F(kme.FailureTime[i - 1]);
-            x1[kme.FailureTime.Length + 1] = 1;
+                fitted[i] = Rvariate.F(kme.FailureTime[i - 1]);
+            fitted[kme.FailureTime.Length + 1] = 1;
 
             double z = 0;
             for (i = 1; i < kme.FailureTime.Length + 1; i++)
@@ -56,11 +56,11 @@ namespace Brarevan.Core.TestStatistics
                 // A fitted CDF of exactly 0 or 1 would make Math.Log return negative infinity; a
                 // fixed penalty of 1E10 is applied instead, so the sum stays finite and a very
                 // poor fit still gives an extreme value.
-                if (x1[i] == 0)
+                if (fitted[i] == 0)
                 {
                     z += Constants.BigValue;
                 }
-                else if (x1[i] == 1)
+                else if (fitted[i] == 1)
                 {
                     z += Constants.BigValue;
                 }
@@ -68,9 +68,9 @@ namespace Brarevan.Core.TestStatistics
                 {
                     // Each term integrates the logs of the fitted CDF at one failure time against
                     // the change in squared Kaplan–Meier lower and upper masses, so no step uses
-                    // an endpoint of 0 or 1 from x1 and both logs stay finite here.
-                    z = z + Math.Log(x1[i])*(Math.Pow(kmeTime[i - 1], 2) - Math.Pow(kmeTime[i], 2))
-                        - Math.Log(1 - x1[i])*(Math.Pow(1 - kmeTime[i - 1], 2) - Math.Pow(1 - kmeTime[i], 2));
+                    // an endpoint of 0 or 1 from fitted and both logs stay finite here.
+                    z = z + Math.Log(fitted[i])*(Math.Pow(empirical[i - 1], 2) - Math.Pow(empirical[i], 2))
+                        - Math.Log(1 - fitted[i])*(Math.Pow(1 - empirical[i - 1], 2) - Math.Pow(1 - empirical[i], 2));
                 }
             }
 

@@ -41,11 +41,11 @@ namespace Brarevan.Core.TestStatistics
                 q = fx[i]-fnx[i-1];
                 if (q > m2) m2 = q;
             }
-            double buff = 0;
-            for (int i = 0; i < km.NumberOfFailures.Length; i++) buff += km.NumberOfFailures[i];
+            double n = 0;
+            for (int i = 0; i < km.NumberOfFailures.Length; i++) n += km.NumberOfFailures[i];
             // Returns (6nD + 1)^2 / (9n) with n the total failures; for n = 10, D = 0.2: 169/90 ≈
             // 1.878.
-            if (m1 > m2) return (6 * buff * m1 + 1) * (6 * buff * m1 + 1) / (9 * buff); else return (6 * buff * m2 + 1) * (6 * buff * m2 + 1) / (9 * buff);
+            if (m1 > m2) return (6 * n * m1 + 1) * (6 * n * m1 + 1) / (9 * n); else return (6 * n * m2 + 1) * (6 * n * m2 + 1) / (9 * n);
         }
     }
 }
