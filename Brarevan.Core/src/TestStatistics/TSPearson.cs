@@ -110,26 +110,26 @@ namespace Brarevan.Core.TestStatistics
         {
             Rvariate.ApplyParameters(x);
             double pr = 0;
-            double buff = 0;
+            double statistic = 0;
             // Needs at least two cells; a cell with zero model probability divides by zero.
             int k = _intervaled.Size;
             double pi; double nInt;
             pi = Rvariate.F(_intervals[0]);
             pr += pi;
             nInt = _intervaled[0].Value / _nObserv;
-            buff += ((pi - nInt) * (pi - nInt)) / pi;
+            statistic += ((pi - nInt) * (pi - nInt)) / pi;
             for (int i = 1; i < k - 1; i++)
             {
                 pi = Rvariate.F(_intervals[i]) - Rvariate.F(_intervals[i - 1]);
                 pr += pi;
                 nInt = _intervaled[i].Value / _nObserv;
-                buff += ((pi - nInt) * (pi - nInt)) / (pi);
+                statistic += ((pi - nInt) * (pi - nInt)) / (pi);
             }
             pi = 1 - pr;
             nInt = _intervaled[k - 1].Value / _nObserv;
-            buff += ((pi - nInt) * (pi - nInt)) / pi;
-            buff *= _nObserv;
-            return buff;
+            statistic += ((pi - nInt) * (pi - nInt)) / pi;
+            statistic *= _nObserv;
+            return statistic;
         }
 
         public override double Function(Vector x)
@@ -138,7 +138,7 @@ namespace Brarevan.Core.TestStatistics
                 return CFunction(x);
             Rvariate.ApplyParameters(x);
             double pr = 0;
-            double buffer = 0;
+            double statistic = 0;
             int k = _intervaled.Size;
             double pi; double nInt;
             // Discrete case: the first cell uses the probability mass at boundary-1, shifted by
@@ -148,20 +148,20 @@ namespace Brarevan.Core.TestStatistics
                 pi = Rvariate.f(0 + _intervals[0] - 1);
                 pr += pi;
                 nInt = _intervaled[0].Value / _nObserv;
-                buffer += ((pi - nInt) * (pi - nInt)) / pi;
+                statistic += ((pi - nInt) * (pi - nInt)) / pi;
             }
             for (int i = 1; i < k - 1; i++)
             {
                 pi = Rvariate.F(_intervals[i] - 1) - Rvariate.F(_intervals[i - 1] - 1);
                 pr += pi;
                 nInt = _intervaled[i].Value / _nObserv;
-                buffer += ((pi - nInt) * (pi - nInt)) / (pi);
+                statistic += ((pi - nInt) * (pi - nInt)) / (pi);
             }
             pi = 1 - pr;
             nInt = _intervaled[k - 1].Value / _nObserv;
-            buffer += ((pi - nInt) * (pi - nInt)) / pi;
-            buffer *= _nObserv;
-            return buffer;
+            statistic += ((pi - nInt) * (pi - nInt)) / pi;
+            statistic *= _nObserv;
+            return statistic;
         }
     }
 }
