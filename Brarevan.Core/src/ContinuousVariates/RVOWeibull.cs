@@ -180,8 +180,8 @@ namespace Brarevan.Core.ContinuousVariates
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form)
             {
-                var tmp2 = fInDomain(x) * xShift * Math.Log(xShift / scale) * Math.Log(xShift / scale);
-                return tmp2 * (1 + t1 * (1 / (form2 * (1 + t1)) - 1 / (t1 + 1) - Math.Pow(1 + t1, 1 / form2 - 1) / form2)) / form1;
+                var factor = fInDomain(x) * xShift * Math.Log(xShift / scale) * Math.Log(xShift / scale);
+                return factor * (1 + t1 * (1 / (form2 * (1 + t1)) - 1 / (t1 + 1) - Math.Pow(1 + t1, 1 / form2 - 1) / form2)) / form1;
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form2 || pt1 == ParameterType.Form2 && pt2 == ParameterType.Form)
             {
@@ -292,8 +292,8 @@ namespace Brarevan.Core.ContinuousVariates
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form)
             {
-                var tmp2 = Math.Log(xShift / scale) * (1 + 3 * t2 + t2 * t2 - t2 * (t1 - 1) / t1) + 2 / form1 + 2 * t2 / form1;
-                return hInDomain(x) * Math.Log(xShift / scale) * tmp2;
+                var factor = Math.Log(xShift / scale) * (1 + 3 * t2 + t2 * t2 - t2 * (t1 - 1) / t1) + 2 / form1 + 2 * t2 / form1;
+                return hInDomain(x) * Math.Log(xShift / scale) * factor;
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form2 || pt1 == ParameterType.Form2 && pt2 == ParameterType.Form)
             {
@@ -378,8 +378,8 @@ namespace Brarevan.Core.ContinuousVariates
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form)
             {
-                var tmp2 = Math.Log(xShift / scale) * Math.Log(xShift / scale) * xShift;
-                return hInDomain(x) * tmp2 * (1 + (k - 1) * (1 / form2 - 1) / k) / form1;
+                var factor = Math.Log(xShift / scale) * Math.Log(xShift / scale) * xShift;
+                return hInDomain(x) * factor * (1 + (k - 1) * (1 / form2 - 1) / k) / form1;
             }
             if (pt1 == ParameterType.Form && pt2 == ParameterType.Form2 || pt1 == ParameterType.Form2 && pt2 == ParameterType.Form)
             {

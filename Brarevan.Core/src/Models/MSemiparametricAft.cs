@@ -156,17 +156,17 @@ namespace Brarevan.Core.Models
                     double t2 = FSmallI(tmpObs.GroupNumber,tmpObs.Value,beta);
                     if (tmpObs.Type == ObservationType.Complete && t2 <= t1)//для полной выборки
                     {
-                        double FraqThirdStatistic = 0;
+                        double atRisk = 0;
                         foreach (ObservationWithCovariate thirdStatistic in Sample)//числитель произведения - количество объектов с модифицированной наработкой начиная с tmpObs
                         {
                             double t3 = FSmallI(thirdStatistic.GroupNumber,thirdStatistic.Value , beta);
                             if (t3 >= t2)//больше или равно предыдущей рассматренной второй статистике
-                                FraqThirdStatistic++;
+                                atRisk++;
                         }
                         // The count includes tmpObs itself, so it is at least 1 and one at-risk
                         // object gives a factor of 0.
-                        if (FraqThirdStatistic != 0)
-                            S_result *= 1.0 - 1.0 / FraqThirdStatistic;
+                        if (atRisk != 0)
+                            S_result *= 1.0 - 1.0 / atRisk;
                     }
                 }
             }
@@ -178,14 +178,14 @@ namespace Brarevan.Core.Models
                     double z_m = CovariateFunction.F(tmpObs.Plan.Groups[tmpObs.GroupNumber].Stresses[0].X - obs.Plan.Groups[obs.GroupNumber].Stresses[0].X,beta);
                     if (tmpObs.Type == ObservationType.Complete && tmpObs.Value <= obs.Value*z_m)//для полной выборки
                     {
-                        double FraqThirdStatistic = 0;
+                        double atRisk = 0;
                         foreach (ObservationWithCovariate thirdStatistic in Sample)//числитель произведения - количество объектов с модифицированной наработкой начиная с tmpObs
                         {
                             if (thirdStatistic.Value >= tmpObs.Value * CovariateFunction.F(thirdStatistic.Plan.Groups[thirdStatistic.GroupNumber].Stresses[0].X - tmpObs.Plan.Groups[tmpObs.GroupNumber].Stresses[0].X,beta))//больше или равно предыдущей рассматренной второй статистике
-                                FraqThirdStatistic++;
+                                atRisk++;
                         }
-                        if (FraqThirdStatistic != 0)
-                            S_result *= 1.0 - 1.0 / FraqThirdStatistic;
+                        if (atRisk != 0)
+                            S_result *= 1.0 - 1.0 / atRisk;
                     }
                 }
             return S_result;
