@@ -318,7 +318,7 @@ namespace Brarevan.Core.NonparametricMethods
         {
             var ch = Sample.Sum(observation => Kernel.K((t - observation.Value) / h));
             ch = ch/ (h * Sample.Size);
-            // Root where the kernel density at t exceeds the standard normal density by Cnst.
+            // Root where the kernel density at t exceeds the standard normal density by ReliabilityCoefficient.
             return ch - _distribution.f(t) - ReliabilityCoefficient;
         }
 
