@@ -26,9 +26,9 @@ namespace Brarevan.Core.SpecialVariates
         /// </summary>
         protected override double FInDomain(double x)
         {
-            double c = Math.Sqrt(2 * Math.PI) / (x);
+            double c = 2.506628274631 / (x);
             double fi = 0.5;
-            double r = Math.PI * Math.PI / (8 * x);
+            double r = 9.86960440108936 / (8 * x);
             double r2 = r;
             double f = c * SpecialFunctions.I_A2(x / 8, r2);
             double f2 = f;
