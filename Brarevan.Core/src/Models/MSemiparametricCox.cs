@@ -121,7 +121,7 @@ namespace Brarevan.Core.Models
 			this.Sample.Sort();
 			H.Sort();
 			Sample<Observation> H1 = new Sample<Observation>();
-			Sample<ObservationWithCovariate> Sample = new Sample<ObservationWithCovariate>();
+			Sample<ObservationWithCovariate> failures = new Sample<ObservationWithCovariate>();
 			int i;
 			// Remove Censored obs
 			for (i = 0; i < this.Sample.Size; i++)
@@ -129,33 +129,33 @@ namespace Brarevan.Core.Models
 				if (this.Sample[i].Type == ObservationType.Complete)
 				{
 					H1.AddObservation(H[i]);
-					Sample.AddObservation(this.Sample[i]);
+					failures.AddObservation(this.Sample[i]);
 				}
 			}
 
-			double z, timeCensore;
+			double z, time;
 			int j;
 			foreach (ObservationWithCovariate curObs in this.Sample)
 			{
 				// Generate value from exponential distribution
 				z = -System.Math.Log(Generator.Rnd()) / this.CovariateFunction.F(curObs.Stresses[0].X, parameters);
 
-				timeCensore = 0;
+				time = 0;
 				// Because H - step function we do not need to make interpollation
 				if (z < H1[0].Value)
-					timeCensore = z * Sample[0].Value / H1[0].Value;
+					time = z * failures[0].Value / H1[0].Value;
 				else
 					if (z >= H1[H1.Size - 1].Value)
-						timeCensore = Sample[Sample.Size - 1].Value + (z - H1[H1.Size - 1].Value) * Sample[Sample.Size - 1].Value;
+						time = failures[failures.Size - 1].Value + (z - H1[H1.Size - 1].Value) * failures[failures.Size - 1].Value;
 					else
 					{
 						for (j = 0; j < H1.Size - 1; j++)
 							if (z >= H1[j].Value && z < H1[j + 1].Value)
 								//linear interpollation
-								timeCensore = Sample[j].Value + (Sample[j + 1].Value - Sample[j].Value) * (z - H1[j].Value) / (H1[j + 1].Value - H1[j].Value);
+								time = failures[j].Value + (failures[j + 1].Value - failures[j].Value) * (z - H1[j].Value) / (H1[j + 1].Value - H1[j].Value);
 					}
 				// Add obs
-				result.AddObservation(new ObservationWithCovariate(timeCensore, this.Plan, curObs.GroupNumber));
+				result.AddObservation(new ObservationWithCovariate(time, this.Plan, curObs.GroupNumber));
 			}
 			return result;
 		}
@@ -187,7 +187,7 @@ namespace Brarevan.Core.Models
 			this.Sample.Sort();
 			H.Sort();
 			Sample<Observation> H1 = new Sample<Observation>();
-			Sample<ObservationWithCovariate> Sample_t = new Sample<ObservationWithCovariate>();
+			Sample<ObservationWithCovariate> failures = new Sample<ObservationWithCovariate>();
 			int g;
 			// Remove Censored obs
 			for (g = 0; g < this.Sample.Size; g++)
@@ -195,7 +195,7 @@ namespace Brarevan.Core.Models
 				if (this.Sample[g].Type == ObservationType.Complete)
 				{
 					H1.AddObservation(H[g]);
-					Sample_t.AddObservation(this.Sample[g]);
+					failures.AddObservation(this.Sample[g]);
 				}
 			}
 
@@ -205,22 +205,22 @@ namespace Brarevan.Core.Models
 				// Generate value from exponential distribution
 				double z = -System.Math.Log(Generator.Rnd()) / this.CovariateFunction.F(curObs.Stresses[0].X, parameters);
 
-				double timeCensore = 0;
+				double time = 0;
 				// Because H - step function we do not need to make interpollation
 				if (z < H1[0].Value)
-					timeCensore = z * Sample_t[0].Value / H1[0].Value;
+					time = z * failures[0].Value / H1[0].Value;
 				else
 					if (z >= H1[H1.Size - 1].Value)
-						timeCensore = Sample_t[Sample_t.Size - 1].Value + (z - H1[H1.Size - 1].Value) * Sample_t[Sample_t.Size - 1].Value;
+						time = failures[failures.Size - 1].Value + (z - H1[H1.Size - 1].Value) * failures[failures.Size - 1].Value;
 					else
 					{
 						for (int j = 0; j < H1.Size - 1; j++)
 							if (z >= H1[j].Value && z < H1[j + 1].Value)
 								//linear interpollation
-								timeCensore = Sample_t[j].Value + (Sample_t[j + 1].Value - Sample_t[j].Value) * (z - H1[j].Value) / (H1[j + 1].Value - H1[j].Value);
+								time = failures[j].Value + (failures[j + 1].Value - failures[j].Value) * (z - H1[j].Value) / (H1[j + 1].Value - H1[j].Value);
 					}
 				// Add obs
-				result[g].Value = timeCensore;
+				result[g].Value = time;
 			}
 			return result;
 		}
@@ -309,7 +309,7 @@ namespace Brarevan.Core.Models
 			this.Sample.Sort();
 			H.Sort();
 			Sample<Observation> H1 = new Sample<Observation>();
-			Sample<ObservationWithCovariate> Sample = new Sample<ObservationWithCovariate>();
+			Sample<ObservationWithCovariate> failures = new Sample<ObservationWithCovariate>();
 			int i;
 			// Remove Censored obs
 			for (i = 0; i < this.Sample.Size; i++)
@@ -317,7 +317,7 @@ namespace Brarevan.Core.Models
 				if (this.Sample[i].Type == ObservationType.Complete)
 				{
 					H1.AddObservation(H[i]);
-					Sample.AddObservation(this.Sample[i]);
+					failures.AddObservation(this.Sample[i]);
 				}
 			}
 
@@ -325,22 +325,22 @@ namespace Brarevan.Core.Models
 			// 1] for a finite non-negative z.
 			double z = -System.Math.Log(alpha) / this.CovariateFunction.F(covariate.X, parameters);
 
-			double timeCensore = 0;
+			double time = 0;
 			// Because H - step function we do not need to make interpollation
 			if (z < H1[0].Value)
-				timeCensore = z * Sample[0].Value / H1[0].Value;
+				time = z * failures[0].Value / H1[0].Value;
 			else
 				if (z >= H1[H1.Size - 1].Value)
-					timeCensore = Sample[Sample.Size - 1].Value + (z - H1[H1.Size - 1].Value) * Sample[Sample.Size - 1].Value;
+					time = failures[failures.Size - 1].Value + (z - H1[H1.Size - 1].Value) * failures[failures.Size - 1].Value;
 				else
 				{
 					for (int j = 0; j < H1.Size - 1; j++)
 						if (z >= H1[j].Value && z < H1[j + 1].Value)
 							//linear interpollation
-							timeCensore = Sample[j].Value + (Sample[j + 1].Value - Sample[j].Value) * (z - H1[j].Value) / (H1[j + 1].Value - H1[j].Value);
+							time = failures[j].Value + (failures[j + 1].Value - failures[j].Value) * (z - H1[j].Value) / (H1[j + 1].Value - H1[j].Value);
 				}
 
-			return timeCensore;
+			return time;
 		}
         #endregion
         #region SemiparamtricModel inheritance
