@@ -159,51 +159,51 @@ namespace Brarevan.Shell
         public static bool OpenSample(WindowType windowType = WindowType.Dockable)
         {
             // FilterIndex is 1-based and selects an entry of the filter string held in resources.
-            OpenFileDialog ofd = new OpenFileDialog()
+            OpenFileDialog dialog = new OpenFileDialog()
             {
                 Filter = Properties.Resources.SampleFileFilter,
                 DefaultExt = Constants.SampleExtension,
                 FilterIndex = 3
             };
-            bool? result = ofd.ShowDialog();
+            bool? result = dialog.ShowDialog();
             // A cancelled or closed dialog returns false without logging anything.
-            return (result == null) || !result.Value ? false : OpenSample(ofd.FileName, windowType);
+            return (result == null) || !result.Value ? false : OpenSample(dialog.FileName, windowType);
         }
 
         public static bool OpenDistribution(SampleProjectItem parentProjectItem, WindowType windowType = WindowType.Dockable)
         {
-            OpenFileDialog ofd = new OpenFileDialog()
+            OpenFileDialog dialog = new OpenFileDialog()
             {
                 Filter = Properties.Resources.DistributionFileFilter,
                 DefaultExt = Constants.DistributionExtension
             };
-            bool? result = ofd.ShowDialog();
-            return (result == null) || !result.Value ? false : OpenDistribution(ofd.FileName, parentProjectItem, windowType);
+            bool? result = dialog.ShowDialog();
+            return (result == null) || !result.Value ? false : OpenDistribution(dialog.FileName, parentProjectItem, windowType);
         }
 
         public static bool OpenModel(SampleProjectItem parentProjectItem = null, WindowType windowType = WindowType.Dockable)
         {
-            OpenFileDialog ofd = new OpenFileDialog()
+            OpenFileDialog dialog = new OpenFileDialog()
             {
                 Filter = Properties.Resources.ModelFileFilter,
                 DefaultExt = Constants.ModelExtension
             };
-            bool? result = ofd.ShowDialog();
-            return (result == null) || !result.Value ? false : OpenModel(ofd.FileName, parentProjectItem, windowType);
+            bool? result = dialog.ShowDialog();
+            return (result == null) || !result.Value ? false : OpenModel(dialog.FileName, parentProjectItem, windowType);
         }
 
         public static bool OpenFile()
         {
-            OpenFileDialog ofd = new OpenFileDialog()
+            OpenFileDialog dialog = new OpenFileDialog()
             {
                 Filter = Properties.Resources.AllFilesFilter,
                 DefaultExt = Constants.SampleExtension,
                 FilterIndex = 5
             };
-            bool? result = ofd.ShowDialog();
+            bool? result = dialog.ShowDialog();
             if ((result != null) && (result.Value))
             {
-                string fileName = ofd.FileName;
+                string fileName = dialog.FileName;
                 // The extension comparison is case-sensitive, so an upper-case extension falls
                 // through to the unknown-type branch.
                 switch (Path.GetExtension(fileName))
@@ -230,8 +230,8 @@ namespace Brarevan.Shell
         /// </summary>
         public static bool CreateSample(SampleType type = SampleType.Unknown)
         {
-            CreateSampleDialog csd = new CreateSampleDialog(type);
-            bool? result = csd.ShowDialog();
+            CreateSampleDialog dialog = new CreateSampleDialog(type);
+            bool? result = dialog.ShowDialog();
             // A null dialog result counts as cancelled.
             return result == null ? false : result.Value;
         }
@@ -253,14 +253,14 @@ namespace Brarevan.Shell
         /// </summary>
         public static void ShowAboutDialog()
         {
-            AboutDialog ad = new AboutDialog();
-            ad.ShowDialog();
+            AboutDialog dialog = new AboutDialog();
+            dialog.ShowDialog();
         }
 
         public static void ShowTipsDialog()
         {
-            TipsDialog td = new TipsDialog();
-            td.ShowDialog();
+            TipsDialog dialog = new TipsDialog();
+            dialog.ShowDialog();
         }
     }
 }
