@@ -73,10 +73,10 @@ namespace Brarevan.Shell.ViewModel
                         // created before the main window existed.
                         Action action = () =>
                             {
-                                var mw = CommonData.MainWindow;
+                                var mainWindow = CommonData.MainWindow;
                                 // The command does nothing while no main window is available.
-                                if (mw != null)
-                                    mw.ModellingSample();
+                                if (mainWindow != null)
+                                    mainWindow.ModellingSample();
                             };
                         // The command is assigned inside the lock and before caching, so no caller
                         // can get this button without its command.
@@ -111,9 +111,9 @@ namespace Brarevan.Shell.ViewModel
                         // modelling.
                         Action action = () =>
                             {
-                                var mw = CommonData.MainWindow;
-                                if (mw != null)
-                                    mw.ModellingSampleWithCovariate();
+                                var mainWindow = CommonData.MainWindow;
+                                if (mainWindow != null)
+                                    mainWindow.ModellingSampleWithCovariate();
                             };
                         data.Command = new DelegateCommand(action, CommonData.DefaultCanExecute);
                         DataCollection["Sample With Covariate"] = data;
@@ -163,9 +163,9 @@ namespace Brarevan.Shell.ViewModel
                         };
                         Action action = () =>
                             {
-                                var mw = CommonData.MainWindow;
-                                if (mw != null)
-                                    mw.ModellingEstimationDistribution();
+                                var mainWindow = CommonData.MainWindow;
+                                if (mainWindow != null)
+                                    mainWindow.ModellingEstimationDistribution();
                             };
                         // Every command uses CommonData.DefaultCanExecute, so these buttons are
                         // enabled or disabled by one shared rule.
@@ -196,9 +196,9 @@ namespace Brarevan.Shell.ViewModel
                         };
                         Action action = () =>
                             {
-                                var mw = CommonData.MainWindow;
-                                if (mw != null)
-                                    mw.ModellingEstimationDistributionWithCovariate();
+                                var mainWindow = CommonData.MainWindow;
+                                if (mainWindow != null)
+                                    mainWindow.ModellingEstimationDistributionWithCovariate();
                             };
                         data.Command = new DelegateCommand(action, CommonData.DefaultCanExecute);
                         DataCollection["Estimation Distribution With Covariate"] = data;
@@ -246,9 +246,9 @@ namespace Brarevan.Shell.ViewModel
                         };
                         Action action = () =>
                             {
-                                var mw = CommonData.MainWindow;
-                                if (mw != null)
-                                    mw.ModellingStatisticDistribution();
+                                var mainWindow = CommonData.MainWindow;
+                                if (mainWindow != null)
+                                    mainWindow.ModellingStatisticDistribution();
                             };
                         data.Command = new DelegateCommand(action, CommonData.DefaultCanExecute);
                         DataCollection["Statistic Distribution Without Covariate"] = data;
@@ -277,9 +277,9 @@ namespace Brarevan.Shell.ViewModel
                         };
                         Action action = () =>
                             {
-                                var mw = CommonData.MainWindow;
-                                if (mw != null)
-                                    mw.ModellingStatisticDistributionWithCovariate();
+                                var mainWindow = CommonData.MainWindow;
+                                if (mainWindow != null)
+                                    mainWindow.ModellingStatisticDistributionWithCovariate();
                             };
                         data.Command = new DelegateCommand(action, CommonData.DefaultCanExecute);
                         DataCollection["Statistic Distribution With Covariate"] = data;
@@ -310,9 +310,9 @@ namespace Brarevan.Shell.ViewModel
                         };
                         Action action = () =>
                             {
-                                var mw = CommonData.MainWindow;
-                                if (mw != null)
-                                    mw.ModellingHomogeneityDistribution();
+                                var mainWindow = CommonData.MainWindow;
+                                if (mainWindow != null)
+                                    mainWindow.ModellingHomogeneityDistribution();
                             };
                         data.Command = new DelegateCommand(action, CommonData.DefaultCanExecute);
                         DataCollection["Homogeneity Distribution"] = data;
