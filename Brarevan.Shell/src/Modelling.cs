@@ -72,7 +72,7 @@ namespace Brarevan.Shell
             if (dialog.ShowDialog() != true)
                 return;
             var model = (ParametricModel)dialog.Model;
-            var modelCens = dialog.CensoringModel as ParametricModel;
+            var censoringModel = dialog.CensoringModel as ParametricModel;
             int runs = dialog.Runs.Value;
             var censoring = dialog.CensoringControl;
             ModellingCensoringType type = censoring.CensoringType;
@@ -83,7 +83,7 @@ namespace Brarevan.Shell
             var points = groups.Select(g => point).ToArray();
             var counts = groups.Select(g => CompleteCount(censoring, model.Sample.Count(o => o.GroupNumber == g)) + 1).ToArray();
             int count = CompleteCount(censoring, model.Sample.Size);
-            Simulate(title, informer => Tasks.SimulateEstimateDistributionWithCovariate(model, runs, type, point, points, count, counts, modelCens, informer));
+            Simulate(title, informer => Tasks.SimulateEstimateDistributionWithCovariate(model, runs, type, point, points, count, counts, censoringModel, informer));
         }
 
         /// <summary>
