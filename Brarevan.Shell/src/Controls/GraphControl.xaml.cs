@@ -84,26 +84,26 @@ namespace Brarevan.Shell.Controls
 		// border boxes read them. An edge that would cross the opposite one is refused.
 		public void ChangeTopBorder(double value)
 		{
-			var a = GraphContainer.Area;
-			if (value > a.Top) GraphContainer.Area = new Rect(a.Left, a.Top, a.Width, value - a.Top);
+			var area = GraphContainer.Area;
+			if (value > area.Top) GraphContainer.Area = new Rect(area.Left, area.Top, area.Width, value - area.Top);
 		}
 
 		public void ChangeBottomBorder(double value)
 		{
-			var a = GraphContainer.Area;
-			if (value < a.Bottom) GraphContainer.Area = new Rect(a.Left, value, a.Width, a.Bottom - value);
+			var area = GraphContainer.Area;
+			if (value < area.Bottom) GraphContainer.Area = new Rect(area.Left, value, area.Width, area.Bottom - value);
 		}
 
 		public void ChangeLeftBorder(double value)
 		{
-			var a = GraphContainer.Area;
-			if (value < a.Right) GraphContainer.Area = new Rect(value, a.Top, a.Right - value, a.Height);
+			var area = GraphContainer.Area;
+			if (value < area.Right) GraphContainer.Area = new Rect(value, area.Top, area.Right - value, area.Height);
 		}
 
 		public void ChangeRightBorder(double value)
 		{
-			var a = GraphContainer.Area;
-			if (value > a.Left) GraphContainer.Area = new Rect(a.Left, a.Top, value - a.Left, a.Height);
+			var area = GraphContainer.Area;
+			if (value > area.Left) GraphContainer.Area = new Rect(area.Left, area.Top, value - area.Left, area.Height);
 		}
 
 		#endregion

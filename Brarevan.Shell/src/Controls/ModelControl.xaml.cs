@@ -181,34 +181,34 @@ namespace Brarevan.Shell.Controls
 
 		public void DistributionFunction()
 		{
-			var c = Covariate;
-			ShowGraph(t => 1 - Model.S(t, c), Properties.Resources.DistributionFunction);
+			var covariate = Covariate;
+			ShowGraph(t => 1 - Model.S(t, covariate), Properties.Resources.DistributionFunction);
 		}
 
 		public void RiskFunction()
 		{
-			var c = Covariate;
-			ShowGraph(t => Model.H(t, c), Properties.Resources.RiskFunction);
+			var covariate = Covariate;
+			ShowGraph(t => Model.H(t, covariate), Properties.Resources.RiskFunction);
 		}
 
 		public void ReliabilityFunction()
 		{
-			var c = Covariate;
-			ShowGraph(t => Model.S(t, c), Properties.Resources.ReliabilityFunction);
+			var covariate = Covariate;
+			ShowGraph(t => Model.S(t, covariate), Properties.Resources.ReliabilityFunction);
 		}
 
 		public void FrequencyFunction()
 		{
-			var c = Covariate;
+			var covariate = Covariate;
 			var model = (ParametricModel)Model;
-			ShowGraph(t => model.f(t, c), Properties.Resources.FrequencyFunction);
+			ShowGraph(t => model.f(t, covariate), Properties.Resources.FrequencyFunction);
 		}
 
 		public void IntensityFunction()
 		{
-			var c = Covariate;
+			var covariate = Covariate;
 			var model = (ParametricModel)Model;
-			ShowGraph(t => model.h(t, c), Properties.Resources.IntensityFunction);
+			ShowGraph(t => model.h(t, covariate), Properties.Resources.IntensityFunction);
 		}
 
 		public void Prognosis()
