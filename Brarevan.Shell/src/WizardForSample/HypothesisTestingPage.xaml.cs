@@ -13,7 +13,7 @@ namespace Brarevan.Shell.WizardForSample
     /// </summary>
     public partial class HypothesisTestingPage : TabItem, IWizardPage
     {
-        private readonly SampleControl _sample;
+        private readonly SampleControl _sampleControl;
 
         public string PageName
         {
@@ -23,12 +23,12 @@ namespace Brarevan.Shell.WizardForSample
         public HypothesisTestingPage(SampleControl sampleControl)
         {
             InitializeComponent();
-            _sample = sampleControl;
+            _sampleControl = sampleControl;
             cbModels.ItemsSource = sampleControl.ProjectItem.Models.Items;
             // The other samples are listed each time the list opens, as samples come and go.
             cbSamples.DropDownOpened += delegate
             {
-                cbSamples.ItemsSource = Project.Instance.SamplesWithoutCovariate.Where(i => i.Control != _sample).ToList();
+                cbSamples.ItemsSource = Project.Instance.SamplesWithoutCovariate.Where(i => i.Control != _sampleControl).ToList();
             };
         }
 
@@ -52,7 +52,7 @@ namespace Brarevan.Shell.WizardForSample
             var parameters = rbApproximation.IsChecked == true ? HypotesisTestParameters.Approximation : HypotesisTestParameters.Modelling;
             var alpha = txtAlpha.Value;
             if (rv != null && names.Count != 0)
-                WizardPages.Run(_sample.ProjectItem, PageName, informer => Tasks.HypotesisTest(_sample.Sample, rv, names, alpha, parameters, informer));
+                WizardPages.Run(_sampleControl.ProjectItem, PageName, informer => Tasks.HypotesisTest(_sampleControl.Sample, rv, names, alpha, parameters, informer));
         }
 
         private void Parameters_Click(object sender, RoutedEventArgs e)
@@ -61,7 +61,7 @@ namespace Brarevan.Shell.WizardForSample
             var names = WizardPages.Checked(pnlParameters);
             var alpha = txtAlpha.Value;
             if (rv != null && names.Count != 0)
-                WizardPages.Run(_sample.ProjectItem, PageName, informer => Tasks.ParametersHypothesisTest(_sample.Sample, rv, names, alpha, informer));
+                WizardPages.Run(_sampleControl.ProjectItem, PageName, informer => Tasks.ParametersHypothesisTest(_sampleControl.Sample, rv, names, alpha, informer));
         }
 
         private void Homogeneity_Click(object sender, RoutedEventArgs e)
@@ -72,7 +72,7 @@ namespace Brarevan.Shell.WizardForSample
             if (item != null && names.Count != 0)
             {
                 var other = ((SampleControl)item.Control).Sample;
-                WizardPages.Run(_sample.ProjectItem, PageName, informer => Tasks.HomogeneityHypothesisTest(_sample.Sample, other, names, alpha, informer));
+                WizardPages.Run(_sampleControl.ProjectItem, PageName, informer => Tasks.HomogeneityHypothesisTest(_sampleControl.Sample, other, names, alpha, informer));
             }
         }
     }

@@ -10,7 +10,7 @@ namespace Brarevan.Shell.WizardForSample
     /// </summary>
     public partial class ModelPage : TabItem, IWizardPage
     {
-        private readonly ISampleControl _sample;
+        private readonly ISampleControl _sampleControl;
 
         public string PageName
         {
@@ -20,10 +20,10 @@ namespace Brarevan.Shell.WizardForSample
         public ModelPage(ISampleControl sampleControl)
         {
             InitializeComponent();
-            _sample = sampleControl;
+            _sampleControl = sampleControl;
         }
 
-        private void EstimateParameters_Click(object sender, RoutedEventArgs e) { _sample.EstimateParameters(); }
-        private void DistributionIdentification_Click(object sender, RoutedEventArgs e) { _sample.DistributionIdentification(); }
+        private void EstimateParameters_Click(object sender, RoutedEventArgs e) { _sampleControl.EstimateParameters(); }
+        private void DistributionIdentification_Click(object sender, RoutedEventArgs e) { _sampleControl.DistributionIdentification(); }
     }
 }

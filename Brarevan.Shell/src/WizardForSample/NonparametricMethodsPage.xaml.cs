@@ -11,7 +11,7 @@ namespace Brarevan.Shell.WizardForSample
     /// </summary>
     public partial class NonparametricMethodsPage : TabItem, IWizardPage
     {
-        private readonly SampleControl _sample;
+        private readonly SampleControl _sampleControl;
 
         public string PageName
         {
@@ -21,15 +21,15 @@ namespace Brarevan.Shell.WizardForSample
         public NonparametricMethodsPage(SampleControl sampleControl)
         {
             InitializeComponent();
-            _sample = sampleControl;
+            _sampleControl = sampleControl;
         }
 
-        private void DescriptiveStatistics_Click(object sender, RoutedEventArgs e) { _sample.DescriptiveStatistics(); }
-        private void EmpiricalDistributionFunction_Click(object sender, RoutedEventArgs e) { _sample.EmpiricalDistributionFunction(); }
-        private void EmpiricalReliabilityFunction_Click(object sender, RoutedEventArgs e) { _sample.EmpiricalReliabilityFunction(); }
-        private void KaplanMeierEstimation_Click(object sender, RoutedEventArgs e) { _sample.KaplanMeierEstimation(); }
-        private void NelsonAalenEstimation_Click(object sender, RoutedEventArgs e) { _sample.NelsonAalenEstimation(); }
-        private void DensityEstimation_Click(object sender, RoutedEventArgs e) { _sample.DensityEstimation(); }
-        private void IntensityEstimation_Click(object sender, RoutedEventArgs e) { _sample.IntensityEstimation(); }
+        private void DescriptiveStatistics_Click(object sender, RoutedEventArgs e) { _sampleControl.DescriptiveStatistics(); }
+        private void EmpiricalDistributionFunction_Click(object sender, RoutedEventArgs e) { _sampleControl.EmpiricalDistributionFunction(); }
+        private void EmpiricalReliabilityFunction_Click(object sender, RoutedEventArgs e) { _sampleControl.EmpiricalReliabilityFunction(); }
+        private void KaplanMeierEstimation_Click(object sender, RoutedEventArgs e) { _sampleControl.KaplanMeierEstimation(); }
+        private void NelsonAalenEstimation_Click(object sender, RoutedEventArgs e) { _sampleControl.NelsonAalenEstimation(); }
+        private void DensityEstimation_Click(object sender, RoutedEventArgs e) { _sampleControl.DensityEstimation(); }
+        private void IntensityEstimation_Click(object sender, RoutedEventArgs e) { _sampleControl.IntensityEstimation(); }
     }
 }

@@ -12,7 +12,7 @@ namespace Brarevan.Shell.WizardForSampleWithCovariate
     /// </summary>
     public partial class HypothesisTestingPage : TabItem, IWizardPage
     {
-        private readonly SampleWithCovariateControl _sample;
+        private readonly SampleWithCovariateControl _sampleControl;
 
         public string PageName
         {
@@ -22,7 +22,7 @@ namespace Brarevan.Shell.WizardForSampleWithCovariate
         public HypothesisTestingPage(SampleWithCovariateControl sampleControl)
         {
             InitializeComponent();
-            _sample = sampleControl;
+            _sampleControl = sampleControl;
             cbModels.ItemsSource = sampleControl.ProjectItem.Models.Items;
         }
 
@@ -46,7 +46,7 @@ namespace Brarevan.Shell.WizardForSampleWithCovariate
             var parameters = rbApproximation.IsChecked == true ? HypotesisTestParameters.Approximation : HypotesisTestParameters.Modelling;
             var alpha = txtAlpha.Value;
             if (model != null && names.Count != 0)
-                WizardPages.Run(_sample.ProjectItem, PageName, informer => Tasks.HypotesisTest(_sample.Sample, model, names, alpha, parameters, informer,
+                WizardPages.Run(_sampleControl.ProjectItem, PageName, informer => Tasks.HypotesisTest(_sampleControl.Sample, model, names, alpha, parameters, informer,
                     StatsFactory.GetFailureDistributions().Select(a => a.Name).ToList()));
         }
 
@@ -56,7 +56,7 @@ namespace Brarevan.Shell.WizardForSampleWithCovariate
             var names = WizardPages.Checked(pnlParameters);
             var alpha = txtAlpha.Value;
             if (model != null && names.Count != 0)
-                WizardPages.Run(_sample.ProjectItem, PageName, informer => Tasks.ParametersHypothesisTest(model, names, alpha, informer));
+                WizardPages.Run(_sampleControl.ProjectItem, PageName, informer => Tasks.ParametersHypothesisTest(model, names, alpha, informer));
         }
     }
 }

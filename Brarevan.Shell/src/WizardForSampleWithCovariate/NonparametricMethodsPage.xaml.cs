@@ -11,7 +11,7 @@ namespace Brarevan.Shell.WizardForSampleWithCovariate
     /// </summary>
     public partial class NonparametricMethodsPage : TabItem, IWizardPage
     {
-        private readonly SampleWithCovariateControl _sample;
+        private readonly SampleWithCovariateControl _sampleControl;
 
         public string PageName
         {
@@ -21,13 +21,13 @@ namespace Brarevan.Shell.WizardForSampleWithCovariate
         public NonparametricMethodsPage(SampleWithCovariateControl sampleControl)
         {
             InitializeComponent();
-            _sample = sampleControl;
+            _sampleControl = sampleControl;
         }
 
-        private void DescriptiveStatistics_Click(object sender, RoutedEventArgs e) { _sample.DescriptiveStatistics(); }
-        private void EmpiricalDistributionFunction_Click(object sender, RoutedEventArgs e) { _sample.EmpiricalDistributionFunction(); }
-        private void EmpiricalReliabilityFunction_Click(object sender, RoutedEventArgs e) { _sample.EmpiricalReliabilityFunction(); }
-        private void KaplanMeierEstimation_Click(object sender, RoutedEventArgs e) { _sample.KaplanMeierEstimation(); }
-        private void NelsonAalenEstimation_Click(object sender, RoutedEventArgs e) { _sample.NelsonAalenEstimation(); }
+        private void DescriptiveStatistics_Click(object sender, RoutedEventArgs e) { _sampleControl.DescriptiveStatistics(); }
+        private void EmpiricalDistributionFunction_Click(object sender, RoutedEventArgs e) { _sampleControl.EmpiricalDistributionFunction(); }
+        private void EmpiricalReliabilityFunction_Click(object sender, RoutedEventArgs e) { _sampleControl.EmpiricalReliabilityFunction(); }
+        private void KaplanMeierEstimation_Click(object sender, RoutedEventArgs e) { _sampleControl.KaplanMeierEstimation(); }
+        private void NelsonAalenEstimation_Click(object sender, RoutedEventArgs e) { _sampleControl.NelsonAalenEstimation(); }
     }
 }
