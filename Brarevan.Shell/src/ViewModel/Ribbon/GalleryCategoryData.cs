@@ -7,7 +7,7 @@ namespace Brarevan.Shell.ViewModel.Ribbon
 	{
 		#region **** Properties ****
 
-		private ObservableCollection<T> _controlDataCollection;
+		private ObservableCollection<T> _galleryItemDataCollection;
 		/// <summary>
 		/// Content serialization writes the items rather than the collection reference.
 		/// </summary>
@@ -17,11 +17,11 @@ namespace Brarevan.Shell.ViewModel.Ribbon
 			get
 			{
 				// The collection is created lazily, so the getter never returns null.
-				if (_controlDataCollection == null)
+				if (_galleryItemDataCollection == null)
 				{
-					_controlDataCollection = new ObservableCollection<T>();
+					_galleryItemDataCollection = new ObservableCollection<T>();
 				}
-				return _controlDataCollection;
+				return _galleryItemDataCollection;
 			}
 		}
 

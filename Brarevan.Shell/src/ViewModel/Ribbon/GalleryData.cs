@@ -85,12 +85,12 @@ namespace Brarevan.Shell.ViewModel.Ribbon
         {
             // Created on first read and has no setter, so the collection instance never changes
             // afterwards. Bindings follow its contents through ObservableCollection notifications.
-            get { return _controlDataCollection ?? (_controlDataCollection = new ObservableCollection<GalleryCategoryData<T>>()); }
+            get { return _categoryDataCollection ?? (_categoryDataCollection = new ObservableCollection<GalleryCategoryData<T>>()); }
         }
         /// <summary>
         /// Получает или задает коллекцию групп элементов галереи.
         /// </summary>
-        private ObservableCollection<GalleryCategoryData<T>> _controlDataCollection;
+        private ObservableCollection<GalleryCategoryData<T>> _categoryDataCollection;
 
         /// <summary>
         /// Получает или задает модель данных по умолчанию.
