@@ -154,14 +154,14 @@ namespace Brarevan.Shell.Dialogs
             // A new list on every read, in the fixed order Gehan, Log-rank, Cox-Mantel. It is
             // empty when nothing is checked, and an indeterminate box counts as unchecked.
             get {
-                var res = new List<string>();
+                var statistics = new List<string>();
                 if (this.chbGehan.IsChecked.GetValueOrDefault() == true)
-                    res.Add(Brarevan.Core.Properties.Resources.NameGehan);
+                    statistics.Add(Brarevan.Core.Properties.Resources.NameGehan);
                 if (this.chbLogRank.IsChecked.GetValueOrDefault() == true)
-                    res.Add(Brarevan.Core.Properties.Resources.NameLogRank);
+                    statistics.Add(Brarevan.Core.Properties.Resources.NameLogRank);
                 if (this.chbCoxMantel.IsChecked.GetValueOrDefault() == true)
-                    res.Add(Brarevan.Core.Properties.Resources.NameCoxMantel);
-                return res;
+                    statistics.Add(Brarevan.Core.Properties.Resources.NameCoxMantel);
+                return statistics;
             }
         }
 
