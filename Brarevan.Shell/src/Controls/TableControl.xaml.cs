@@ -468,7 +468,7 @@ namespace Brarevan.Shell.Controls
         private void DataGridPreviewKeyDown(object sender, KeyEventArgs e)
         {
             var itemBox = e.OriginalSource as TextBox;
-            int columnIndex, index;
+            int columnIndex, rowIndex;
 
             // TextBox Preview.
             if (itemBox != null)
@@ -480,10 +480,10 @@ namespace Brarevan.Shell.Controls
                 {
                     DataGridCellInfo cell = DataGrid.CurrentCell;
                     columnIndex = DataGrid.Columns.IndexOf(cell.Column);
-                    index = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
+                    rowIndex = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
 
                     DataGrid.CommitEdit();
-                    DataGrid.CurrentCell = new DataGridCellInfo(DataGrid.Items[index], DataGrid.Columns[columnIndex]);
+                    DataGrid.CurrentCell = new DataGridCellInfo(DataGrid.Items[rowIndex], DataGrid.Columns[columnIndex]);
                     return;
                 }
             }
@@ -501,8 +501,8 @@ namespace Brarevan.Shell.Controls
                     {
                         DataGridCellInfo cell = DataGrid.CurrentCell;
                         columnIndex = DataGrid.Columns.IndexOf(cell.Column);
-                        index = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
-                        ((DataRowView)DataGrid.Items[index]).Row[columnIndex] = new ObservationTypeSelector(ObservationType.Complete);
+                        rowIndex = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
+                        ((DataRowView)DataGrid.Items[rowIndex]).Row[columnIndex] = new ObservationTypeSelector(ObservationType.Complete);
 
                         DataGrid.BeginEdit();
                         DataGrid.CommitEdit();
@@ -513,8 +513,8 @@ namespace Brarevan.Shell.Controls
                     {
                         DataGridCellInfo cell = DataGrid.CurrentCell;
                         columnIndex = DataGrid.Columns.IndexOf(cell.Column);
-                        index = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
-                        ((DataRowView)DataGrid.Items[index]).Row[columnIndex] = new ObservationTypeSelector(ObservationType.RightCensored);
+                        rowIndex = DataGrid.Items.IndexOf(DataGrid.CurrentCell.Item);
+                        ((DataRowView)DataGrid.Items[rowIndex]).Row[columnIndex] = new ObservationTypeSelector(ObservationType.RightCensored);
 
                         DataGrid.BeginEdit();
                         DataGrid.CommitEdit();
