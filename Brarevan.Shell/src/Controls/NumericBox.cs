@@ -109,8 +109,7 @@ namespace Brarevan.Shell.Controls
         /// <param name="newValue"> Новое значение </param>
         private void ChangeValue(double oldValue, double newValue)
         {
-            var args = new ValueEventArgs<double>(oldValue, newValue);
-            OnValueChanged(args);
+            OnValueChanged(new ValueEventArgs<double>(oldValue, newValue));
         }
 
 

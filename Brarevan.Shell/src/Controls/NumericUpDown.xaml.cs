@@ -87,8 +87,7 @@ namespace Brarevan.Shell.Controls
 
         private void ChangeValue(int oldValue, int newValue)
         {
-            ValueEventArgs<int> e = new ValueEventArgs<int>(oldValue, newValue);
-            OnValueChanged(e);
+            OnValueChanged(new ValueEventArgs<int>(oldValue, newValue));
         }
 
         /// <summary>
