@@ -80,11 +80,11 @@ namespace Brarevan.Shell.Controls
 			// Saving to file first rebuilds Sample from the grid, so pending edits are written
 			// even if the in-panel Save was never pressed. The table name is set from Sample.Name
 			// first, since the sample is rebuilt from the table.
-			SaveAction = (@file) =>
+			SaveAction = file =>
 			             	{
 								TableEditor.Table.TableName = Sample.Name;
 								Sample = TableEditor.Table.ToSample();
-								Sample.Save(@file);
+								Sample.Save(file);
 			             	};
 
 			// The Save/Cancel bar stays hidden until an edit ends. CellEditEnding also fires for
