@@ -270,7 +270,7 @@ namespace Brarevan.Core
 		{
 			var values = _observations.Select(o => o.Value).ToArray();
 			var sorted = values.OrderBy(v => v).ToArray();
-			var res = new Sample<Observation>(Name, new BigList<Observation>());
+			var ranks = new Sample<Observation>(Name, new BigList<Observation>());
 			foreach (var o in _observations)
 			{
 				// Ranks first..last (1-based) hold the value; their mean is the mid-rank.
@@ -278,9 +278,9 @@ namespace Brarevan.Core
 				while (first > 0 && sorted[first - 1] == o.Value) first--;
 				var last = first;
 				while (last + 1 < sorted.Length && sorted[last + 1] == o.Value) last++;
-				res.AddObservation(new Observation((first + last) / 2.0 + 1, o.Type));
+				ranks.AddObservation(new Observation((first + last) / 2.0 + 1, o.Type));
 			}
-			return res;
+			return ranks;
 		}
 
 		#endregion

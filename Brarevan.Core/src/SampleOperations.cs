@@ -191,12 +191,12 @@ namespace Brarevan.Core
 			Sample<Observation> sampleInv = etalonSample.Inverse();
 			KaplanMeier km = new KaplanMeier(sampleInv);
 
-			double[] statArray = new double[km.FailureTime.Length];
+			double[] censoringF = new double[km.FailureTime.Length];
 			for (int i = 0; i < km.FailureTime.Length; i++)
 			{
-				// statArray holds the estimated distribution function of the censoring time at
+				// censoringF holds the estimated distribution function of the censoring time at
 				// each of its event times; it is non-decreasing.
-				statArray[i] = 1 - km.NonParametricEstimation(km.FailureTime[i]);
+				censoringF[i] = 1 - km.NonParametricEstimation(km.FailureTime[i]);
 			}
 
 			// With no event times in the inverted reference, no censoring times can be built and
@@ -208,28 +208,28 @@ namespace Brarevan.Core
 				for (int i = 0; i < sample.Size; i++)
 				{
 					// Below the first step the time is interpolated linearly from zero, e.g. u =
-					// 0.1 with statArray[0] = 0.2 and first time 10 gives 5.
-					if (simulationSample[i].Value <= statArray[0])
+					// 0.1 with censoringF[0] = 0.2 and first time 10 gives 5.
+					if (simulationSample[i].Value <= censoringF[0])
 					{
-						time = simulationSample[i].Value * km.FailureTime[0] / statArray[0];
+						time = simulationSample[i].Value * km.FailureTime[0] / censoringF[0];
 					}
 					else
 					{
 						// Finds the first step whose estimated probability reaches the uniform
 						// draw.
-						for (j = 0; j < statArray.Length && statArray[j] < simulationSample[i].Value; j++) ;
-						if (simulationSample[i].Value > statArray[statArray.Length - 1])
+						for (j = 0; j < censoringF.Length && censoringF[j] < simulationSample[i].Value; j++) ;
+						if (simulationSample[i].Value > censoringF[censoringF.Length - 1])
 						{
 							// Above the last step the time is extrapolated from the last event
 							// time, scaled by how far the draw exceeds the last probability.
-							time = km.FailureTime[km.FailureTime.Length - 1] * (1 + simulationSample[i].Value - statArray[statArray.Length - 1]);
+							time = km.FailureTime[km.FailureTime.Length - 1] * (1 + simulationSample[i].Value - censoringF[censoringF.Length - 1]);
 						}
 						else
 						{
 							// Between steps the time is found by linear interpolation between the
 							// two neighbouring event times.
-							time = (simulationSample[i].Value - statArray[j - 1]) * (km.FailureTime[j] - km.FailureTime[j - 1])
-								/ (statArray[j] - statArray[j - 1]) + km.FailureTime[j - 1];
+							time = (simulationSample[i].Value - censoringF[j - 1]) * (km.FailureTime[j] - km.FailureTime[j - 1])
+								/ (censoringF[j] - censoringF[j - 1]) + km.FailureTime[j - 1];
 						}
 					}
 					if (!(sample[i].Value >= time)) continue;
@@ -435,18 +435,18 @@ namespace Brarevan.Core
 		{
 			if (sample == null) throw new ArgumentNullException("sample");
 
-			Sample<T> res = new Sample<T>();
+			Sample<T> completeSample = new Sample<T>();
 
 			foreach (T item in sample)
 			{
 				// Only complete observations are kept; the original objects are added, not copies.
 				if (item.Type == ObservationType.Complete)
 				{
-					res.AddObservation(item);
+					completeSample.AddObservation(item);
 				}
 			}
 
-			return res;
+			return completeSample;
 		}
 
 		/// <summary>
@@ -458,7 +458,7 @@ namespace Brarevan.Core
 			if (sample == null) throw new ArgumentNullException("sample");
 			if (rv == null) throw new ArgumentNullException("rv");
 
-			Sample<Observation> res = new Sample<Observation>();
+			Sample<Observation> completeSample = new Sample<Observation>();
 
 			foreach (Observation item in sample)
 			{
@@ -468,15 +468,15 @@ namespace Brarevan.Core
 				{
 					// The uniform draw is shifted into [F(c), 1), so FInv returns a value at or
 					// beyond the censored value c.
-					double u1 = rv.F(item.Value);
-					double u = u1 + (1 - u1) * RandomGeneratorWrapper.Generator.Rnd();
+					double censoredF = rv.F(item.Value);
+					double u = censoredF + (1 - censoredF) * RandomGeneratorWrapper.Generator.Rnd();
 					v = rv.FInv(u);
 				}
 
-				res.AddObservation(new Observation(v));
+				completeSample.AddObservation(new Observation(v));
 			}
 
-			return res;
+			return completeSample;
 
 		}
 
@@ -494,7 +494,7 @@ namespace Brarevan.Core
 			if (sample == null) throw new ArgumentNullException("sample");
 			if (rv == null) throw new ArgumentNullException("rv");
 
-			Sample<Observation> res = new Sample<Observation>();
+			Sample<Observation> completeSample = new Sample<Observation>();
 
 			foreach (Observation item in sample)
 			{
@@ -508,10 +508,10 @@ namespace Brarevan.Core
 					v = rv.GeneralizedExpectation(item.Value) / den;
 				}
 
-				res.AddObservation(new Observation(v));
+				completeSample.AddObservation(new Observation(v));
 			}
 
-			return res;
+			return completeSample;
 		}
 
 
@@ -617,12 +617,12 @@ namespace Brarevan.Core
 		public static Sample<Observation> Subsample(this Sample<ObservationWithCovariate> sample, LinearAlgebra.Vector x)
 		{
 			if (sample == null) throw new ArgumentNullException("sample");
-			IEnumerable<Observation> res = from obs in sample
+			IEnumerable<Observation> selected = from obs in sample
 										   where IsContains(obs.Stress.X, x)
 										   select new Observation(obs.Value, obs.Type);
 			// The selected observations are copied, so changes to the subsample do not reach the
 			// source.
-			return new Sample<Observation>(new Wintellect.PowerCollections.BigList<Observation>(res));
+			return new Sample<Observation>(new Wintellect.PowerCollections.BigList<Observation>(selected));
 		}
 
 		/// <summary>
@@ -633,11 +633,11 @@ namespace Brarevan.Core
 		public static int SubsampleSize(this Sample<ObservationWithCovariate> sample, LinearAlgebra.Vector x)
 		{
 			if (sample == null) throw new ArgumentNullException("sample");
-			IEnumerable<Observation> res = from obs in sample
+			IEnumerable<Observation> selected = from obs in sample
 					   where IsContains(obs.Stress.X, x)
 					   select new Observation(obs.Value, obs.Type);
 			int count = 0;
-			foreach (Observation observation in res)
+			foreach (Observation observation in selected)
 				count++;
 			return count;
 		}
@@ -707,12 +707,12 @@ namespace Brarevan.Core
 			a[0] = rv.FInv(0);
 			a[K] = rv.FInv(1);
 
-			Sample<Observation> copySample = sample.Subsample();
-			double d = (rv.F(copySample.MeanRight()) - rv.F(copySample.MeanLeft())) / K;
+			Sample<Observation> completeSample = sample.Subsample();
+			double d = (rv.F(completeSample.MeanRight()) - rv.F(completeSample.MeanLeft())) / K;
 
 			for (int i = 1; i < K; i++)
 			{
-				a[i] = rv.FInv(rv.F(copySample.MeanLeft()) + i * d);
+				a[i] = rv.FInv(rv.F(completeSample.MeanLeft()) + i * d);
 			}
 		}
 
