@@ -77,7 +77,7 @@ namespace Brarevan.Core
             RVContinuous bestRv = null;
             // Starting from double.MinValue lets the first finite log-likelihood win, even a very
             // negative one.
-            double bestFValue = double.MinValue;
+            double bestLnL = double.MinValue;
             int rvCount = rvNames.Count;
 
             informer.MaxIteration = rvCount;
@@ -114,9 +114,9 @@ namespace Brarevan.Core
                 // NaN and infinite values are left out of the comparison, because a diverged fit
                 // could otherwise win or poison the comparison. Such rows are still written to the
                 // table below.
-                if (!Double.IsNaN(lnL) && !Double.IsInfinity(lnL) && lnL > bestFValue)
+                if (!Double.IsNaN(lnL) && !Double.IsInfinity(lnL) && lnL > bestLnL)
                 {
-                    bestFValue = lnL;
+                    bestLnL = lnL;
                     bestRv = rv;
                 }
 
@@ -1611,8 +1611,8 @@ namespace Brarevan.Core
             for (int i = 0; i < statistics.Length && !informer.CancelOperation; i++)
             {
                 // Each Wald statistic has 1 degree of freedom. For example, 3.84 gives p ≈ 0.05.
-                double alpha = 1 - approximation.F(statistics[i]);
-                model.Parameters[i].WaldStatistic = string.Format("{0} (p={1})", Convert.ToString(statistics[i]), Convert.ToString(alpha));
+                double alphaReach = 1 - approximation.F(statistics[i]);
+                model.Parameters[i].WaldStatistic = string.Format("{0} (p={1})", Convert.ToString(statistics[i]), Convert.ToString(alphaReach));
             }
         }
         #endregion
