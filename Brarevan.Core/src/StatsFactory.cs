@@ -69,7 +69,7 @@ namespace Brarevan.Core
 		{
 			// First throws InvalidOperationException when no distribution has this name. It does
 			// not return null.
-			var info = GetDistributions().First(info1 => info1.Name == name);
+			var info = GetDistributions().First(distribution => distribution.Name == name);
 			return info.Formula;
 		}
 
@@ -176,7 +176,7 @@ namespace Brarevan.Core
 
 		public static Uri GetFailureDistributionImage(string name)
 		{
-			var info = GetFailureDistributions().First(info1 => info1.Name == name);
+			var info = GetFailureDistributions().First(distribution => distribution.Name == name);
 			return info.Formula;
 		}
 
@@ -488,7 +488,7 @@ namespace Brarevan.Core
 			// Looks the function up by the Name stored in the attribute rather than by dictionary
 			// key. The two are equal, since entries are added under info.Name. First throws when
 			// the name is missing.
-			var info = CovariateFunctionsInfo.First(info1 => info1.Value.Name == name);
+			var info = CovariateFunctionsInfo.First(entry => entry.Value.Name == name);
 			return info.Value.Formula;
 		}
 
@@ -520,7 +520,7 @@ namespace Brarevan.Core
 
 		public static Uri GetModelImage(string name)
 		{
-			var info = GetModels().First(info1 => info1.Name == name);
+			var info = GetModels().First(model => model.Name == name);
 			return info.Formula;
 		}
 
