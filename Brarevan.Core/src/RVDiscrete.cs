@@ -22,22 +22,22 @@ namespace Brarevan.Core
             // the remainder; a subnormal one times a ratio above one half would never turn zero.
             // Values of zero probability below the first positive one are stepped over with f,
             // since the ratio cannot leave a zero.
-            var x0 = (int)Domain.Min;
+            var x = (int)Domain.Min;
             var p = alpha;
-            var s = f(x0);
+            var s = f(x);
 
             do
             {
                 p -= s;
-                s = s > 0 ? s * r(x0) : f(x0 + 1);
-                x0++;
+                s = s > 0 ? s * r(x) : f(x + 1);
+                x++;
             }
 
             while (p >= 0.0 && (p - s < p || p == alpha));
 
-            // x0 has already been incremented past the value whose probability sent p below zero
+            // x has already been incremented past the value whose probability sent p below zero
             // (or the last one taken), so one is subtracted.
-            return x0 - 1;
+            return x - 1;
         }
 
         /// <summary>
