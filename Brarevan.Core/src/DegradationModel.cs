@@ -37,7 +37,7 @@ namespace Brarevan.Core
 
                 RVContinuous rv = Model.Rvariate;
 
-                double r = 0;
+                double lnL = 0;
                 for (int i = 0;i < Model.Sample.Size;i++)
                 {
                     for (int j = 0; j < Model.Sample[i].DegProcessDifZ.Count(); j++)
@@ -45,12 +45,12 @@ namespace Brarevan.Core
                         // Помещаем произведение в плотность распределения 
                         rv.Parameters[ParameterType.Scale].Value *= Model.TFunction.F((Model.Sample[i].DegProcessT[j + 1]) - (Model.Sample[i].DegProcessT[j]), beta);
                         // Ищем логарифмическую плотность распределения
-                        r += Math.Log(rv.f(Model.Sample[i].DegProcessDifZ[j]));
+                        lnL += Math.Log(rv.f(Model.Sample[i].DegProcessDifZ[j]));
                         // Возвращаем первоначальное качение плотности распределения
                         rv.Parameters[ParameterType.Scale].Value /= Model.TFunction.F((Model.Sample[i].DegProcessT[j + 1]) - (Model.Sample[i].DegProcessT[j]), beta);
                     }
                 }
-                return r;
+                return lnL;
             }
         }
 
@@ -156,8 +156,8 @@ namespace Brarevan.Core
                 {
                     // The domain for an estimated trend parameter is closed at the left bound and
                     // open at the right.
-                    var f = new ContinuousDomain(new Expression(TrendParameters[i].LeftBound), BoundType.Closed, new Expression(TrendParameters[i].RightBound), BoundType.Open);
-                    optimizator.Function.Variables.Add(new Variable(VariableType.Estimated, f));
+                    var domain = new ContinuousDomain(new Expression(TrendParameters[i].LeftBound), BoundType.Closed, new Expression(TrendParameters[i].RightBound), BoundType.Open);
+                    optimizator.Function.Variables.Add(new Variable(VariableType.Estimated, domain));
 
                     if (needUpdate)
                     {
@@ -248,7 +248,7 @@ namespace Brarevan.Core
             }
 
             // Every trend parameter gets the same name, "alpha", with no index.
-            return String.Format("alpha");
+            return "alpha";
         }
 
             /// <summary>

@@ -172,16 +172,16 @@ namespace Brarevan.Core
             var needUpdate = optimizator.X0 == null;
             Rvariate.ParametersToOptimizableVariables(optimizator, sample);
 
-            Vector rvec = null;
+            Vector rvX0 = null;
             if (needUpdate) 
             {
                  // The distribution's starting values are kept and copied into a longer vector
                  // that also holds one slot per regression coefficient.
-                 rvec = new Vector(optimizator.X0);
+                 rvX0 = new Vector(optimizator.X0);
                 optimizator.X0 = new Vector(Rvariate.Dimension + RegressParameters.Length);
                 for (var i = 0; i < Rvariate.Dimension; i++)
                 {
-                    optimizator.X0[i] = rvec[i];
+                    optimizator.X0[i] = rvX0[i];
                 }
             }
             for (var i = 0; i < RegressParameters.Length; i++)
