@@ -13,7 +13,7 @@ namespace Brarevan.Core
 	public sealed class Simulation
 	{
 		private readonly Func<double[]> _function;
-		private readonly double _dimension;
+		private readonly int _dimension;
 
 		public Sample<Observation>[] Samples { get; private set; }
 		public bool UseParallel { get; set; }
