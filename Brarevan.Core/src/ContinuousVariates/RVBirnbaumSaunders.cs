@@ -20,9 +20,9 @@ namespace Brarevan.Core.ContinuousVariates
         {
             Name = Resources.NameBirnbaumSaunders;
             // Form is kept in (1e-5, 100000].
-            var p = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(Constants.SmallParameterValue),
+            var formDomain = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(Constants.SmallParameterValue),
                 Brarevan.Optimization.BoundType.Open, new Brarevan.Optimization.Expression(Constants.BigParameterValue), Brarevan.Optimization.BoundType.Closed);
-            this.Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, p, form));
+            this.Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, formDomain, form));
             RVParameter pShift = this.Parameters[ParameterType.Shift];
             // The domain begins at the shift value and is open there, because y = 0 would make 1/y
             // infinite.
@@ -84,27 +84,27 @@ namespace Brarevan.Core.ContinuousVariates
             double form = this.Parameters[ParameterType.Form].Value;
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
-            double f;
+            double derivative;
             switch (pt)
             {
                 case ParameterType.Shift:
-                    f = -fInDomain(x);
+                    derivative = -fInDomain(x);
                     break;
                 case ParameterType.Scale:
                     // By the change of variable y = (x - shift)/scale, dF/dscale = -f(x) * (x -
                     // shift)/scale.
-                    f = -fInDomain(x) * ((x - shift) / scale);
+                    derivative = -fInDomain(x) * ((x - shift) / scale);
                     break;
                 case ParameterType.Form:
                     double y = (x - shift) / scale;
                     // This is phi(z) * dz/dform with dz/dform = -z/form.
-                    f = -Math.Exp(-(y + 1 / y - 2) / (2 * Math.Pow(form, 2))) * (Math.Sqrt(y) - Math.Sqrt(1 / y)) / Math.Sqrt(2 * Math.PI) / (Math.Pow(form, 2));
+                    derivative = -Math.Exp(-(y + 1 / y - 2) / (2 * Math.Pow(form, 2))) * (Math.Sqrt(y) - Math.Sqrt(1 / y)) / Math.Sqrt(2 * Math.PI) / (Math.Pow(form, 2));
                     break;
                 default:
-                    f = 0;
+                    derivative = 0;
                     break;
             }
-            return f;
+            return derivative;
         }
 
         /// <summary>
@@ -117,27 +117,27 @@ namespace Brarevan.Core.ContinuousVariates
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
             double y = (x - shift) / scale;
-            double f;
+            double derivative;
             switch (pt)
             {
                 case ParameterType.Shift:
                     // The first term comes from the derivative of the exponent and the square
                     // root, and the second from the 1/y inside (1 + 1/y).
-                    f = fInDomain(x) * (Math.Pow(form, 2) - 1 / y + y) / (2 * scale * Math.Pow(form, 2) * y) + Math.Exp(-(y + 1 / y - 2) / (2 * Math.Pow(form, 2))) * Math.Sqrt(1 / y) * (1 / y / Math.Sqrt(2 * Math.PI) / (2 * scale * form) / scale / y);
+                    derivative = fInDomain(x) * (Math.Pow(form, 2) - 1 / y + y) / (2 * scale * Math.Pow(form, 2) * y) + Math.Exp(-(y + 1 / y - 2) / (2 * Math.Pow(form, 2))) * Math.Sqrt(1 / y) * (1 / y / Math.Sqrt(2 * Math.PI) / (2 * scale * form) / scale / y);
                     break;
                 case ParameterType.Scale:
-                    f = fInDomain(x) * (-Math.Pow(form, 2) - 1 / y + y) / (2 * scale * Math.Pow(form, 2)) + Math.Exp(-(y + 1 / y - 2) / (2 * Math.Pow(form, 2))) * Math.Sqrt(1 / y) * (1 / y / Math.Sqrt(2 * Math.PI) / (2 * scale * form) / scale);
+                    derivative = fInDomain(x) * (-Math.Pow(form, 2) - 1 / y + y) / (2 * scale * Math.Pow(form, 2)) + Math.Exp(-(y + 1 / y - 2) / (2 * Math.Pow(form, 2))) * Math.Sqrt(1 / y) * (1 / y / Math.Sqrt(2 * Math.PI) / (2 * scale * form) / scale);
                     break;
                 case ParameterType.Form:
                     // Only the exponent and the 1/form factor depend on form.
-                    f = fInDomain(x) * ((y + 1 / y - 2) / Math.Pow(form, 3) - 1 / form);
+                    derivative = fInDomain(x) * ((y + 1 / y - 2) / Math.Pow(form, 3) - 1 / form);
                     break;
                 default:
-                    f = 0;
+                    derivative = 0;
                     break;
             }
 
-            return f;
+            return derivative;
         }
     }
 }

@@ -27,9 +27,9 @@ namespace Brarevan.Core.ContinuousVariates
             Name = Resources.NamePareto;
             // Form is kept in (1, 100000]; the open lower bound keeps it above 1, since form = 1
             // gives a zero density and a division by zero in the inverse functions.
-            var p = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(1),
+            var formDomain = new Brarevan.Optimization.ContinuousDomain(new Brarevan.Optimization.Expression(1),
                 Brarevan.Optimization.BoundType.Open, new Brarevan.Optimization.Expression(Constants.BigParameterValue), Brarevan.Optimization.BoundType.Closed);
-            this.Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, p, form));
+            this.Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, formDomain, form));
             RVParameter pShift = this.Parameters[ParameterType.Shift];
             // The domain starts at the current shift value and is open there, so it moves with the
             // shift parameter and x = shift itself lies outside.
@@ -114,26 +114,26 @@ namespace Brarevan.Core.ContinuousVariates
             double form = this.Parameters[ParameterType.Form].Value;
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
-            double f;
+            double derivative;
             switch (pt)
             {
                 case ParameterType.Shift:
-                    f = -fInDomain(x);
+                    derivative = -fInDomain(x);
                     break;
                 case ParameterType.Scale:
-                    f = fInDomain(x) * (shift - x) / scale;
+                    derivative = fInDomain(x) * (shift - x) / scale;
                     break;
                 case ParameterType.Form:
                     double y = 1 + (x - shift) / scale;
                     // y^(-form) * y equals y^(1-form), the survival, so this is S(x) * ln(y).
-                    f = Math.Pow(y, -form) * y * Math.Log(y);
+                    derivative = Math.Pow(y, -form) * y * Math.Log(y);
                     break;
                 default:
-                    f = 0;
+                    derivative = 0;
                     break;
             }
 
-            return f;
+            return derivative;
         }
         /// <summary>
         ///  Calculate the derivative 2nd order of the cdf on the domain [shift,+\infty) at point x, 
@@ -203,26 +203,26 @@ namespace Brarevan.Core.ContinuousVariates
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
             double y = 1 + (x - shift) / scale;
-            double f;
+            double derivative;
             switch (pt)
             {
                 case ParameterType.Shift:
-                    f = fInDomain(x) * form / (scale * y);
+                    derivative = fInDomain(x) * form / (scale * y);
                     break;
                 case ParameterType.Scale:
-                    f = fInDomain(x) * (-1 + form * (y - 1) / y) / scale;
+                    derivative = fInDomain(x) * (-1 + form * (y - 1) / y) / scale;
                     break;
                 case ParameterType.Form:
                     // The density is (form-1)/scale * y^(-form), so the product rule gives
                     // y^(-form)/scale * (1 - (form-1) ln y).
-                    f = Math.Pow(y, -form) * (1 - (form - 1) * Math.Log(y)) / scale;
+                    derivative = Math.Pow(y, -form) * (1 - (form - 1) * Math.Log(y)) / scale;
                     break;
                 default:
-                    f = 0;
+                    derivative = 0;
                     break;
             }
 
-            return f;
+            return derivative;
         }
         /// <summary>
         /// Calculate the derivative 2nd order of the pdf on the domain [shift,+\infty) at point x, 
@@ -255,10 +255,10 @@ namespace Brarevan.Core.ContinuousVariates
             else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Scale) ||
                 (pt1 == ParameterType.Scale && pt2 == ParameterType.Shift))
             {
-                double f = form * (y - 1) * (form + 1) / (scale * scale * y * y);
+                double factor = form * (y - 1) * (form + 1) / (scale * scale * y * y);
                 // The first term is the d/dx of the density's shift derivative, and the second
                 // comes from the d/dx of its 1/y factor.
-                return fInDomain(x) * f - 2 * fInDomain(x) * form / (scale * scale * y);
+                return fInDomain(x) * factor - 2 * fInDomain(x) * form / (scale * scale * y);
             }
             else if ((pt1 == ParameterType.Shift && pt2 == ParameterType.Form) ||
                 (pt1 == ParameterType.Form && pt2 == ParameterType.Shift))
@@ -267,16 +267,16 @@ namespace Brarevan.Core.ContinuousVariates
             }
             else if (pt1 == ParameterType.Scale && pt2 == ParameterType.Scale)
             {
-                double f = form * form * (y - 1) * (y - 1) / (y * y) - 4 * form * (y - 1) / y;
-                return fInDomain(x) * (f + form * (y - 1) * (y - 1) / (y * y) + 2) / (scale * scale);
+                double factor = form * form * (y - 1) * (y - 1) / (y * y) - 4 * form * (y - 1) / y;
+                return fInDomain(x) * (factor + form * (y - 1) * (y - 1) / (y * y) + 2) / (scale * scale);
             }
             else if ((pt1 == ParameterType.Scale && pt2 == ParameterType.Form) ||
                 (pt1 == ParameterType.Form && pt2 == ParameterType.Scale))
             {
-                double f = 2 * (shift - x) * (form - 1) + scale + Math.Log(y) * ((x - shift) * form * (form - 2) - scale * (form - 1) + x - shift);
+                double factor = 2 * (shift - x) * (form - 1) + scale + Math.Log(y) * ((x - shift) * form * (form - 2) - scale * (form - 1) + x - shift);
                 // scale + x - shift equals scale * y, and the divisor form - 1 makes this branch
                 // fail at form = 1.
-                return -fInDomain(x) * f / ((scale + x - shift) * (form - 1) * scale);
+                return -fInDomain(x) * factor / ((scale + x - shift) * (form - 1) * scale);
             }
             else if (pt1 == ParameterType.Form && pt2 == ParameterType.Form)
             {
@@ -319,26 +319,26 @@ namespace Brarevan.Core.ContinuousVariates
         {
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
-            double f;
+            double derivative;
             switch (pt)
             {
                 case ParameterType.Shift:
-                    f = hInDomain(x) / (scale + x - shift);
+                    derivative = hInDomain(x) / (scale + x - shift);
                     break;
                 case ParameterType.Scale:
                     double y = 1 + (x - shift) / scale;
-                    f = hInDomain(x) * ((y - 1) / y - 1) / scale;
+                    derivative = hInDomain(x) * ((y - 1) / y - 1) / scale;
                     break;
                 case ParameterType.Form:
                     // The hazard is linear in form - 1, so its form derivative is 1/(scale*y).
-                    f = 1 / (scale + x - shift);
+                    derivative = 1 / (scale + x - shift);
                     break;
                 default:
-                    f = 0;
+                    derivative = 0;
                     break;
             }
 
-            return f;
+            return derivative;
         }
         /// <summary>
         /// Calculate the derivative 2nd order of the hazard rate on the domain [shift,+\infty) at point x, 
@@ -389,24 +389,24 @@ namespace Brarevan.Core.ContinuousVariates
             double shift = this.Parameters[ParameterType.Shift].Value;
             double scale = this.Parameters[ParameterType.Scale].Value;
             double y = 1 + (x - shift) / scale;
-            double f;
+            double derivative;
             switch (pt)
             {
                 case ParameterType.Shift:
-                    f = -hInDomain(x);
+                    derivative = -hInDomain(x);
                     break;
                 case ParameterType.Scale:
-                    f = -hInDomain(x) * (x - shift) / scale;
+                    derivative = -hInDomain(x) * (x - shift) / scale;
                     break;
                 case ParameterType.Form:
-                    f = Math.Log(y);
+                    derivative = Math.Log(y);
                     break;
                 default:
-                    f = 0;
+                    derivative = 0;
                     break;
             }
 
-            return f;
+            return derivative;
         }
         /// <summary>
         /// Calculate the derivative 2nd order of the cumulative hazard fonction on the domain [shift,+\infty) at point x, 
