@@ -26,18 +26,18 @@ namespace Brarevan.Core.ContinuousVariates
             Name = Resources.NameSinus;
             var s = Parameters[ParameterType.Shift];
             var sc = Parameters[ParameterType.Scale];
-            var bound1 = new Expression(Math.PI);
-            var f1 = new Expression("Shift-0.5*pi*Scale");
-            var f2 = new Expression("Shift+0.5*pi*Scale");
-            f1.AddVariable(bound1, "pi");
-            f1.AddVariable(s, "Shift");
-            f1.AddVariable(sc, "Scale");
-            f2.AddVariable(bound1, "pi");
-            f2.AddVariable(s, "Shift");
-            f2.AddVariable(sc, "Scale");
+            var pi = new Expression(Math.PI);
+            var left = new Expression("Shift-0.5*pi*Scale");
+            var right = new Expression("Shift+0.5*pi*Scale");
+            left.AddVariable(pi, "pi");
+            left.AddVariable(s, "Shift");
+            left.AddVariable(sc, "Scale");
+            right.AddVariable(pi, "pi");
+            right.AddVariable(s, "Shift");
+            right.AddVariable(sc, "Scale");
             // Support is [Shift - pi/2*Scale, Shift + pi/2*Scale), so (x - Shift)/Scale stays
             // within [-pi/2, pi/2) where the sine is increasing.
-            Domain = new ContinuousDomain(f1, BoundType.Closed, f2, BoundType.ClosedOpen);
+            Domain = new ContinuousDomain(left, BoundType.Closed, right, BoundType.ClosedOpen);
 
             // Both parameters are marked non-regular, so EstimateNonregularParameter supplies
             // their values.
