@@ -30,9 +30,9 @@ namespace Brarevan.Core.ContinuousVariates
             // Form must lie in (0.00001, 100000); the open lower bound keeps Gamma(form) finite.
             var domainForm = new ContinuousDomain(new Expression(Constants.SmallParameterValue), BoundType.Open, new Expression(Constants.BigParameterValue), BoundType.ClosedOpen);
             Parameters.Add(ParameterType.Form, new RVParameter(ParameterType.Form, domainForm, form));
-            var sp = Parameters[ParameterType.Shift];
+            var pShift = Parameters[ParameterType.Shift];
             // Support is open at the shift and unbounded above.
-            Domain = new ContinuousDomain(new Expression(sp), BoundType.Open);
+            Domain = new ContinuousDomain(new Expression(pShift), BoundType.Open);
 
             // Only the shift is non-regular here; scale and form are regular.
             Parameters[ParameterType.Shift].IsRegular = false;
@@ -64,10 +64,10 @@ namespace Brarevan.Core.ContinuousVariates
             var form = Parameters[ParameterType.Form].Value;
             var shift = Parameters[ParameterType.Shift].Value;
             var scale = Parameters[ParameterType.Scale].Value;
-            var z0 = (x - shift) / scale;
+            var z = (x - shift) / scale;
             // For form < 1 the density is unbounded as x approaches the shift, which is why the
             // support excludes it.
-            return Math.Pow(z0, form - 1) * Math.Exp(-z0) / SpecialFunctions.Gamma(form) / scale;
+            return Math.Pow(z, form - 1) * Math.Exp(-z) / SpecialFunctions.Gamma(form) / scale;
         }
     }
 

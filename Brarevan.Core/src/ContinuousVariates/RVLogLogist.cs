@@ -65,8 +65,8 @@ namespace Brarevan.Core.ContinuousVariates
 
             // u = (x - shift)/scale. F = u^b/(1 + u^b); example: u 1 gives F 0.5 for any form, so
             // the median is shift + scale.
-            double xtsHelp = (x - shift) / scale;
-            return 1.0 - 1.0 / (1.0 + Math.Pow(xtsHelp, form));
+            double u = (x - shift) / scale;
+            return 1.0 - 1.0 / (1.0 + Math.Pow(u, form));
         }
 
         protected override double fInDomain(double x)
@@ -75,9 +75,9 @@ namespace Brarevan.Core.ContinuousVariates
             double scale = Parameters[ParameterType.Scale].Value;
             double form = Parameters[ParameterType.Form].Value;
 
-            double xtsHelp = (x - shift) / scale;
+            double u = (x - shift) / scale;
             // f = b*u^(b-1)/(1 + u^b)^2/scale. Example: u 1, b 1, scale 1 gives 0.25.
-            return form * Math.Pow(xtsHelp, form - 1) / Math.Pow(1.0 + Math.Pow(xtsHelp, form), 2) / scale;
+            return form * Math.Pow(u, form - 1) / Math.Pow(1.0 + Math.Pow(u, form), 2) / scale;
         }
 
         /// <summary>
@@ -127,10 +127,10 @@ namespace Brarevan.Core.ContinuousVariates
                     // dF/dscale = f*du/dscale*scale = -f*u, written as f*(x - shift)/scale.
                     return -fInDomain(x) * (x - shift) / scale;
                 case ParameterType.Form: //Alpha
-                    double xtsHelp = (x - shift) / scale;
+                    double u = (x - shift) / scale;
                     // dF/db = F*(1 - F)*ln u = f*u*ln(u)*scale/b. For u = 1 the log is 0, so the
                     // median does not move when b changes.
-                    return fInDomain(x) * xtsHelp * Math.Log(xtsHelp) * scale / form;
+                    return fInDomain(x) * u * Math.Log(u) * scale / form;
                 default:
                     return 0.0;
             }

@@ -38,11 +38,11 @@ namespace Brarevan.Core.ContinuousVariates
                                          BoundType.OPEN),
                                          form2));
             // Set domain
-            RVParameter p = Parameters[ParameterType.Shift];
+            RVParameter pShift = Parameters[ParameterType.Shift];
             
             // Support starts at the shift value inclusive, and shift is marked not regular because
             // the support moves with it.
-            Domain = new ContinuousDomain(new Expression(p), BoundType.CLOSED);
+            Domain = new ContinuousDomain(new Expression(pShift), BoundType.CLOSED);
             Parameters[ParameterType.Shift].IsRegular = false;
 
         }

@@ -15,11 +15,11 @@ namespace Brarevan.Core.ContinuousVariates
             Name = Resources.NameReley;
 
             // Add domain
-            RVParameter p = Parameters[ParameterType.Shift];
+            RVParameter pShift = Parameters[ParameterType.Shift];
             
             // Support starts at the shift value; shift is not regular because moving it moves the
             // support edge.
-            Domain = new ContinuousDomain(new Expression(p), BoundType.NONE);
+            Domain = new ContinuousDomain(new Expression(pShift), BoundType.NONE);
             Parameters[ParameterType.Shift].IsRegular = false;
 
         }
