@@ -26,18 +26,18 @@ namespace Brarevan.Core.DiscreteVariates
         protected override double fInDomain(double x)
         {
             // Fractional arguments are truncated to the integer below them.
-            var X = (int) x;
+            var k = (int) x;
             var lambda = Parameters[ParameterType.Shift].Value;
-            return Math.Exp(-lambda)* Math.Pow(lambda,X)/ MathFunctions.Factorial(X);
+            return Math.Exp(-lambda)* Math.Pow(lambda,k)/ MathFunctions.Factorial(k);
         }
 
         protected override double FInDomain(double x)
         {
-            var X = (int)x;
+            var k = (int)x;
             var lambda = Parameters[ParameterType.Shift].Value;
             // P(X ≤ k) = Γ(k+1, λ)/k! = 1 − γ(k+1, λ)/k!, IncGamma being the lower incomplete gamma in its
             // (λ, k+1) order.
-            return 1 - SpecialFunctions.IncGamma(lambda,X+1) / MathFunctions.Factorial(X);
+            return 1 - SpecialFunctions.IncGamma(lambda,k+1) / MathFunctions.Factorial(k);
         }
 
         /// <summary>
