@@ -30,11 +30,11 @@ namespace Brarevan.Core.SpecialVariates
             double fi = 0.5;
             double r = 9.86960440108936 / (8 * x);
             double r2 = r;
-            double f = c * SpecialFunctions.I_A2(x / 8, r2);
-            double f2 = f;
+            double sum = c * SpecialFunctions.I_A2(x / 8, r2);
+            double term = sum;
             int sign = 1;
             int n = 0;
-            while (Math.Abs(f2) > 1e-12)
+            while (Math.Abs(term) > 1e-12)
             {
                 n++;
                 sign = sign * (-1);
@@ -45,11 +45,11 @@ namespace Brarevan.Core.SpecialVariates
                 double t = (1 + 4 * n);
                 // r2 grows as (4n+1)^2 times r, which matches the n-th term of the series.
                 r2 = (t * t) * r;
-                f2 = (sign) * c * (t);
-                f2 = f2 * SpecialFunctions.I_A2(x / 8, r2);
-                f += f2;
+                term = (sign) * c * (t);
+                term = term * SpecialFunctions.I_A2(x / 8, r2);
+                sum += term;
             }
-            return f;
+            return sum;
         }
 
         protected override double fInDomain(double x)

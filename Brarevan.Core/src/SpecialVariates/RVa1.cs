@@ -24,21 +24,21 @@ namespace Brarevan.Core.SpecialVariates
             var index = 0.5;
             var a = 16 * x;
             var b = 1 / a;
-            var res = c * I_Bessel(b);
-            var q = res;
+            var sum = c * I_Bessel(b);
+            var term = sum;
             var k = 0;
-            while (Math.Abs(q) > 1e-12)
+            while (Math.Abs(term) > 1e-12)
             {
                 k++;
                 c *= index / k;
                 index += 1;
                 double t = 1 + 4 * k;
                 b = t * t / a;
-                q = c * Math.Sqrt(t);
-                q *= I_Bessel(b);
-                res += q;
+                term = c * Math.Sqrt(t);
+                term *= I_Bessel(b);
+                sum += term;
             }
-            return res;
+            return sum;
         }
 
         protected override double fInDomain(double x)
