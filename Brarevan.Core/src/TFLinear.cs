@@ -55,10 +55,10 @@ namespace Brarevan.Core
         /// </summary>
         /// <param name="number1">Номер параметра тренд фунции, от которого берем первую производную</param>
         /// <param name="number2">Номер параметра тренд функции, от которого тоже берем первую производную</param>
-        /// <param name="x">Параметр, время</param>
-        /// <param name="beta">Значение неопредленных параметров линейной функции</param>
+        /// <param name="t">Параметр, время</param>
+        /// <param name="alpha">Значение неопредленных параметров линейной функции</param>
         /// <returns>Значение второй производной от частной функции линейной тренд-функции </returns>
-        public double ddF(Int32 number1, Int32 number2, double x, Vector beta)
+        public double ddF(Int32 number1, Int32 number2, double t, Vector alpha)
         {
             // The function is linear in alpha, so every second derivative is zero.
             return 0;

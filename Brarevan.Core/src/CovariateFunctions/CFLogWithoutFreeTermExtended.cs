@@ -40,21 +40,21 @@ namespace Brarevan.Core.CovariateFunctions
         /// </summary>
         public double dF(int number, LinearAlgebra.Vector x, LinearAlgebra.Vector beta)
         {
-            double ret;
+            double derivative;
             double a = Gamma * x;
             double b = Math.Exp(x * beta) * A;
             double c = 1 + 1 / (Gamma * x);
             if (number < beta.Size)
             {
-                ret = x[number] * (Math.Exp(x * beta) * Math.Pow(1 - a * b, -c) + Math.Exp(2 * x * beta) * a * A * c * Math.Pow(1 - a * b, -1 - c));
+                derivative = x[number] * (Math.Exp(x * beta) * Math.Pow(1 - a * b, -c) + Math.Exp(2 * x * beta) * a * A * c * Math.Pow(1 - a * b, -1 - c));
             }
             else
             {
-                ret = x[number - beta.Size] * Math.Exp(x * beta) * Math.Pow(1 - a * b, -c)*
+                derivative = x[number - beta.Size] * Math.Exp(x * beta) * Math.Pow(1 - a * b, -c)*
                       (Math.Log(1 - a * b) / Math.Pow(a, 2) + c * b / (1 - a * b));
             }
 
-            return ret;
+            return derivative;
         }
 
         /// <summary>
