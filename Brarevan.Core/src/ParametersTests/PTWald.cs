@@ -33,8 +33,6 @@ namespace Brarevan.Core.ParametersTests
             _zeroBeta = new Vector(SemiparametricModel.ParametersToVector().Size);
         }
 
-        private Matrix ff() => Rvariate.EstimateFisherMatrix(Sample);
-
         public override double Statistic()
         {
             return Statistic(_zeroBeta);
@@ -54,15 +52,15 @@ namespace Brarevan.Core.ParametersTests
 
         public double[] ParameterStatistic(Vector beta0)
         {
-            var diffPar = _parametersToVector();
-            var ps = new double[diffPar.Size];
+            var parameters = _parametersToVector();
+            var statistics = new double[parameters.Size];
 
             // A Fisher matrix that cannot be inverted gives no variances, so its error is passed on.
-            var matrix = _fisherMatrix().Inverted();
+            var covariance = _fisherMatrix().Inverted();
 
-            for (var i = 0; i < diffPar.Size; i++)
-                ps[i] = (diffPar[i] - beta0[i]) * (diffPar[i] - beta0[i]) / matrix[i, i];
-            return ps;
+            for (var i = 0; i < parameters.Size; i++)
+                statistics[i] = (parameters[i] - beta0[i]) * (parameters[i] - beta0[i]) / covariance[i, i];
+            return statistics;
         }
     }
 }
