@@ -47,7 +47,6 @@ namespace Brarevan.Core.Models
                 return Rvariate.Parameters.
                     Where(p => p.Key != ParameterType.Shift && p.Key != ParameterType.Scale).
                     Select(p => p.Value).
-                    Cast<Parameter>().
                     Concat(RegressParameters).
                     ToList();
             }
@@ -346,7 +345,7 @@ namespace Brarevan.Core.Models
             Vector beta = RegressParametersToVector();
             // The factor of the current step serves as the scale, capped at the upper bound of the
             // Scale domain. A value the Scale parameter rejects gives density 0.
-            double aft = Math.Min(CovariateFunction.F(obs.Stress.X, beta), ((Domain)Rvariate.Parameters[ParameterType.Scale].Domain).Max);
+            double aft = Math.Min(CovariateFunction.F(obs.Stress.X, beta), Rvariate.Parameters[ParameterType.Scale].Domain.Max);
             if (!Rvariate.Parameters[ParameterType.Scale].IsCorrect(aft))
                 return 0;
             double t = 0;
@@ -409,7 +408,7 @@ namespace Brarevan.Core.Models
             Vector beta = RegressParametersToVector();
             //Вычислим параметр аддитивной модели и модели масштаба
             double aft = Math.Min(CovariateFunction.F(obs.Stress.X, beta),
-                                  ((Domain)Rvariate.Parameters[ParameterType.Scale].Domain).Max);
+                                  Rvariate.Parameters[ParameterType.Scale].Domain.Max);
             if (!Rvariate.Parameters[ParameterType.Scale].IsCorrect(aft))
                 return 0;
             double t = 0;
@@ -462,7 +461,7 @@ namespace Brarevan.Core.Models
         {
             Vector beta = RegressParametersToVector();
             //Вычислим параметр аддитивной модели и модели масштаба
-            double aft = Math.Min(CovariateFunction.F(obs.Stress.X, beta), ((Domain)Rvariate.Parameters[ParameterType.Scale].Domain).Max);
+            double aft = Math.Min(CovariateFunction.F(obs.Stress.X, beta), Rvariate.Parameters[ParameterType.Scale].Domain.Max);
             if (!Rvariate.Parameters[ParameterType.Scale].IsCorrect(aft))
                 return 0;
             double t = 0;
@@ -542,14 +541,14 @@ namespace Brarevan.Core.Models
             //Контроль количества групп
             ApplyParameters(x);
             int covariateSize = Plan.Groups[0].Stresses[0].X.Size;
-            int val = 0;
+            int estimatedCount = 0;
             for (int i = 0; i < Rvariate.Dimension; i++)
             {
                 if (Rvariate.Parameters[(ParameterType)i].IsEstimated)
-                    val++;
+                    estimatedCount++;
             }
 
-            int minSize = covariateSize + val + 1;
+            int minSize = covariateSize + estimatedCount + 1;
 
             if (k <= minSize)
             {
@@ -558,7 +557,7 @@ namespace Brarevan.Core.Models
                                   minSize + 1));
             }
 
-            int z = Rvariate.Dimension - val;
+            int z = Rvariate.Dimension - estimatedCount;
             int n = Sample.Size;
             // Sorting reorders the model's own sample in place. The interval search and counting
             // below rely on ascending values.
@@ -569,9 +568,9 @@ namespace Brarevan.Core.Models
             double Hr = 0;
             for (int i = 0; i < n; ++i)
             {
-                ObservationWithCovariate cureVar = Sample[i];
-                Covariate covariate = new Covariate(cureVar.Stress.Value, cureVar.Stress.X);
-                Hr += H(cureVar.Value, covariate);
+                ObservationWithCovariate obs = Sample[i];
+                Covariate covariate = new Covariate(obs.Stress.Value, obs.Stress.X);
+                Hr += H(obs.Value, covariate);
             }
 
             double[] risk = new double[k];
@@ -584,18 +583,18 @@ namespace Brarevan.Core.Models
             for (int i = 0; i < n; ++i)
             {
                 double Hal = 0;
-                ObservationWithCovariate curvar = Sample[i];
+                ObservationWithCovariate current = Sample[i];
                 for (int j = 0; j < i; ++j)
                 {
-                    ObservationWithCovariate var = Sample[j];
-                    Covariate covariate = new Covariate(var.Stress.Value, var.Stress.X);
-                    Hal += H(var.Value, covariate);
+                    ObservationWithCovariate obs = Sample[j];
+                    Covariate covariate = new Covariate(obs.Stress.Value, obs.Stress.X);
+                    Hal += H(obs.Value, covariate);
                 }
                 for (int c = i; c < n; ++c)
                 {
-                    ObservationWithCovariate var = Sample[c];
-                    Covariate covariate = new Covariate(var.Stress.Value, var.Stress.X);
-                    Hal += H(curvar.Value, covariate);
+                    ObservationWithCovariate obs = Sample[c];
+                    Covariate covariate = new Covariate(obs.Stress.Value, obs.Stress.X);
+                    Hal += H(current.Value, covariate);
                 }
                 trisk[i] = Hal;
             }
@@ -617,13 +616,13 @@ namespace Brarevan.Core.Models
                 {
                     for (int j = 0; j < ind; ++j)
                     {
-                        ObservationWithCovariate var = Sample[j];
-                        theta += var.Value / CovariateFunction.F(var.Stress.X, pars);
+                        ObservationWithCovariate obs = Sample[j];
+                        theta += obs.Value / CovariateFunction.F(obs.Stress.X, pars);
                     }
                     for (int j = ind; j < n; ++j)
                     {
-                        ObservationWithCovariate var = Sample[j];
-                        denum += 1.0 / CovariateFunction.F(var.Stress.X, pars);
+                        ObservationWithCovariate obs = Sample[j];
+                        denum += 1.0 / CovariateFunction.F(obs.Stress.X, pars);
                     }
                     t[i + 1] = (risk[i] - theta) / denum;
                 }
@@ -632,13 +631,13 @@ namespace Brarevan.Core.Models
                     double form = Rvariate.Parameters[ParameterType.Form].Value;
                     for (int j = 0; j < ind; ++j)
                     {
-                        ObservationWithCovariate var = Sample[j];
-                        theta += Math.Pow(var.Value / CovariateFunction.F(var.Stress.X, pars), form);
+                        ObservationWithCovariate obs = Sample[j];
+                        theta += Math.Pow(obs.Value / CovariateFunction.F(obs.Stress.X, pars), form);
                     }
                     for (int j = ind; j < Sample.Size; ++j)
                     {
-                        ObservationWithCovariate var = Sample[j];
-                        denum += 1.0 / Math.Pow(CovariateFunction.F(var.Stress.X, pars), form);
+                        ObservationWithCovariate obs = Sample[j];
+                        denum += 1.0 / Math.Pow(CovariateFunction.F(obs.Stress.X, pars), form);
                     }
                     t[i + 1] = Math.Pow((risk[i] - theta) / denum, 1.0 / form);
                 }
@@ -666,9 +665,9 @@ namespace Brarevan.Core.Models
                     counter++;
                 }
             }
-            double diff = 0;
+            double pearsonSum = 0;
             for (int i = 0; i < k; ++i)
-                diff += ((observed[i] - expected[i]) * (observed[i] - expected[i]) / observed[i]);
+                pearsonSum += ((observed[i] - expected[i]) * (observed[i] - expected[i]) / observed[i]);
 
             //Вычисляем вектор y
             Matrix Y = new Matrix(k, 1);
@@ -694,23 +693,22 @@ namespace Brarevan.Core.Models
                     double sum = 0;
                     for (int l = 0; l < n; ++l)
                     {
-                        ObservationWithCovariate var = Sample[l];
-                        if (var.Value > t[j] && var.Value <= t[j + 1])
+                        ObservationWithCovariate obs = Sample[l];
+                        if (obs.Value > t[j] && obs.Value <= t[j + 1])
                         {
-                            Covariate covariate = new Covariate(var.Stress.Value, var.Stress.X);
+                            Covariate covariate = new Covariate(obs.Stress.Value, obs.Stress.X);
                             int state = 0;
-                            if (var.Type == ObservationType.Complete)
+                            if (obs.Type == ObservationType.Complete)
                                 state = 1;
-                            sum += ((state * dh(z + i, var.Value, covariate)) /
-                                     h(var.Value, covariate));
+                            sum += ((state * dh(z + i, obs.Value, covariate)) /
+                                     h(obs.Value, covariate));
                         }
                     }
                     A[i, j] = sum / n;
                 }
             }
             //Вычисляем вектор a
-            Matrix a = new Matrix(minSize, 1);
-            a = A * lambda * Y;
+            Matrix a = A * lambda * Y;
 
             Matrix C = new Matrix(minSize, minSize);
             for (int i = 0; i < minSize; ++i)
@@ -733,41 +731,40 @@ namespace Brarevan.Core.Models
             }
 
             //Вычисляем матрицу B
-            Matrix B = new Matrix(minSize, minSize);
-            // Row and column val are removed from B before inversion, then the inverse is placed
-            // back with that row and column left zero.
-            B = C - A * lambda * A.Transposed();
+            // Row and column estimatedCount are removed from B before inversion, then the inverse
+            // is placed back with that row and column left zero.
+            Matrix B = C - A * lambda * A.Transposed();
             //Delete r-z line
             Matrix tilB = new Matrix(minSize - 1, minSize - 1);
-            for (int i = 0; i < val; ++i)
+            for (int i = 0; i < estimatedCount; ++i)
             {
-                for (int j = 0; j < val; ++j)
+                for (int j = 0; j < estimatedCount; ++j)
                     tilB[i, j] = B[i, j];
-                for (int j = val + 1; j < minSize; ++j)
+                for (int j = estimatedCount + 1; j < minSize; ++j)
                     tilB[i, j - 1] = B[i, j];
             }
-            for (int i = val + 1; i < minSize; ++i)
+            for (int i = estimatedCount + 1; i < minSize; ++i)
             {
-                for (int j = 0; j < val; ++j)
+                for (int j = 0; j < estimatedCount; ++j)
                     tilB[i - 1, j] = B[i, j];
-                for (int j = val + 1; j < minSize; ++j)
+                for (int j = estimatedCount + 1; j < minSize; ++j)
                     tilB[i - 1, j - 1] = B[i, j];
             }
             //Invert
             tilB = tilB.Inverted();
             Matrix rightB = new Matrix(minSize, minSize);
-            for (int i = 0; i < val; ++i)
+            for (int i = 0; i < estimatedCount; ++i)
             {
-                for (int j = 0; j < val; ++j)
+                for (int j = 0; j < estimatedCount; ++j)
                     rightB[i, j] = tilB[i, j];
-                for (int j = val + 1; j < minSize; ++j)
+                for (int j = estimatedCount + 1; j < minSize; ++j)
                     rightB[i, j] = tilB[i, j - 1];
             }
-            for (int i = val + 1; i < minSize; ++i)
+            for (int i = estimatedCount + 1; i < minSize; ++i)
             {
-                for (int j = 0; j < val; ++j)
+                for (int j = 0; j < estimatedCount; ++j)
                     rightB[i, j] = tilB[i - 1, j];
-                for (int j = val + 1; j < minSize; ++j)
+                for (int j = estimatedCount + 1; j < minSize; ++j)
                     rightB[i, j] = tilB[i - 1, j - 1];
             }
 
@@ -775,7 +772,7 @@ namespace Brarevan.Core.Models
 
             // The result is the Pearson-type sum plus the quadratic form aᵀ·B⁻·a.
             Matrix AB = a.Transposed() * rightB * a;
-            return diff + AB[0, 0];
+            return pearsonSum + AB[0, 0];
         }
 
         /// <summary>
@@ -815,7 +812,7 @@ namespace Brarevan.Core.Models
                 // Applying the vector changes the model's parameters as a side effect.
                 Model.ApplyParameters(beta);
 
-                double res = 0;
+                double logLikelihood = 0;
                 for (int i = 0; i < Model.Sample.Size; ++i)
                 {
                     ObservationWithCovariate o = Model.Sample[i];
@@ -823,27 +820,27 @@ namespace Brarevan.Core.Models
                     // contribution subtracts 1e10 instead of taking a log.
                     if (o.Type == ObservationType.Complete)
                     {
-                        double val = Model.f(o);
-                        if (val > 0)
-                            res += Math.Log(val);
-                        else res -= Constants.BigValue;
+                        double density = Model.f(o);
+                        if (density > 0)
+                            logLikelihood += Math.Log(density);
+                        else logLikelihood -= Constants.BigValue;
                     }
                     else
                     {
-                        double val = Model.S(o);
-                        if (val > 0)
-                            res += Math.Log(val);
-                        else res -= Constants.BigValue;
+                        double survival = Model.S(o);
+                        if (survival > 0)
+                            logLikelihood += Math.Log(survival);
+                        else logLikelihood -= Constants.BigValue;
                     }
                 }
-                return res;
+                return logLikelihood;
             }
 
             public override double dFunction(Vector beta, int number)
             {
                 Model.ApplyParameters(beta);
 
-                double res = 0;
+                double derivative = 0;
                 for (int i = 0; i < Model.Sample.Size; ++i)
                 {
                     ObservationWithCovariate o = Model.Sample[i];
@@ -851,20 +848,20 @@ namespace Brarevan.Core.Models
                     {
                         // Gradient terms are df/f and dS/S, the derivatives of the same logs, with
                         // the same 1e10 penalty.
-                        double val = Model.f(o);
-                        if (val > 0)
-                            res += Model.df(number, o) / val;
-                        else res -= Constants.BigValue;
+                        double density = Model.f(o);
+                        if (density > 0)
+                            derivative += Model.df(number, o) / density;
+                        else derivative -= Constants.BigValue;
                     }
                     else
                     {
-                        double val = Model.S(o);
-                        if (val > 0)
-                            res += Model.dS(number, o) / val;
-                        else res -= Constants.BigValue;
+                        double survival = Model.S(o);
+                        if (survival > 0)
+                            derivative += Model.dS(number, o) / survival;
+                        else derivative -= Constants.BigValue;
                     }
                 }
-                return res;
+                return derivative;
             }
 
             /// <summary>
