@@ -70,10 +70,10 @@ namespace Brarevan.Core.Models
 			for (int i = 0; i < this.Sample.Size; i++)
 			{
 				ObservationWithCovariate obs = this.Sample[i];
-				double z = this.CovariateFunction.F(obs.Stresses[0].X, parameters);
+				double covariate = this.CovariateFunction.F(obs.Stresses[0].X, parameters);
 				// Cox-Snell residual F(X_i) * H0(t_i); under the model these follow a unit
 				// exponential, matching ResidualsLimitingDistribution.
-				residual.AddObservation(new Observation(z * H[i].Value, obs.Type));
+				residual.AddObservation(new Observation(covariate * H[i].Value, obs.Type));
 			}
 
             return residual;
@@ -88,25 +88,25 @@ namespace Brarevan.Core.Models
 			Vector parameters = ParametersToVector();
 			Sample<Observation> result = new Sample<Observation>();
 			
-			double sum1, sum2, covariate;
+			double weightedSum, riskSum, covariate;
 			
 			// Find X for k row
 			foreach (ObservationWithCovariate obs in Sample)
 			{
-				sum1 = 0;
-				sum2 = 0;
+				weightedSum = 0;
+				riskSum = 0;
 				foreach (ObservationWithCovariate obs2 in Sample)
 				{
 					if (obs2.Value >= obs.Value)
 					{
 						covariate = this.CovariateFunction.F(obs2.Stresses[0].X, parameters);
-						sum1 += obs2.Stresses[0].X[k] * covariate;
-						sum2 += covariate;
+						weightedSum += obs2.Stresses[0].X[k] * covariate;
+						riskSum += covariate;
 					}
 				}
 				// Covariate k minus its F-weighted mean over the risk set, the observations with
 				// time >= this one, censored or not, as in the partial likelihood.
-				result.AddObservation(new Observation(obs.Stresses[0].X[k] - sum1 / sum2, obs.Type));
+				result.AddObservation(new Observation(obs.Stresses[0].X[k] - weightedSum / riskSum, obs.Type));
 			}
 			return result;
         }
@@ -240,20 +240,20 @@ namespace Brarevan.Core.Models
                     {
                         if (obs.Type == ObservationType.Complete)
                         {
-                            double summand0 = 0;
-                            double summand02 = 0;
-                            double summand1 = 0;
-                            double summand2 = 0;
+                            double dRiskSum = 0;
+                            double dRiskSum1 = 0;
+                            double riskSum = 0;
+                            double ddRiskSum = 0;
 
                             foreach (ObservationWithCovariate obs1 in this.Sample)
                             {
                                 if (obs1.Value >= obs.Value)
                                 {
                                     Vector X = obs1.Stresses[0].X;
-                                    summand0 += CovariateFunction.dF(index, X, parameters);
-                                    summand02 += CovariateFunction.dF(index1, X, parameters);
-                                    summand1 += CovariateFunction.F(X, parameters);
-                                    summand2 += CovariateFunction.ddF(index, index1, X, parameters);
+                                    dRiskSum += CovariateFunction.dF(index, X, parameters);
+                                    dRiskSum1 += CovariateFunction.dF(index1, X, parameters);
+                                    riskSum += CovariateFunction.F(X, parameters);
+                                    ddRiskSum += CovariateFunction.ddF(index, index1, X, parameters);
                                 }
                             }
                             double covariate = CovariateFunction.F(obs.Stresses[0].X, parameters);
@@ -262,7 +262,7 @@ namespace Brarevan.Core.Models
                             // log-likelihood.
                             sum += (CovariateFunction.dF(index, obs.Stresses[0].X, parameters) * CovariateFunction.dF(index1, obs.Stresses[0].X, parameters)
                                 - covariate * CovariateFunction.ddF(index, index1, obs.Stresses[0].X, parameters))
-                                / (covariate * covariate) - (summand0 * summand02 - summand1 * summand2) / (summand1 * summand1);
+                                / (covariate * covariate) - (dRiskSum * dRiskSum1 - riskSum * ddRiskSum) / (riskSum * riskSum);
                         }
                     }
                     fisher[index, index1] = sum;
@@ -275,23 +275,23 @@ namespace Brarevan.Core.Models
         public override double H(ObservationWithCovariate obs)
         {
             Vector parameters = ParametersToVector();
-            double sum1 = 0;
+            double hazard = 0;
             foreach(ObservationWithCovariate obs2 in Sample)
             {
-                double sum2 = 0;
+                double riskSum = 0;
                 if(obs2.Value <= obs.Value && (obs2.Type == ObservationType.Complete))
                 {
                     foreach(ObservationWithCovariate obs3 in Sample)
                     {
                         if(obs3.Value >= obs2.Value)
-                            sum2 += this.CovariateFunction.F(obs3.Stresses[0].X, parameters);
+                            riskSum += this.CovariateFunction.F(obs3.Stresses[0].X, parameters);
                     }
-                    sum1 += 1 / sum2;
+                    hazard += 1 / riskSum;
                 }
             }
             // Uses obs.Stress here while the sums use Stresses[0]; the baseline part counts
             // complete times at or before obs.Value.
-            return this.CovariateFunction.F(obs.Stress.X, parameters) * sum1; 
+            return this.CovariateFunction.F(obs.Stress.X, parameters) * hazard; 
         }
 
         public override double S(ObservationWithCovariate obs)
