@@ -50,7 +50,7 @@ namespace Brarevan.Core.Models
                 if (Model.Plan.Groups[0].StressNumber > 1)//ступенчатая нагрузка
                     foreach (ObservationWithCovariate obs in Model.Sample)
                     {
-                        Vector gamma2 = new Vector(gamma_length);
+                        Vector meanCovariate = new Vector(gamma_length);
                         // tau is the observation's modified time in the step-load scale; each
                         // other object is compared at the raw time that maps back to tau in its
                         // own group.
@@ -71,14 +71,14 @@ namespace Brarevan.Core.Models
                                 // x, or stays 0 if x precedes every step.
                                 if (j > 0) j--;
                                 for (int k = 0; k < gamma_length; k++)
-                                    gamma2[k] += Model.Plan.Groups[obs_k.GroupNumber].Stresses[j].X[k];
+                                    meanCovariate[k] += Model.Plan.Groups[obs_k.GroupNumber].Stresses[j].X[k];
                             }
                         }
-                        // When no object is at risk (d is 0), gamma2 stays zero instead of
+                        // When no object is at risk (d is 0), meanCovariate stays zero instead of
                         // dividing by zero.
                         for (int k = 0; k < gamma_length; k++)
                             if (d != 0)
-                                gamma2[k] = gamma2[k] / d;
+                                meanCovariate[k] = meanCovariate[k] / d;
                         int i = 0;
                         // Same step search for the observation itself: i ends on the step in force
                         // at its failure time.
@@ -91,15 +91,15 @@ namespace Brarevan.Core.Models
                         for (int k = 0; k < gamma_length; k++)
                             if (obs.Type == ObservationType.Complete)
                             {
-                                resOfDerivatives[k] += Model.Plan.Groups[obs.GroupNumber].Stresses[i].X[k] - gamma2[k];
+                                resOfDerivatives[k] += Model.Plan.Groups[obs.GroupNumber].Stresses[i].X[k] - meanCovariate[k];
                             }
                         if (terms != null && obs.Type == ObservationType.Complete)
-                            terms.Add(Model.Plan.Groups[obs.GroupNumber].Stresses[i].X - gamma2);
+                            terms.Add(Model.Plan.Groups[obs.GroupNumber].Stresses[i].X - meanCovariate);
                     }
                 else//постоянная нагрузка
                     foreach (ObservationWithCovariate obs in Model.Sample)
                     {
-                        Vector gamma2 = new Vector(gamma_length);
+                        Vector meanCovariate = new Vector(gamma_length);
                         // u is the time rescaled by the covariate function, e.g. value 10 with F
                         // equal to 2 gives u = 5.
                         double u = obs.Value / Model.CovariateFunction.F(Model.Plan.Groups[obs.GroupNumber].Stresses[0].X, beta);
@@ -113,19 +113,19 @@ namespace Brarevan.Core.Models
                             {
                                 d++;
                                 for (int k = 0; k < gamma_length; k++)
-                                    gamma2[k] += Model.Plan.Groups[obs_k.GroupNumber].Stresses[0].X[k];
+                                    meanCovariate[k] += Model.Plan.Groups[obs_k.GroupNumber].Stresses[0].X[k];
                             }
                         }
                         // d is at least 1: x is computed as log(u) is, so the observation is in its
                         // own risk set (log a - log b may differ from log(a/b) and leave d at 0).
-                        for (int k = 0; k < gamma_length; k++) gamma2[k] = gamma2[k] / d;
+                        for (int k = 0; k < gamma_length; k++) meanCovariate[k] = meanCovariate[k] / d;
                         for (int k = 0; k < gamma_length; k++)
                             if (obs.Type == ObservationType.Complete)
                             {
-                                resOfDerivatives[k] += Model.Plan.Groups[obs.GroupNumber].Stresses[0].X[k] - gamma2[k];
+                                resOfDerivatives[k] += Model.Plan.Groups[obs.GroupNumber].Stresses[0].X[k] - meanCovariate[k];
                             }
                         if (terms != null && obs.Type == ObservationType.Complete)
-                            terms.Add(Model.Plan.Groups[obs.GroupNumber].Stresses[0].X - gamma2);
+                            terms.Add(Model.Plan.Groups[obs.GroupNumber].Stresses[0].X - meanCovariate);
                     }
                 return resOfDerivatives;
             }
@@ -151,37 +151,37 @@ namespace Brarevan.Core.Models
             {
                 // Modified time from stepped loads, used as the scale for every comparison below.
                 double t1 = FSmall(obs,beta);//модифицированная наработка объекта
-                foreach (ObservationWithCovariate tmpObs in Sample)//находим вторую вариационную статистику
+                foreach (ObservationWithCovariate secondStatistic in Sample)//находим вторую вариационную статистику
                 {
-                    double t2 = FSmallI(tmpObs.GroupNumber,tmpObs.Value,beta);
-                    if (tmpObs.Type == ObservationType.Complete && t2 <= t1)//для полной выборки
+                    double t2 = FSmallI(secondStatistic.GroupNumber,secondStatistic.Value,beta);
+                    if (secondStatistic.Type == ObservationType.Complete && t2 <= t1)//для полной выборки
                     {
                         double atRisk = 0;
-                        foreach (ObservationWithCovariate thirdStatistic in Sample)//числитель произведения - количество объектов с модифицированной наработкой начиная с tmpObs
+                        foreach (ObservationWithCovariate thirdStatistic in Sample)//числитель произведения - количество объектов с модифицированной наработкой начиная с secondStatistic
                         {
                             double t3 = FSmallI(thirdStatistic.GroupNumber,thirdStatistic.Value , beta);
                             if (t3 >= t2)//больше или равно предыдущей рассматренной второй статистике
                                 atRisk++;
                         }
-                        // The count includes tmpObs itself, so it is at least 1 and one at-risk
-                        // object gives a factor of 0.
+                        // The count includes secondStatistic itself, so it is at least 1 and one
+                        // at-risk object gives a factor of 0.
                         if (atRisk != 0)
                             S_result *= 1.0 - 1.0 / atRisk;
                     }
                 }
             }
             else//постоянная нагрузка
-                foreach (ObservationWithCovariate tmpObs in Sample)//находим вторую вариационную статистику
+                foreach (ObservationWithCovariate secondStatistic in Sample)//находим вторую вариационную статистику
                 {
                     // Under constant load the covariate difference rescales the other object's
                     // time into obs's time scale.
-                    double z_m = CovariateFunction.F(tmpObs.Plan.Groups[tmpObs.GroupNumber].Stresses[0].X - obs.Plan.Groups[obs.GroupNumber].Stresses[0].X,beta);
-                    if (tmpObs.Type == ObservationType.Complete && tmpObs.Value <= obs.Value*z_m)//для полной выборки
+                    double z_m = CovariateFunction.F(secondStatistic.Plan.Groups[secondStatistic.GroupNumber].Stresses[0].X - obs.Plan.Groups[obs.GroupNumber].Stresses[0].X,beta);
+                    if (secondStatistic.Type == ObservationType.Complete && secondStatistic.Value <= obs.Value*z_m)//для полной выборки
                     {
                         double atRisk = 0;
-                        foreach (ObservationWithCovariate thirdStatistic in Sample)//числитель произведения - количество объектов с модифицированной наработкой начиная с tmpObs
+                        foreach (ObservationWithCovariate thirdStatistic in Sample)//числитель произведения - количество объектов с модифицированной наработкой начиная с secondStatistic
                         {
-                            if (thirdStatistic.Value >= tmpObs.Value * CovariateFunction.F(thirdStatistic.Plan.Groups[thirdStatistic.GroupNumber].Stresses[0].X - tmpObs.Plan.Groups[tmpObs.GroupNumber].Stresses[0].X,beta))//больше или равно предыдущей рассматренной второй статистике
+                            if (thirdStatistic.Value >= secondStatistic.Value * CovariateFunction.F(thirdStatistic.Plan.Groups[thirdStatistic.GroupNumber].Stresses[0].X - secondStatistic.Plan.Groups[secondStatistic.GroupNumber].Stresses[0].X,beta))//больше или равно предыдущей рассматренной второй статистике
                                 atRisk++;
                         }
                         if (atRisk != 0)
