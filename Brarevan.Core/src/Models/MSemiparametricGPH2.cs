@@ -33,7 +33,7 @@ namespace Brarevan.Core.Models
                 Model.Sample.Sort();
                 foreach (ObservationWithCovariate obs in Model.Sample)
                 {
-                    double sum_2 = 0;
+                    double riskSum = 0;
                     if (obs.Type != ObservationType.Complete)
                         continue;
                     // Every object at risk is weighed by F at the cumulative risk at obs's time.
@@ -42,10 +42,10 @@ namespace Brarevan.Core.Models
                     {
                         if (obs_j.Value >= obs.Value)
                         {
-                            sum_2 += Model.covFunc.F(obs_j.Stresses[0].X, beta);
+                            riskSum += Model.covFunc.F(obs_j.Stresses[0].X, beta);
                         }
                     }
-                    result += Math.Log(Model.covFunc.F(obs.Stresses[0].X, beta)) - Math.Log(sum_2);
+                    result += Math.Log(Model.covFunc.F(obs.Stresses[0].X, beta)) - Math.Log(riskSum);
                 }
                 return result;
             }
@@ -58,8 +58,8 @@ namespace Brarevan.Core.Models
                 {
                     if (obs_i.Type == ObservationType.Complete)
                     {
-                        double sum_1 = 0;
-                        double sum_2 = 0;
+                        double omegaSum = 0;
+                        double riskSum = 0;
                         double omega;
                         foreach (ObservationWithCovariate obs_j in Model.Sample)
                         {
@@ -80,8 +80,8 @@ namespace Brarevan.Core.Models
                                 {
                                     omega = Model.OmegaGamma(beta, number - beta.Size, obs_j.Stresses[0].X, obs_i.Value);
                                 }
-                                sum_1 += omega * expOfXBeta * Math.Pow(1.0 - gammaX * expOfXBeta * A, -1.0 - 1.0 / gammaX);
-                                sum_2 += expOfXBeta * Math.Pow(1.0 - gammaX * expOfXBeta * A, -1.0 - 1.0 / gammaX);
+                                omegaSum += omega * expOfXBeta * Math.Pow(1.0 - gammaX * expOfXBeta * A, -1.0 - 1.0 / gammaX);
+                                riskSum += expOfXBeta * Math.Pow(1.0 - gammaX * expOfXBeta * A, -1.0 - 1.0 / gammaX);
                             }
                         }
                         if (number < beta.Size)
@@ -92,7 +92,7 @@ namespace Brarevan.Core.Models
                         {
                             omega = Model.OmegaGamma(beta, number - beta.Size, obs_i.Stresses[0].X, obs_i.Value);
                         }
-                        result += omega - sum_1 / sum_2;
+                        result += omega - omegaSum / riskSum;
                     }
                 }
                 return result;
