@@ -130,7 +130,7 @@ namespace Brarevan.Core.NonparametricMethods
             var count = Sample.Size;
             var begin = Sample[0].Value;
             var end = Sample[count - 1].Value;
-            var res = MathFunctions.GaussIntegration(DensityFunction, begin, end, 1000);
+            var integral = MathFunctions.GaussIntegration(DensityFunction, begin, end, 1000);
             double summarySum = 0;
             for (var i = 0; i < count; i++)
             {
@@ -146,8 +146,7 @@ namespace Brarevan.Core.NonparametricMethods
                 // Divides by count - 1, so a sample of one observation divides by zero.
                 summarySum += sum / (p * (count - 1));
             }
-            res = res - 2 * summarySum / count;
-            return res;
+            return integral - 2 * summarySum / count;
         }
 
         private class CrossValidationOptimizableFunction : OptimizableFunction
@@ -212,8 +211,7 @@ namespace Brarevan.Core.NonparametricMethods
             // standard deviation.
             var sh = 243 * MathFunctions.GaussIntegration(RFunc, 0, 1, 1000) / ((35 * Math.Pow(MathFunctions.GaussIntegration(M2Func, 0, 1, 1000), 2) * Sample.Size));
             sh = Math.Pow(sh, 0.2);
-            sh *= Math.Sqrt(Sample.Variance(Sample.Mean()));
-            return sh;
+            return sh * Math.Sqrt(Sample.Variance(Sample.Mean()));
         }
 
         #endregion
@@ -277,8 +275,7 @@ namespace Brarevan.Core.NonparametricMethods
             // IQR/1.35 is the normal-scale spread estimate; for IQR 2.7 it gives 2.
             var r = InterquartileRange() / 1.35;
             var sh = 8 * Math.Sqrt(Math.PI) * MathFunctions.GaussIntegration(RFunc, 0, 1, 1000) / (3 * Sample.Size * Math.Pow(MathFunctions.GaussIntegration(M2Func, 0, 1, 1000), 2));
-            sh = Math.Pow(sh, 0.2) * r;
-            return sh;
+            return Math.Pow(sh, 0.2) * r;
         }
 
         private double InterquartileRange()
@@ -327,15 +324,15 @@ namespace Brarevan.Core.NonparametricMethods
         private double RFunc(double x) { return Math.Pow(Kernel.K(x), 2); }
 
         /// <summary>
-        /// Fills countSteps + 1 equally spaced points from beginValue to endValue; observedTime
+        /// Fills countSteps + 1 equally spaced points from beginValue to endValue; web
         /// must hold at least that many items.
         /// </summary>
-        public static void GetWeb(double countSteps, double beginValue, double endValue, double[] observedTime)
+        public static void GetWeb(double countSteps, double beginValue, double endValue, double[] web)
         {
-            var a = (endValue - beginValue) / countSteps;
-            observedTime[0] = beginValue;
-            for (var t = 1; t < countSteps + 1; t++)
-                observedTime[t] = observedTime[t - 1] + a;
+            var step = (endValue - beginValue) / countSteps;
+            web[0] = beginValue;
+            for (var i = 1; i < countSteps + 1; i++)
+                web[i] = web[i - 1] + step;
         }
     }
 }

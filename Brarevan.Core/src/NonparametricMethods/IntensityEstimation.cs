@@ -104,9 +104,9 @@ namespace Brarevan.Core.NonparametricMethods
 
         protected override Vector BayesOptimization()
         {
-            var convFunc = new BayesOptimizableFunction(this, Sample);
+            var optimizableFunction = new BayesOptimizableFunction(this, Sample);
             // Searches Alpha and Beta starting from (1, 1), capped at 1000 iterations.
-            var optimizator = new Gaussian(convFunc)
+            var optimizator = new Gaussian(optimizableFunction)
                 {
                     X0 = new Vector(new double[] { 1, 1 }),
                     MaxIterationNumber = 1000
