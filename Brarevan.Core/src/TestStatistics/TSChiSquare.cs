@@ -53,7 +53,7 @@ namespace Brarevan.Core.TestStatistics
         /// <returns>Значение хи квадрад статистики</returns>
         public override double Function(Vector x)
         {
-            // The field is already typed RVContinuous, so this test only catches a null value.
+            // Both constructors take an RVContinuous, so this test only catches a null value.
             RVContinuous rvariate = Rvariate as RVContinuous;
             if (rvariate == null)
             {
@@ -233,7 +233,7 @@ namespace Brarevan.Core.TestStatistics
             // Inverted in place; a singular matrix gives no usable result.
             BigDW.Inverse(BigDW);
 
-            double sum1 = 0;
+            double sum = 0;
             Vector weightedGradient = new Vector(numberEstParam);
             Vector product = new Vector(numberEstParam);
 
@@ -241,7 +241,7 @@ namespace Brarevan.Core.TestStatistics
             for (int i = 0; i < K; i++)
             {
                 if (D[i] == 0) continue;
-                sum1 += (Math.Pow(Zi[i], 2) / D[i]);
+                sum += (Math.Pow(Zi[i], 2) / D[i]);
                 weightedGradient += Zi[i] / D[i] * DG[i];
             }
 
@@ -263,7 +263,7 @@ namespace Brarevan.Core.TestStatistics
             }
 
             // T is the sum of Z_i^2/D_i plus the quadratic form g^T W^{-1} g, g = weightedGradient.
-            return sum1 + product * weightedGradient;
+            return sum + product * weightedGradient;
         }
     }
 }

@@ -23,24 +23,24 @@ namespace Brarevan.Core.TestStatistics
             Rvariate.ApplyParameters(x);
             var km = new KaplanMeier(Sample);
             //Vektor s leve vrednostjo Kaplan-Meierove ocene funkcije zanesljivosti v zapisanih izpadnih casih
-            var s_km = new double[km.FailureTime.Length + 1];
+            var empirical = new double[km.FailureTime.Length + 1];
             //Vektor ocene porazdelitvene funkcije v zapisanih izpadnih casih
-            var f_m = new double[km.FailureTime.Length + 2];
+            var fitted = new double[km.FailureTime.Length + 2];
             // Entry 0 is a zero sentinel, so the step-below comparison at i = 1 measures against
             // 0.
-            s_km[0] = 0;
+            empirical[0] = 0;
             // Entry i holds one minus the estimate at FailureTime[i-1], i.e. the estimated
             // distribution function at that failure time; the last entry stays below 1 when the
             // largest observations are censored.
             for (int i = 1; i < km.FailureTime.Length + 1; i++)
-                s_km[i] = 1 - km.NonParametricEstimation(km.FailureTime[i - 1]);
+                empirical[i] = 1 - km.NonParametricEstimation(km.FailureTime[i - 1]);
 
-            // f_m is padded by one more slot than s_km; index Length + 1 is written but never read
-            // by the deviation loop below.
-            f_m[0] = 0;
+            // fitted is padded by one more slot than empirical; index Length + 1 is written but
+            // never read by the deviation loop below.
+            fitted[0] = 0;
             for (int i = 1; i < km.FailureTime.Length + 1; i++)
-                f_m[i] = Rvariate.F(km.FailureTime[i - 1]);
-            f_m[km.FailureTime.Length + 1] = 1;
+                fitted[i] = Rvariate.F(km.FailureTime[i - 1]);
+            fitted[km.FailureTime.Length + 1] = 1;
             //Najvecje odstopanje ocen funkcij
             double gamma = 0;
             double gamma1 = 0;
@@ -49,10 +49,10 @@ namespace Brarevan.Core.TestStatistics
             // Both start at 0, so a negative deviation never wins.
             for (int i = 1; i < km.FailureTime.Length + 1; i++)
             {
-                var value = s_km[i] - f_m[i];
+                var value = empirical[i] - fitted[i];
                 if (value > gamma)
                     gamma = value;
-                value = f_m[i] - s_km[i - 1];
+                value = fitted[i] - empirical[i - 1];
                 if (value > gamma1)
                     gamma1 = value;
             }

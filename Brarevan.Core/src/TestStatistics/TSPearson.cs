@@ -29,10 +29,10 @@ namespace Brarevan.Core.TestStatistics
             }
             var sample = new Sample<Observation>(new BigList<Observation>());
             int k = 0;
-            int tempCount = 0;
-            int z = 0;
+            int cellCount = 0;
+            int position = 0;
             // Emits one count per interval; after the last boundary, all remaining observations go
-            // to the final cell via invar.Size - z.
+            // to the final cell via invar.Size - position.
             foreach (var observation in invar)
             {
                 if (observation.Value >= intervals[k])
@@ -42,30 +42,30 @@ namespace Brarevan.Core.TestStatistics
                     while (k < intervals.Count && observation.Value >= intervals[k])
                     {
                         k++;
-                        sample.AddObservation(new Observation(tempCount));
-                        tempCount = 0;
+                        sample.AddObservation(new Observation(cellCount));
+                        cellCount = 0;
                     }
-                    // The observation that crosses a boundary opens the next cell, hence tempCount
+                    // The observation that crosses a boundary opens the next cell, hence cellCount
                     // restarts at 1.
-                    tempCount = 1;
+                    cellCount = 1;
                 }
                 else
                 {
-                    tempCount++;
+                    cellCount++;
                 }
                 if (k == intervals.Count)
                 {
-                    sample.AddObservation(new Observation(invar.Size - z));
+                    sample.AddObservation(new Observation(invar.Size - position));
                     break;
                 }
-                z++;
+                position++;
             }
             // When the largest observation lies below the last boundary, its cell and the cells
             // above it, the last open one included, are emitted here.
             if (k < intervals.Count)
             {
-                for (; k < intervals.Count; k++, tempCount = 0)
-                    sample.AddObservation(new Observation(tempCount));
+                for (; k < intervals.Count; k++, cellCount = 0)
+                    sample.AddObservation(new Observation(cellCount));
                 sample.AddObservation(new Observation(0));
             }
             return sample;
