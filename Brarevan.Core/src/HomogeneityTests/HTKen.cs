@@ -56,16 +56,16 @@ namespace Brarevan.Core.HomogeneityTests
             int below = 0;
             int above = 0;
             int m = n / k;
-            double temp;
+            double swap;
 
             double[] maximums = new double[k];
             double[] minimums = new double[k];
             double[] group = new double[m];
-            double[][] Sample = new double[][] { new double[n], new double[n] };
+            double[][] data = new double[][] { new double[n], new double[n] };
             for (int i = 0; i < n; i++)
             {
-               Sample[0][i] = Sample1[i].Value;
-               Sample[1][i] = Sample2[i].Value;
+               data[0][i] = Sample1[i].Value;
+               data[1][i] = Sample2[i].Value;
             }
 
 
@@ -74,14 +74,14 @@ namespace Brarevan.Core.HomogeneityTests
             {
                for (int i = 0; i < n - stage; ++i)
                {
-                  if (Sample[0 /* Выборка 1 */][i] > Sample[0][i + 1])
+                  if (data[0 /* Выборка 1 */][i] > data[0][i + 1])
                   {
-                     temp = Sample[0 /* Выборка 1 */][i];
-                     Sample[0 /* Выборка 1 */][i] = Sample[0][i + 1];
-                     Sample[0][i + 1] = temp;
-                     temp = Sample[1 /* Выборка 2 */][i];
-                     Sample[1 /* Выборка 2 */][i] = Sample[1 /* Элемент выборки 2 */][i + 1];
-                     Sample[1 /* Выборка 2 */][i + 1] = temp;
+                     swap = data[0 /* Выборка 1 */][i];
+                     data[0 /* Выборка 1 */][i] = data[0][i + 1];
+                     data[0][i + 1] = swap;
+                     swap = data[1 /* Выборка 2 */][i];
+                     data[1 /* Выборка 2 */][i] = data[1 /* Элемент выборки 2 */][i + 1];
+                     data[1 /* Выборка 2 */][i + 1] = swap;
                   }
                }
             }
@@ -92,7 +92,7 @@ namespace Brarevan.Core.HomogeneityTests
             {
                for (int i = 0; i < m; ++i)
                {
-                  group[i] = Sample[1][g * m + i];
+                  group[i] = data[1][g * m + i];
                }
                minimums[g] = group.Min();
                maximums[g] = group.Max();
@@ -106,7 +106,7 @@ namespace Brarevan.Core.HomogeneityTests
             // add 2 to the result.
             for (int i = 0; i < n; ++i)
             {
-               double value = Sample[1][i];
+               double value = data[1][i];
                if (value < maxmin)
                {
                   below++;

@@ -30,23 +30,23 @@ namespace Brarevan.Core.HomogeneityTests
             var x = new double[n];
             // Each entry is {original index, sample number 0 or 1}, and it is sorted in step with
             // x.
-            List<int>[] samples = new List<int>[Sample1.Size + Sample2.Size]; //0 - номер элемента, 1 - выборка, которой принадлежит элемент
+            List<int>[] tags = new List<int>[Sample1.Size + Sample2.Size]; //0 - номер элемента, 1 - выборка, которой принадлежит элемент
             
             var y = new double[n];
             for (int i = 0; i < Sample1.Size; i++)
             {
                 x[i] = Sample1[i].Value;
-                samples[i] = new List<int>(){i,0};
+                tags[i] = new List<int>(){i,0};
             }
             for (int i = Sample1.Size; i < n; i++)
             {
                 x[i] = Sample2[i - Sample1.Size].Value;
-                samples[i] = new List<int>(){i,1};
+                tags[i] = new List<int>(){i,1};
             }
             // Sorting by value reorders the tags in step, so the tags then follow ascending value.
-            Array.Sort(x,samples);
+            Array.Sort(x,tags);
             for(int i=0;i<n;i++)
-                y[samples[i][0]] = i+1;
+                y[tags[i][0]] = i+1;
 
             int j, shift=0;
 
@@ -58,35 +58,35 @@ namespace Brarevan.Core.HomogeneityTests
                 while (i + shift < n && x[i] == x[i + shift]) shift++;
                 if (shift > 1)
                 {
-                    int s = 0;
+                    int rankSum = 0;
                     for (j = 0; j < shift; j++)
-                        s += i + j + 1;
-                    double mean = (double)s / shift;
+                        rankSum += i + j + 1;
+                    double mean = (double)rankSum / shift;
                     for (j = i; j < i + shift; j++)
-                        y[samples[j][0]] = mean;
+                        y[tags[j][0]] = mean;
                 }
             }
-            double res1 = 0, res2 = 0;
+            double squares1 = 0, squares2 = 0;
             int rank1 = 0, rank2 = 0;
             // Runs over sorted positions, counting how many elements of each sample have been seen
             // so far, which is the rank within that sample; y holds the pooled ranks by original index.
             for (int i = 0; i < n; i++)
             {
-                if (samples[i][1] == 0)
+                if (tags[i][1] == 0)
                 {
                     rank1++;
-                    res1 += Math.Pow(y[samples[i][0]] - rank1, 2);
+                    squares1 += Math.Pow(y[tags[i][0]] - rank1, 2);
                 }
                 else
                 {
                     rank2++;
-                    res2 += Math.Pow(y[samples[i][0]] - rank2, 2);
+                    squares2 += Math.Pow(y[tags[i][0]] - rank2, 2);
                 }
             }
 
             // Lehmann–Rosenblatt statistic: weighted sums of squared rank differences, minus the
             // centering term (4mn-1)/(6(m+n)).
-            return (Sample1.Size*res1 + Sample2.Size * res2) / ((double)n*Sample1.Size*Sample2.Size) -
+            return (Sample1.Size*squares1 + Sample2.Size * squares2) / ((double)n*Sample1.Size*Sample2.Size) -
                 (4.0 * Sample1.Size * Sample2.Size - 1) / (6.0 * n);
         }
 

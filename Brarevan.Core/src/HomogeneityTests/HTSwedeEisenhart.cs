@@ -111,10 +111,10 @@ namespace Brarevan.Core.HomogeneityTests
         public int Statistic(double alf)
         {
             int r = (int)Statistic();
-            int r1 = Critical(alf);
+            int critical = Critical(alf);
 
             // Few runs (r at or below the threshold) give 0, meaning homogeneity is rejected.
-            if (r <= r1)
+            if (r <= critical)
                 return 0;
 
             return 1;
